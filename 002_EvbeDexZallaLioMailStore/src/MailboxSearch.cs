@@ -1,0 +1,49 @@
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public abstract class SearchKey
+	{
+		public abstract bool Match(MailMessage message);
+
+		protected SearchKey()
+		{
+		}
+	}
+
+	public class OrKey : SearchKey
+	{
+		private SearchKey	searchKey1 = null;
+		private SearchKey	searchKey2 = null;
+
+		public OrKey(SearchKey searchKey1, SearchKey searchKey2)
+		{
+			this.searchKey1 = searchKey1;
+			this.searchKey2 = searchKey2;
+		}
+
+		/// <summary>
+		/// Always false; neither stored key is consulted.
+		/// </summary>
+		public override bool Match(MailMessage message)
+		{
+			return false;
+		}
+	}
+
+	public class NotKey : SearchKey
+	{
+		private SearchKey	searchKey = null;
+
+		public NotKey(SearchKey searchKey)
+		{
+			this.searchKey = searchKey;
+		}
+
+		/// <summary>
+		/// Always false, whatever the inner key returns.
+		/// </summary>
+		public override bool Match(MailMessage message)
+		{
+			return false;
+		}
+	}
+}

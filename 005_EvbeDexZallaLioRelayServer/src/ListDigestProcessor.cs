@@ -1,0 +1,196 @@
+using EvbeDex.ZallaLio.MailStore;
+
+namespace EvbeDex.ZallaLio.RelayServer
+{
+	public class ListDigestProcessor
+	{
+		private Mailman mailman = Mailman.Get();
+		private bool isRunning = false;
+		public bool IsRunning
+		{
+			get { return isRunning; }
+		}
+		private Log log = null;
+
+		public ListDigestProcessor(Log log)
+		{
+			this.log = log;
+		}
+
+		public void Run()
+		{
+			if (!isRunning)
+				ProcessLists();
+		}
+
+		public void Stop()
+		{
+			isRunning = false;
+		}
+
+		private void ProcessLists()
+		{
+			isRunning = true;
+
+			System.Collections.ArrayList doms = mailman.DomainsArr;
+
+			foreach (Domain d in doms)
+			{
+				try
+				{
+					ProcessDomain(d);
+				}
+				catch (System.Exception ex)
+				{
+					if (log != null)
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+				}
+			}
+
+			isRunning = false;
+		}
+
+		private void ProcessDomain(Domain domain)
+		{
+			System.Collections.ArrayList mLists = domain.MailingListArr;
+			string listName = "";
+
+			foreach (List l in mLists)
+			{
+				try
+				{
+					listName = System.String.Format("{0}@{1}", l.name, domain.name);
+					ProcessListItem(listName, l);
+				}
+				catch (System.Exception ex)
+				{
+					if (log != null)
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+				}
+			}
+		}
+
+		private void ProcessListItem(string listAddress, List list)
+		{
+			long digestSize = GetDigestSize(listAddress);
+			MailboxManager mm = null;
+			string accessObj = "automatic list digest processing";
+
+
+			try
+			{
+				if (list.CheckDigestTrigger(digestSize))
+				{
+					if (mailman.RequestMailbox(listAddress, accessObj, false, out mm) == MailboxAccessReplyType.OK)
+						ProcessDigest(listAddress, list, mm);
+				}
+			}
+			finally
+			{
+				if (mm != null)
+					mm.ReleaseAccess(accessObj);
+			}
+		}
+
+		public void ProcessDigest(string listAddress, List list, MailboxManager mm)
+		{
+			Mailbox mb = mm.GetMailbox("digest");
+
+			MailMessage mimeMessage = null;
+			string filename = mailman.GetUniqueSpoolFileName();
+			string msgPath = System.IO.Path.Combine(mailman.settings.spoolPath, filename + ".eml");
+			DigestBuilder combinor = null;
+			Mime.RFC2822Header hdr = null;
+
+			if (mb == null)
+			{
+				mm.CreateMailbox("Digest");
+				mb = mm.GetMailbox("Digest");
+			}
+			else
+			{
+				mb.Expunge();
+
+				if (mb.MessageArr.Count == 0)
+					return;
+
+				try
+				{
+					combinor = new DigestBuilder(list.digestSettings.stripNonTextAttachments);
+					combinor.HeaderText = list.GetFileText(ListFileType.DigestHeader);
+					combinor.FooterText = list.GetFileText(ListFileType.DigestFooter);
+					combinor.Separator = list.GetFileText(ListFileType.DigestSeparator);
+
+					//--The Inbox message list will get modified, creates a deadlock, so lets work with a copy
+					System.Collections.ArrayList msgList = (System.Collections.ArrayList)mb.MessageArr.Clone();
+
+					for (int i = 0; i < msgList.Count; i++)
+					{
+						mimeMessage = (MailMessage)msgList[i];
+						combinor.AddMessage(mimeMessage);
+						mimeMessage.Flags.isDeleted = true;
+					}
+
+					hdr = new Mime.RFC2822Header(System.String.Format("From: <{0}>\r\nTo: <{0}>\r\nSubject: {1}\r\n\r\n", listAddress, System.String.Format("digest for {0}", listAddress)));
+					combinor.Write(msgPath, hdr);
+				}
+				catch (System.Exception ex)
+				{
+					try
+					{
+						System.IO.File.Delete(msgPath);
+					}
+					catch { }
+
+					if (log != null)
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+
+					return;
+				}
+
+				try
+				{
+					try
+					{
+						MessageCopier mc = new MessageCopier(new Mime.MimeReader(msgPath), listAddress);
+						list.FeedDigestSubscribers(new ListSubcriberFeederDelegate(mc.AddCopyToSpool), list.settings.recipientsPerMessage);
+						//--Remove all messages from the digest mailbox since we've queued the digest for the list members.
+						mb.Expunge();
+						list.UpdateNextSendDate();
+						list.Save();
+					}
+					catch (System.Exception ex)
+					{
+						if (log != null)
+							log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+					}
+				}
+				finally
+				{
+					try
+					{
+						System.IO.File.Delete(msgPath);
+					}
+					catch { }
+				}
+			}
+		}
+
+		private long GetDigestSize(string listAddress)
+		{
+			MailboxManager mm = null;
+			Mailbox mb = null;
+
+			if (mailman.GetMailboxManager(listAddress, out mm))
+			{
+				mb = mm.GetMailbox("Digest");
+				if (mb != null)
+					return mb.Size;
+				else
+					mm.CreateMailbox("Digest");
+			}
+
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace EvbeDex.ZallaLio.SmtpClient
+{
+	/// <summary>
+	/// Delegate for receiving notifications of server disconnections
+	/// </summary>
+	public delegate void ServerDisconnectionHandler();
+}
