@@ -159,6 +159,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             SpoolMessage spoolMessage = null;
             if (GetSpoolMessage(fileName, out spoolMessage))
             {
+                spoolMessage.NextRelayAttempt = DateTime.Now;
                 lock (priorityList.SyncRoot)
                 {
                     priorityList.Add(spoolMessage);
@@ -176,7 +177,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             try
             {
-                if (mailman.RequestMailbox(listAddress, mailboxID, false, out digestManager) != MailboxAccessReplyType.Allowed)
+                if (mailman.RequestMailbox(listAddress, mailboxID, false, out digestManager) != MailboxAccessReplyType.OK)
                 {
                     if (!mailman.GetMailboxManager(listAddress, out digestManager))
                     {
@@ -215,13 +216,12 @@ namespace EvbeDex.ZallaLio.RelayServer
         private void HandleVirus(SpoolMessage spoolMessage)
         {
             if (mailman.settings.virusScanner == VirusScannerType.None) return;
-            if (mailman.settings.virusAction == VirusActionOption.None) return;
             if (!Directory.Exists(mailman.settings.virusQuarentineDirectory)) return;
             string fileName = Path.GetFileName(spoolMessage.MessageFilePath);
             string spooledVirusPath = Path.Combine(mailman.settings.virusQuarentineDirectory, fileName);
             if (File.Exists(spooledVirusPath))
             {
-                if (mailman.settings.virusAction == VirusActionOption.Bounce) Bouncer.BounceVirus(spoolPath, spoolMessage, spooledVirusPath);
+                if (mailman.settings.virusAction == VirusActionOption.InformSender) Bouncer.BounceVirus(spoolPath, spoolMessage, spooledVirusPath);
                 File.Delete(spooledVirusPath);
             }
         }
@@ -230,7 +230,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             try
             {
-                if (this.log != null) this.log.Add(string.Format("Delivery finished for {0} at {1}\t[id:{2}]", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.FileName), LogLevels.Error);
+                if (this.log != null) this.log.Add(string.Format("Delivery finished for {0} at {1}\t[id:{2}]", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.FileName), LogLevels.Normal);
                 HandleVirus(spoolMessage);
             }
             catch { }
@@ -244,7 +244,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // If deletion failed but the header is still there, the message stays tracked and
                 // removal is tried again on a later pass.
                 if (File.Exists(spoolMessage.HeaderFilePath)) return;
-                if (this.log != null) this.log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                if (this.log != null) this.log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
             }
             try
             {
@@ -263,13 +263,13 @@ namespace EvbeDex.ZallaLio.RelayServer
             }
             catch (Exception ex)
             {
-                if (this.log != null) this.log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                if (this.log != null) this.log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
             }
         }
                
         public void DeliverMessages()
         {
-            if (this.log != null) this.log.Add(string.Format("Delivery server started at {0}", DateTime.Now.ToString()), LogLevels.Error);
+            if (this.log != null) this.log.Add(string.Format("Delivery server started at {0}", DateTime.Now.ToString()), LogLevels.Normal);
             try
             {
                 try
@@ -291,20 +291,20 @@ namespace EvbeDex.ZallaLio.RelayServer
                         }
                         catch (Exception ex)
                         {
-                            if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                            if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                         }
                         Thread.Sleep(5000);
                     }
                 }
                 catch (Exception ex)
                 {
-                    if (this.log != null) this.log.Add(string.Format("Forced Exit Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                    if (this.log != null) this.log.Add(string.Format("Forced Exit Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                 }
             }
             finally
             {
                 isRunning = false;
-                if (this.log != null) this.log.Add(string.Format("Relay server stopped at {0}", DateTime.Now.ToString()), LogLevels.Error);
+                if (this.log != null) this.log.Add(string.Format("Relay server stopped at {0}", DateTime.Now.ToString()), LogLevels.Normal);
             }
         }
 
@@ -348,7 +348,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     sm = new SpoolMessage(file);
                     if (sm != null)
                     {
-                        if (this.log != null) this.log.Add(string.Format("Delivery started for {0} at {1}\t[id:{2}]", sm.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), sm.FileName), LogLevels.Error);
+                        if (this.log != null) this.log.Add(string.Format("Delivery started for {0} at {1}\t[id:{2}]", sm.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), sm.FileName), LogLevels.Normal);
                         AddSpoolMessage(sm);
                     }
                     loadCount++;
@@ -367,6 +367,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             lock (priorityList.SyncRoot)
             {
                 deliveryClone = (ArrayList)priorityList.Clone();
+                priorityList.Clear();
             }
             for (int i = deliveryClone.Count - 1; i >= 0; i--)
             {
@@ -377,7 +378,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 }
                 catch (Exception ex)
                 {
-                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                     if (!File.Exists(sm.MessageFilePath) || !File.Exists(sm.HeaderFilePath)) RemoveSpoolMessage(sm);
                 }
             }
@@ -400,12 +401,12 @@ namespace EvbeDex.ZallaLio.RelayServer
                 }
                 catch (Exception ex)
                 {
-                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                     // This path is taken when ProcessMessage throws. It uses the same retry
                     // schedule as remote failures, and the message is dropped after the last
                     // offset.
                     if (++sm.RelayAttempts < retryOffsets.Length)
-                        sm.NextRelayAttempt = DateTime.Now + retryOffsets[sm.RelayAttempts];
+                        sm.NextRelayAttempt = DateTime.Now + retryOffsets[sm.RelayAttempts - 1];
                     else
                         RemoveSpoolMessage(sm);
                     if (!File.Exists(sm.MessageFilePath) || !File.Exists(sm.HeaderFilePath)) RemoveSpoolMessage(sm);
@@ -415,9 +416,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
         private string DoReplace(string replacementLine, string txtToReplace, string replacementTxt)
         {
-            replacementLine = replacementLine.ToLower();
-            txtToReplace = txtToReplace.ToLower();
-            int index = replacementLine.IndexOf(txtToReplace);
+            int index = replacementLine.ToLower().IndexOf(txtToReplace.ToLower());
             if (index != -1)
                 return string.Format("{0}{1}{2}", replacementLine.Substring(0, index), replacementTxt, replacementLine.Substring(index + txtToReplace.Length));
             return replacementLine;
@@ -428,7 +427,17 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 string cmdLine = DoReplace(mailman.settings.spoolExecutableCmdLine, "%filepath", spoolMessage.MessageFilePath);
-                System.Diagnostics.Process.Start(cmdLine);
+                string program = cmdLine.Trim();
+                string arguments = "";
+                int end = program.StartsWith("\"") ? program.IndexOf('"', 1) : program.IndexOf(' ');
+                if (end > 0)
+                {
+                    arguments = program.Substring(end + 1).Trim();
+                    program = program.Substring(0, end).Trim('"');
+                }
+                ProcessStartInfo startInfo = new ProcessStartInfo(program, arguments);
+                startInfo.UseShellExecute = false;
+                System.Diagnostics.Process.Start(startInfo);
             }
             catch (Exception)
             {
@@ -461,7 +470,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             // A message being written or worked on by another thread is left alone until a later
             // pass.
             if (spoolMessage.IsWriting || spoolMessage.IsProcessing) return;
-            if (spoolMessage.DeliveryStatus == DeliveryStatus.Pending)
+            if (spoolMessage.DeliveryStatus == DeliveryStatus.Writing)
             {
                 // The bounce marks every recipient completed, but the status still advances, so
                 // the message then reaches RemoteDelivery with nothing left and is removed through
@@ -476,9 +485,8 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (mailman.settings.runExecutableOnSpoolMessages) LaunchExe(spoolMessage);
                 if (spamMonitorEnabled) spamMonitor.Add(spoolMessage.HeaderFile.ReturnPath, (int)spoolMessage.Size, spoolMessage.RemoteRecipients.Count);
                 spoolMessage.DeliveryStatus = DeliveryStatus.Delay;
-                // Delay is in TickCount milliseconds; with a relayInterval of 5000 the message
-                // waits at least 5 s, giving an external virus scanner time to remove the file
-                // before delivery.
+                // Delay is in TickCount milliseconds; relayInterval is in minutes, and the wait
+                // gives an external virus scanner time to remove the file before delivery.
                 spoolMessage.Delay = Environment.TickCount + this.virusCheckDelay;
                 return;
             }
@@ -743,19 +751,19 @@ namespace EvbeDex.ZallaLio.RelayServer
                     cfa = GetContentFilterAction(spoolMessage, localRecipient);
                     switch (cfa.type)
                     {
-                        case ContentFilterActionType.Bounce:
+                        case ContentFilterActionType.BounceMessageToSender:
                             // Bounced recipients are collected and bounced together after the
                             // loop, so one bounce message covers them all.
                             deleteArray.Add(localRecipient);
                             break;
-                        case ContentFilterActionType.Delete:
+                        case ContentFilterActionType.DeleteMessage:
                             RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Deleted);
                             break;
-                        case ContentFilterActionType.Redirect:
+                        case ContentFilterActionType.ForwardMessage:
                             spoolMessage.AddRecipient(localRecipient.RecipientAddress, cfa.target);
                             RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Forwarded);
                             break;
-                        case ContentFilterActionType.Folder:
+                        case ContentFilterActionType.MoveToFolder:
                             if (localRecipient.User != null && localRecipient.User.ForwardList.Count > 0)
                             {
                                 foreach (string recipientAddress in localRecipient.User.ForwardList)
@@ -768,17 +776,19 @@ namespace EvbeDex.ZallaLio.RelayServer
                                     break;
                                 }
                             }
-                            DeliverLocalMessage(localRecipient.RecipientAddress, spoolMessage.Message, cfa.target);
-                            RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Delivered);
+                            if (DeliverLocalMessage(localRecipient.RecipientAddress, spoolMessage.Message, cfa.target))
+                                RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Delivered);
+                            else
+                                deleteArray.Add(localRecipient);
                             break;
                     }
 
                     // Auto-replies are tagged x-zallalio-autoresponse, and mail with that tag
                     // never triggers another auto-reply. The per-day option also asks the loop
                     // detector, so two responders cannot ping-pong.
-                    if (localRecipient.User != null && cfa.type != ContentFilterActionType.Delete && localRecipient.User.Settings.useAutoResponse && spoolMessage.Message.Header["x-zallalio-autoresponse"].Trim().ToLower() != "true")
-                        if ((localRecipient.User.Settings.autoResponder.restriction == AutoResponseRestrictionOptions.SingleResponsePerSenderPerDay && autoResponseLoopDetector.AllowResponse(spoolMessage.HeaderFile.ReturnPath, localRecipient.RecipientAddress))
-                            || localRecipient.User.Settings.autoResponder.restriction == AutoResponseRestrictionOptions.MultipleResponsesPerSenderPerDay)
+                    if (localRecipient.User != null && cfa.type != ContentFilterActionType.DeleteMessage && localRecipient.User.Settings.useAutoResponse && spoolMessage.Message.Header["x-zallalio-autoresponse"].Trim().ToLower() != "true")
+                        if ((localRecipient.User.Settings.autoResponder.restriction == AutoResponseRestrictionOptions.OncePerDayPerSender && autoResponseLoopDetector.AllowResponse(spoolMessage.HeaderFile.ReturnPath, localRecipient.RecipientAddress))
+                            || localRecipient.User.Settings.autoResponder.restriction == AutoResponseRestrictionOptions.None)
                             SpoolMessage.AddMessageToSpool(spoolPath, localRecipient.RecipientAddress, new string[] { spoolMessage.HeaderFile.ReturnPath }, localRecipient.User.Settings.autoResponder.Get7bitSubject(), new string[] { "x-zallalio-autoresponse: true" }, localRecipient.User.Settings.autoResponder.body);
                 }
                 catch (Exception ex)
@@ -787,7 +797,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     // removes the message. Otherwise only this recipient's failure is logged and
                     // the loop goes on.
                     if (!File.Exists(spoolMessage.MessageFilePath) || !File.Exists(spoolMessage.HeaderFilePath)) throw ex;
-                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+                    if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                 }
             }
             if (deleteArray.Count > 0) Bounce(spoolMessage, deleteArray, BounceReason.RejectedByRecipient);
@@ -802,7 +812,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             {
                 // Returns false without storing anything when the mailbox cannot be locked; the
                 // message file path is used as the lock owner ID passed to ReleaseAccess.
-                if (mailman.RequestMailbox(address, message.FilePath, false, out mailboxManager) != MailboxAccessReplyType.Allowed) return false;
+                if (mailman.RequestMailbox(address, message.FilePath, false, out mailboxManager) != MailboxAccessReplyType.OK) return false;
                 mailboxManager.AddMessage(message, folder);
                 Thread.Sleep(5);
                 PerfCounterHelper.IncrementCounter("Messages delivered locally / sec");
@@ -822,7 +832,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 {
                     LocalRecipient postmasterRecipient = new LocalRecipient(mailman.settings.postMasterMailbox);
                     ContentFilterAction cfa = GetContentFilterAction(spoolMessage, postmasterRecipient);
-                    if (cfa.type == ContentFilterActionType.Folder)
+                    if (cfa.type == ContentFilterActionType.MoveToFolder)
                         postmasterRecipient.MailboxManager.AddMessage(spoolMessage.Message, cfa.target);
                 }
                 catch { }
@@ -848,30 +858,30 @@ namespace EvbeDex.ZallaLio.RelayServer
             ContentFilterAction cfa = ContentFilter.GetContentFilterAction(spoolMessage.Message, localRecipient.Domain.settings.contentFilters, spamWeight);
             // A redirect to the recipient itself is dropped and the recipient's own filters are
             // used instead, so the message cannot redirect to itself forever.
-            if (cfa.type == ContentFilterActionType.Redirect && cfa.target.ToLower() == localRecipient.RecipientAddress.ToLower())
-                cfa = new ContentFilterAction(false, ContentFilterActionType.Pending, "");
+            if (cfa.type == ContentFilterActionType.ForwardMessage && cfa.target.ToLower() == localRecipient.RecipientAddress.ToLower())
+                cfa = new ContentFilterAction(false, ContentFilterActionType.None, "");
             // Domain filters win; user filters are used only when the domain ones give Pending.
             // Unknown addresses go to the catch-all list, a postmaster@ address is discarded
             // silently, and any other unknown address is bounced.
-            if (cfa.type == ContentFilterActionType.Pending)
+            if (cfa.type == ContentFilterActionType.None)
                 if (localRecipient.User != null) cfa = ContentFilter.GetContentFilterAction(spoolMessage.Message, localRecipient.User.Settings.contentFilters, spamWeight);
-                else if (mailman.IsList(localRecipient.RecipientAddress)) cfa = new ContentFilterAction(false, ContentFilterActionType.Folder, "Inbox");
+                else if (mailman.IsList(localRecipient.RecipientAddress)) cfa = new ContentFilterAction(false, ContentFilterActionType.MoveToFolder, "Inbox");
                 else
                 {
                     ArrayList recipients = CatchAll(localRecipient.Domain);
                     if (recipients.Count > 0)
                     {
                         foreach (string recipient in recipients) spoolMessage.AddRecipient(localRecipient.RecipientAddress, recipient);
-                        cfa = new ContentFilterAction(true, ContentFilterActionType.Delete);
+                        cfa = new ContentFilterAction(true, ContentFilterActionType.DeleteMessage);
                     }
                     else if (localRecipient.RecipientAddress.ToLower().StartsWith("postmaster@"))
                     {
-                        cfa = new ContentFilterAction(true, ContentFilterActionType.Delete);
+                        cfa = new ContentFilterAction(true, ContentFilterActionType.DeleteMessage);
                     }
                     else
-                        cfa = new ContentFilterAction(true, ContentFilterActionType.Bounce);
+                        cfa = new ContentFilterAction(true, ContentFilterActionType.BounceMessageToSender);
                 }
-            if (cfa.type == ContentFilterActionType.Pending) cfa = new ContentFilterAction(false, ContentFilterActionType.Folder, "Inbox");
+            if (cfa.type == ContentFilterActionType.None) cfa = new ContentFilterAction(false, ContentFilterActionType.MoveToFolder, "Inbox");
             return cfa;
         }
 
@@ -915,7 +925,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             if (++spoolMessage.RelayAttempts >= retryOffsets.Length)
                 bounceMsg = true;
             else
-                args.spoolMessage.NextRelayAttempt = DateTime.Now + retryOffsets[args.spoolMessage.RelayAttempts];
+                args.spoolMessage.NextRelayAttempt = DateTime.Now + retryOffsets[args.spoolMessage.RelayAttempts - 1];
             foreach (RemoteDeliveryRecipientResult rdrr in args.resultList)
             {
                 if (rdrr.result.succeeded)
@@ -944,7 +954,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             spoolMessage.RecipientCompleted(recipient, completionResult);
 
             if (this.log != null) this.log.Add(string.Format("Delivery for {0} to {1} has completed ({2})", 
-                spoolMessage.HeaderFile.ReturnPath, recipient.RecipientAddress, completionResult.ToString()), LogLevels.Debug);
+                spoolMessage.HeaderFile.ReturnPath, recipient.RecipientAddress, completionResult.ToString()), LogLevels.NormalDebug);
         }
 
         private void Bounce(SpoolMessage spoolMessage, ArrayList resultList)
@@ -953,7 +963,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             // again, and depending on the option it goes to the postmaster instead.
             if (spoolMessage.HeaderFile.ReturnPath.Trim() == "")
             {
-                if (mailman.settings.doubleBounceOption == DoubleBounceOption.Delete) DeliverToPostmaster(spoolMessage);
+                if (mailman.settings.doubleBounceOption == DoubleBounceOption.SendToPostmaster) DeliverToPostmaster(spoolMessage);
             }
             else
                 if (resultList.Count > 0) Bouncer.Bounce(spoolPath, spoolMessage, resultList);
@@ -974,7 +984,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             if (spoolMessage.HeaderFile.ReturnPath.Trim() == "")
             {
-                if (mailman.settings.doubleBounceOption == DoubleBounceOption.Delete) DeliverToPostmaster(spoolMessage);
+                if (mailman.settings.doubleBounceOption == DoubleBounceOption.SendToPostmaster) DeliverToPostmaster(spoolMessage);
             }
             else
             {
@@ -1051,7 +1061,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                                  new TimeSpan(0, mailman.settings.relayRetryWait2, 0), 
                                                  new TimeSpan(0, mailman.settings.relayRetryWait3, 0), 
                                                  new TimeSpan(0, mailman.settings.relayRetryWait4, 0)};
-                virusCheckDelay = mailman.settings.relayInterval;
+                virusCheckDelay = mailman.settings.relayInterval * 60000;
                 writeTimeOut = DateTime.Now.Subtract(new TimeSpan(2, 0, 0));
                 if (spoolPath != mailman.settings.spoolPath)
                 {
@@ -1188,6 +1198,24 @@ namespace EvbeDex.ZallaLio.RelayServer
             int index = email.IndexOf('@');
             if (index != -1) return email.Substring(index + 1);
             return email;
+        }
+
+        private DeliveryManager()
+        {
+            deliveryHash = new Hashtable();
+            deliveryList = new ArrayList();
+            priorityList = new ArrayList();
+            domainSizeLimitHash = new Hashtable();
+            userSizeLimitHash = new Hashtable();
+            threadCountLockObj = new object();
+            spoolPath = mailman.settings.spoolPath;
+            maxThreads = mailman.settings.maxRelayThreads;
+            log = new Log(Path.Combine(mailman.settings.logPath, "delivery.log"), mailman.settings.deliveryLogLevel);
+            listDigestProcessor = new ListDigestProcessor(log);
+            autoResponseLoopDetector = new AutoResponseLoopDetector();
+            smallMessageThreadPool = new Utilities.ThreadPool(maxThreads);
+            spamMonitor = new SpamMonitor(mailman.settings.autoSpamNotificationCountThreshold, mailman.settings.autoSpamNotificationMonitorTimeInMinutes);
+            spamMonitor.spamAlertEvent += new SpamAlertDelegate(spamMonitor_spamAlertEvent);
         }
 
         public static DeliveryManager Get()

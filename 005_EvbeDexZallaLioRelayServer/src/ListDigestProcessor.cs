@@ -43,7 +43,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				catch (System.Exception ex)
 				{
 					if (log != null)
-						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 				}
 			}
 
@@ -65,7 +65,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				catch (System.Exception ex)
 				{
 					if (log != null)
-						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 				}
 			}
 		}
@@ -143,7 +143,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					catch { }
 
 					if (log != null)
-						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 
 					return;
 				}
@@ -162,7 +162,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					catch (System.Exception ex)
 					{
 						if (log != null)
-							log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Critical);
+							log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 					}
 				}
 				finally

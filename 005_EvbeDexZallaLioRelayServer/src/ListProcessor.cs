@@ -118,7 +118,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					cloner.PrependBodyText(list.GetFileText(ListFileType.Header));
 
 				if (list.settings.useTrailer)
-					cloner.AppendBodyText(list.GetFileText(ListFileType.Trailer));
+					cloner.AppendBodyText(list.GetFileText(ListFileType.Footer));
 
 				cloner.Write(msgFile);
 
@@ -233,7 +233,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 							if (!l.settings.disableSubscriptions)
 							{
 								l.AddSubscribers(new string[] { fromAddress });
-								SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("You have subscribed to {0}", mailListName), new string[0], l.GetFileText(ListFileType.JoinResponse));
+								SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("You have subscribed to {0}", mailListName), new string[0], l.GetFileText(ListFileType.SubscribeResponse));
 							}
 							else
 							{

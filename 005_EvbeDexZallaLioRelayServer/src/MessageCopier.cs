@@ -27,6 +27,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 		public void AddCopyToSpool(string[] recipients)
 		{
+			if (recipients.Length == 0) return;
 			StringBuilder sb = new StringBuilder();
 			MessageCloner cloner = new MessageCloner(message.FilePath);
 			string uniqueFilename = mailman.GetUniqueSpoolFileName();

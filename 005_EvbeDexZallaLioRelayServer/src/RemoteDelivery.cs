@@ -48,9 +48,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 		{
 			this.spoolMessage			= spoolMessage;
 			this.smtpSend				= new SmtpSend(dns1, dns2, hostName, commandTimeOut);
-			// The gateway is set up only when a gateway host is configured and
-			// relayToGatewayOnRetry is not negative; otherwise SmtpSend keeps its direct delivery.
-			if(mailman.settings.relayToGatewayOnRetry >= 0 && mailman.settings.relayGateway.Trim().Length > 0)
+			// The gateway is set up only when a gateway host is configured and this attempt has
+			// reached the retry number relayToGatewayOnRetry (0 is the first attempt, negative
+			// never); otherwise SmtpSend keeps its direct delivery.
+			if(mailman.settings.relayToGatewayOnRetry >= 0 && spoolMessage.RelayAttempts >= mailman.settings.relayToGatewayOnRetry && mailman.settings.relayGateway.Trim().Length > 0)
                 this.smtpSend.UseGateway(mailman.settings.relayGateway);
 			// Results are collected per recipient through this event, so resultList is filled
 			// during SendFromFile and is complete once it returns or throws.
@@ -66,7 +67,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 		{
 			if(m_log != null)
 #pragma warning disable 162
-				m_log.Add(logLine, LogLevels.Flood);
+				m_log.Add(logLine, LogLevels.DetailedDebug);
 #pragma warning restore 162
 		}
 
@@ -81,7 +82,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			// stack trace and left out of the results.
 			RemoteRecipient remoteRecipient = spoolMessage.GetRemoteRecipient(recipientAddress);
 			if(remoteRecipient == null)
-				m_log.Add(string.Format("RemoteRecipient was not found for {0}.\r\n{1}", recipientAddress, Environment.StackTrace), LogLevels.Critical);
+				m_log.Add(string.Format("RemoteRecipient was not found for {0}.\r\n{1}", recipientAddress, Environment.StackTrace), LogLevels.Exception);
 			else
 				resultList.Add(new RemoteDeliveryRecipientResult(remoteRecipient, smtpResult));
 		}
@@ -97,7 +98,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				if(m_log != null)
 #pragma warning disable 162
-					m_log.Add(string.Format("Sending remote mail for {0}", spoolMessage.HeaderFile.ReturnPath), LogLevels.High2);
+					m_log.Add(string.Format("Sending remote mail for {0}", spoolMessage.HeaderFile.ReturnPath), LogLevels.Detailed);
 #pragma warning restore 162
 
 				Utilities.PerfCounterHelper.IncrementCounter("Messages delivered externally / sec");
@@ -119,7 +120,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				catch(Exception senderEx)
 				{
 					if(m_log != null)
-						m_log.Add(string.Format("{0}\r\n{1}", senderEx.Message, senderEx.StackTrace), LogLevels.Critical);
+						m_log.Add(string.Format("{0}\r\n{1}", senderEx.Message, senderEx.StackTrace), LogLevels.Exception);
 				}
 			}
 			finally
@@ -164,7 +165,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			this.message				= message;
 			this.recipientAddress		= recipientAddress;
 			this.smtpSend				= new SmtpSend(dns1, dns2, hostName, commandTimeOut);
-			if(mailman.settings.relayToGatewayOnRetry >= 0 && mailman.settings.relayGateway.Trim().Length > 0)
+			if(mailman.settings.relayToGatewayOnRetry == 0 && mailman.settings.relayGateway.Trim().Length > 0)
                 this.smtpSend.UseGateway(mailman.settings.relayGateway);
 			smtpSend.logEvent			+= new LogDelegate(this.LogTraffic);
 		}
@@ -177,7 +178,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 		{
 			if(m_log != null)
 #pragma warning disable 162
-				m_log.Add(logLine, LogLevels.Flood);
+				m_log.Add(logLine, LogLevels.DetailedDebug);
 #pragma warning restore 162
 		}
 
@@ -191,7 +192,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				if(m_log != null)
 #pragma warning disable 162
-					m_log.Add(string.Format("Sending notification message to {0}", recipientAddress), LogLevels.High2);
+					m_log.Add(string.Format("Sending notification message to {0}", recipientAddress), LogLevels.Detailed);
 #pragma warning restore 162
 			}
 			catch{}
@@ -204,7 +205,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			catch(Exception senderEx)
 			{
 				if(m_log != null)
-					m_log.Add(string.Format("{0}\r\n{1}", senderEx.Message, senderEx.StackTrace), LogLevels.Critical);
+					m_log.Add(string.Format("{0}\r\n{1}", senderEx.Message, senderEx.StackTrace), LogLevels.Exception);
 			}
 		}
 	}

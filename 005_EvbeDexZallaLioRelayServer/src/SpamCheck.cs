@@ -131,14 +131,14 @@ namespace EvbeDex.ZallaLio.RelayServer
 					catch(Exception checkEx)
 					{
 						if(m_log != null)
-							m_log.Add(string.Format("{0}\r\n{1}", checkEx.Message, checkEx.StackTrace), LogLevels.Critical);
+							m_log.Add(string.Format("{0}\r\n{1}", checkEx.Message, checkEx.StackTrace), LogLevels.Exception);
 					}
 				}
 			}
 			catch(Exception detaEx)
 			{
 				if(m_log != null)
-					m_log.Add(string.Format("{0}\r\n{1}", detaEx.Message, detaEx.StackTrace), LogLevels.Critical);
+					m_log.Add(string.Format("{0}\r\n{1}", detaEx.Message, detaEx.StackTrace), LogLevels.Exception);
 			}
 			finally
 			{
