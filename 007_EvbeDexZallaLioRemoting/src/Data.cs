@@ -258,14 +258,14 @@ namespace EvbeDex.ZallaLio.Remoting {
 
 		/// <summary>
 		/// Walks the part tree depth-first, parent before children, so text parts are concatenated
-		/// in document order. The type and the "html" subtype are matched case-insensitively as
-		/// substrings. The "plain" check uses the subtype as stored, so its case matters.
+		/// in document order. The type and the "html" and "plain" subtypes are matched
+		/// case-insensitively as substrings.
 		/// </summary>
 		private void ProcessPartsRecursive(MessagePartData part, System.Text.StringBuilder sbText, System.Text.StringBuilder sbHTML){
 			if(part.type.ToLower().IndexOf("text") > -1){
 				if(part.subType.ToLower().IndexOf("html") > -1)
 					sbHTML.Append(part.GetDecodedString());
-				else if(part.subType.IndexOf("plain") > -1)
+				else if(part.subType.ToLower().IndexOf("plain") > -1)
 					sbText.Append(part.GetDecodedString());
 			}
 			foreach(MessagePartData childpart in part.MessageParts){
@@ -415,16 +415,20 @@ namespace EvbeDex.ZallaLio.Remoting {
 		/// Soft line breaks are removed first so that "=\r\n" is not read as a hex escape. After
 		/// that, each '=' takes the next two characters as a hex byte. Text between escapes is
 		/// written with Encoding.Default. For example, "A=3DB" gives the bytes 0x41, 0x3D, 0x42.
+		/// A '=' ending the text is a soft line break too; a '=' with one character after it is
+		/// kept as text.
 		/// </summary>
 		private static byte[] GetBytesFromQP(string text, string charset){
 			text = text.Replace("=\r\n", string.Empty);
+			if(text.EndsWith("="))
+				text = text.Substring(0, text.Length - 1);
 			System.IO.MemoryStream mem = new MemoryStream();
 			System.Text.Encoding encDef = System.Text.Encoding.Default;
 			int origPtr = 0;
 			int len = 0;
 			for(int i = 0; i < text.Length; i++){
 				//Find beginning of Quoted-Printable sequence
-				if(text[i] == '='){
+				if(text[i] == '=' && i + 2 < text.Length){
 					//The house keeping as to where we were before we found this Quoted-Printable sequence
 					len = i - origPtr;
 					if(len >= 0){

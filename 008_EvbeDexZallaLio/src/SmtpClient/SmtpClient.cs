@@ -239,7 +239,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 						break;
 				// A 5xx reply to the greeting or to EHLO, while no command or only EHLO is
 				// recorded, falls back to HELO; later 5xx replies end with QUIT.
-				case 5: if(this.lastSmtpCommand == SmtpCommandType.None)
+				case 5: if(this.lastSmtpCommand == SmtpCommandType.None || this.lastSmtpCommand == SmtpCommandType.Ehlo)
 							SendCommand(string.Format("HELO {0}{1}",localDomain,StringLib.CRLF),SmtpCommandType.Helo);
 						else
 							SendCommand(string.Format("QUIT{0}",StringLib.CRLF),SmtpCommandType.Quit);				

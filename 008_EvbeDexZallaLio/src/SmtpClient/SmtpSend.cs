@@ -95,11 +95,12 @@ namespace EvbeDex.ZallaLio.SmtpClient
 
 		protected override void ResponseHandler(int responseCode, string responseText)
 		{
-			// 2xx replies, other than 200, move the dialogue one step: greeting/HELO, then MAIL,
-			// RCPT, DATA, and QUIT after the message is accepted.
+			// 2xx replies, other than 200, move the dialogue one step: EHLO/HELO, then MAIL,
+			// RCPT, DATA, and QUIT after the message is accepted; the base class answers the
+			// greeting with EHLO.
 			if(responseCode > 200 && responseCode < 300)
 			{
-				if(LastSmtpCommand == SmtpCommandType.None || LastSmtpCommand == SmtpCommandType.Helo)
+				if(LastSmtpCommand == SmtpCommandType.Ehlo || LastSmtpCommand == SmtpCommandType.Helo)
 				{
 					// When bouncing, an empty reverse path is sent.
 					SendCommand(string.Format("MAIL FROM: <{0}>{1}",bounce ? "" : returnPath,StringLib.CRLF),SmtpCommandType.Mail);
@@ -161,8 +162,8 @@ namespace EvbeDex.ZallaLio.SmtpClient
 						SendLine(line + StringLib.CRLF);
 						lastCommandTime = System.Environment.TickCount;
 					}
-					// Ends the message with the CRLF.CRLF terminator.
-					SendLine("\r\n.\r\n");
+					// Every line already ends in CRLF, so the terminator is the lone dot line.
+					SendLine(".\r\n");
 				}
 				finally
 				{
@@ -184,7 +185,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 					SendLine(emailLines[i] + StringLib.CRLF);
 					lastCommandTime = System.Environment.TickCount;
 				}
-				SendLine("\r\n.\r\n");
+				SendLine(".\r\n");
 			}
 			lastCommandTime = System.Environment.TickCount;
 		}

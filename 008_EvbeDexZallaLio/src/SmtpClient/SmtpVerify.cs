@@ -35,7 +35,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 		{
 			if(responseCode > 200 && responseCode < 300)
 			{
-				if(LastSmtpCommand == SmtpCommandType.None || LastSmtpCommand == SmtpCommandType.Helo)
+				if(LastSmtpCommand == SmtpCommandType.Ehlo || LastSmtpCommand == SmtpCommandType.Helo)
 				{
 					SendCommand(string.Format("VRFY {0}{1}",emailAddress,StringLib.CRLF),SmtpCommandType.Vrfy);
 					return;
