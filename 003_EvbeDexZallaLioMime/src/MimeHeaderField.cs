@@ -212,7 +212,7 @@ namespace EvbeDex.ZallaLio.Mime
 			// PrimaryValue falls back to the whole value if still unset
 			try
 			{
-				while ( ++currIndex < ( headerStr.Length - 1 ) )
+				while ( ++currIndex < headerStr.Length )
 				{          
 					switch ( headerStr [ currIndex ] )
 					{
@@ -227,7 +227,7 @@ namespace EvbeDex.ZallaLio.Mime
 						// taken as a delimiter
 						case '(':
 							// start of comment; skip the comment
-							currIndex = RFC2822Helper.GetCommentEndIndex ( headerStr, currIndex ) + 1;
+							currIndex = RFC2822Helper.GetCommentEndIndex ( headerStr, currIndex );
 							break;
 						// a ';' ends the primary value unless a quoted string already set it, and
 						// then starts a parameter; e.g. "text/plain; charset=us-ascii" gives

@@ -140,12 +140,12 @@ namespace EvbeDex.ZallaLio.Mime
 			}
 
 
-			// at end of file nothing is excluded: Size runs to the last byte read, and +1 counts
-			// the final line
+			// at end of file nothing is excluded: Size runs to the last byte read, and a final
+			// line without LF, which the feeder does not count, is added
 			if ( eof )
 			{
-				part.BodyLineCount = mlf.LineNumber - part.BodyLineStart + 1;
-				part.LineCount = mlf.LineNumber - part.LineStart + 1;
+				part.BodyLineCount = mlf.LineNumber - part.BodyLineStart + ( mlf.LineLength > 0 ? 1 : 0 );
+				part.LineCount = mlf.LineNumber - part.LineStart + ( mlf.LineLength > 0 ? 1 : 0 );
 				part.Size = mlf.FilePosition - part.HeaderStartFilePosition;
 			}
 			else

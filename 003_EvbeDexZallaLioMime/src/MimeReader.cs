@@ -239,7 +239,7 @@ namespace EvbeDex.ZallaLio.Mime
 				fs = new BufferedStream ( System.IO.File.OpenRead ( filePath ) );
 				br = new BinaryReader ( fs, Encoding.Default );
 
-				while ( br.PeekChar () != -1 )
+				while ( br.BaseStream.Position < br.BaseStream.Length )
 				{
 					// chunks are 200 bytes, and the last may be shorter
 					buffer = br.ReadBytes ( 200 );
@@ -276,7 +276,7 @@ namespace EvbeDex.ZallaLio.Mime
 				br.BaseStream.Seek ( startByte, SeekOrigin.Begin );                                
 
 				// read the message
-				while ( br.PeekChar () != -1 )
+				while ( br.BaseStream.Position < br.BaseStream.Length )
 				{
 					if ( ( bytesRead + 200 ) < readCount )
 					{
