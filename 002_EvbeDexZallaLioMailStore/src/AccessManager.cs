@@ -52,6 +52,16 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         int cleanWatchHashCounter;
 
+        public AccessManager()
+        {
+            blockedIPRangeArr = new ArrayList();
+            blockedIPHash = new Hashtable();
+            whiteListedIPRangeArr = new ArrayList();
+            whiteListedIPHash = new Hashtable();
+            temporaryBlockedIPHash = new Hashtable();
+            ipConnectionWatchHash = new Hashtable();
+        }
+
         /// <summary>
         /// Returns a snapshot copy taken under the table lock, so callers can enumerate it while
         /// blocks are added or expire.

@@ -210,7 +210,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 case ContentFilterFieldType.HeaderText :
                     return message.Header.ToString().ToUpper();
                 case ContentFilterFieldType.Sender :
-                    return message.Header.ReturnPath;
+                    return message.Header.ReturnPath.ToUpper();
                 case ContentFilterFieldType.SpamWeight :
                     return message.Header["x-zallalio-spam"];
                 case ContentFilterFieldType.Subject :

@@ -249,7 +249,8 @@ namespace EvbeDex.ZallaLio.MailStore
                                 tempDomainSize += tempMailboxSize;
                             }
                         }
-                        size = tempDomainSize;
+                        if (count != 0)
+                            size = tempDomainSize;
                 }
             }
             catch
@@ -816,7 +817,7 @@ namespace EvbeDex.ZallaLio.MailStore
             newSettingsRow.listCommandAddress = settings.listCommandAddress;
             newSettingsRow.isSmtpAuthenticationRequired = settings.isSmtpAuthRequired;
             
-            ds.DomainConfig.Clear();
+            ds.DomainConfig.Rows.Clear();
             ds.DomainConfig.AddDomainConfigRow(newSettingsRow);
 
             ds.ContentFilters.Clear();
@@ -973,6 +974,8 @@ namespace EvbeDex.ZallaLio.MailStore
             // immediately.
             if (alias == null)
                 throw new Exception("Alias '" + name + "' does not exist");
+            // Loaded first: a later first Load would append the stored addresses to the new list.
+            alias.Load();
             alias.AliasList = updatedAliasList;
             alias.Save();
         }

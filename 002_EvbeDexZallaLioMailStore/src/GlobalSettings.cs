@@ -9,8 +9,6 @@ namespace EvbeDex.ZallaLio.MailStore
 	using EvbeDex.ZallaLio.Utilities;
 	using EvbeDex.Licensing;
 
-	using DataSets = EvbeDex.ZallaLio.MailStore.DataSets;
-
 	public class GlobalSettings
 	{
 		// Database
@@ -214,8 +212,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				// Setting this stores the raw name in dns1 and resolves it at once. If it does not
 				// resolve, dns2 and then the WMI-reported servers are tried in turn.
 				dns1 = value;
-				if (dns1.Length > 0)
-					resolvedDns1 = ResolveDns(dns1);
+				resolvedDns1 = ResolveDns(dns1);
 				if (resolvedDns1.Length == 0)
 					resolvedDns1 = ResolveDns(dns2);
 				if (resolvedDns1.Length == 0)
@@ -393,6 +390,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			// data set is fetched under the lock before any loader runs.
 			LoadMailConfig();
 			LoadDomainConfig();
+			LoadIpAccess();
 			LoadSmtpIpAccess();
 			LoadImapIpAccess();
 			LoadPopIpAccess();
@@ -986,9 +984,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				// Each table is cleared and fully rewritten from the in-memory lists under the
 				// lock. Entries that were removed from a list therefore disappear from storage.
-				mailConfigDS.MailConfig.Clear();
+				mailConfigDS.MailConfig.Rows.Clear();
 				mailConfigDS.MailConfig.AddMailConfigRow(mailConfigRow);
-				mailConfigDS.DomainDefaults.Clear();
+				mailConfigDS.DomainDefaults.Rows.Clear();
 				mailConfigDS.DomainDefaults.AddDomainDefaultsRow(domainDataSet);
 				mailConfigDS.IPAccessList.Clear();
 				foreach(IPAccess acc in ipAccessList)
@@ -1037,7 +1035,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					killListRow.comparisonType = kill.ComparisonType.ToString();
 					mailConfigDS.KillList.AddKillListRow(killListRow);
 				}
-				mailConfigDS.SpamChecks.Clear();
+				mailConfigDS.SpamChecks.Rows.Clear();
 				mailConfigDS.SpamChecks.AddSpamChecksRow(spamChecksRow);
 				mailConfigDS.SpamIp4rLookups.Clear();
 				foreach (Ip4rLookup spamIp4rLookup in spamIp4rLookups)

@@ -205,16 +205,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			get
 			{
-				// The value is built once and cached on first use. The offset comes from the
-				// server's current local zone, not from the zone the message was stored in. For
-				// UTC−5 the offset "-0500" is kept as is, and a positive offset like "0200" gets a
-				// "+".
+				// The value is built once and cached on first use, in IMAP's date-time form
+				// "dd-MMM-yyyy HH:mm:ss +hhmm". The offset comes from the server's current local
+				// zone, not from the zone the message was stored in; UTC−03:30 gives "-0330".
 				if (internalDateStr == "")
 				{
 					TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-					string utcOffsetStr = String.Format("{0:d2}{1:d2}", utcOffset.Hours, utcOffset.Minutes);
-					if (!utcOffsetStr.StartsWith("-")) utcOffsetStr = "+" + utcOffsetStr;
-					internalDateStr = String.Format("{0} {1}", message.InternalDate.ToString("ddd, d MMM yyyy HH:mm:ss"), utcOffsetStr);
+					string utcOffsetStr = String.Format("{0}{1:d2}{2:d2}", utcOffset < TimeSpan.Zero ? "-" : "+", Math.Abs(utcOffset.Hours), Math.Abs(utcOffset.Minutes));
+					internalDateStr = String.Format("{0} {1}", message.InternalDate.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), utcOffsetStr);
 				}
 				return internalDateStr;
 			}
@@ -299,6 +297,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
 					break;
 				case "RFC822.TEXT":
+					FeedFileRange(originalPartItem, message.MainPart.BodyStartFilePosition, message.MainPart.BodySize);
 					if (!isPeek)
 						message.Flags.isSeen = true;
 					break;
@@ -343,7 +342,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				to = this.AddressWrap(header["to"]),
 				cc = this.AddressWrap(header["cc"]),
 				bcc = this.AddressWrap(header["bcc"]),
-				inReplyTo = this.AddressWrap(header["inReplyTo"]),
+				inReplyTo = header["in-reply-to"],
 				messageID = header["message-id"];
 
 			// When there is no Date header, the internal date is used so the envelope's date field
@@ -351,10 +350,12 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (date.Length == 0) date = InternalDateStr;
 			date = QuoteWrap(date);
 
-			// A missing Message-ID becomes NIL. The other envelope fields rely on QuoteWrap and
-			// AddressWrap for their empty case.
+			// A missing Message-ID or In-Reply-To becomes NIL. The other envelope fields rely on
+			// QuoteWrap and AddressWrap for their empty case.
 			if (messageID.Length == 0) messageID = ImapKeywords.NIL;
 			else messageID = QuoteWrap(messageID);
+			if (inReplyTo.Length == 0) inReplyTo = ImapKeywords.NIL;
+			else inReplyTo = QuoteWrap(inReplyTo);
 
 			partValue = String.Format(pattern, date, subject, from, sender, replyTo, to, cc, bcc, inReplyTo, messageID);
 		}
@@ -415,6 +416,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						byteFeeder.Invoke(Encoding.Default.GetBytes(sb.ToString()));
 						break;
 					case ImapKeywords.TEXT:
+						FeedFileRange(bs.responseItem, message.MainPart.BodyStartFilePosition, message.MainPart.BodySize);
 						break;
 					case ImapKeywords.MIME:
 						// The text is encoded first so the literal count matches the bytes
@@ -475,11 +477,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			if (getHeader)
-			{
-			}
+				GetMessagePartHeader(mimePart, bodySection.responseItem);
 			else if (getText)
-			{
-			}
+				GetMessagePartText(mimePart, bodySection.responseItem);
 			else if (getMimeHeader)
 			{
 				byte[] byteArray = Encoding.Default.GetBytes(mimePart.Header.Text);
@@ -518,21 +518,33 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 		}
 
-		private void GetMessagePartHeader(MimePart mimePart)
+		/// <summary>
+		/// The header of the message a message/rfc822 part holds (its only child); any other part
+		/// gives its own header.
+		/// </summary>
+		private void GetMessagePartHeader(MimePart mimePart, string responseItem)
 		{
-			if (mimePart.Header.ContentType.Trim().ToLower() != "message" &&
-				mimePart.Header.ContentSubtype.Trim().ToLower() != "rfc822")
-			{
-			}
+			if (mimePart.Header.ContentType.Trim().ToLower() == "message" &&
+				mimePart.Header.ContentSubtype.Trim().ToLower() == "rfc822" && mimePart.Parts.Count > 0)
+				mimePart = mimePart.Parts[0];
+			FeedFileRange(responseItem, mimePart.HeaderStartFilePosition, mimePart.BodyStartFilePosition - mimePart.HeaderStartFilePosition);
 		}
 
-		private void GetMessagePartText(MimePart mimePart)
+		private void GetMessagePartText(MimePart mimePart, string responseItem)
 		{
-			if (mimePart.Header.ContentType.Trim().ToLower() != "message" &&
-				mimePart.Header.ContentSubtype.Trim().ToLower() != "rfc822")
-			{
+			if (mimePart.Header.ContentType.Trim().ToLower() == "message" &&
+				mimePart.Header.ContentSubtype.Trim().ToLower() == "rfc822" && mimePart.Parts.Count > 0)
+				mimePart = mimePart.Parts[0];
+			FeedFileRange(responseItem, mimePart.BodyStartFilePosition, mimePart.BodySize);
+		}
 
-			}
+		/// <summary>
+		/// Sends count bytes of the message file from start as the literal of responseItem.
+		/// </summary>
+		private void FeedFileRange(string responseItem, int start, int count)
+		{
+			byteFeeder.Invoke(Encoding.Default.GetBytes(String.Format("{0} {{{1}}}\r\n", responseItem, count)));
+			message.FeedMessagePart(new MessageByteFeederDelegate(ByteFeeder), start, count);
 		}
 
 		private string GetBody(MimePart mimePart)
@@ -571,20 +583,17 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (contentDescriptionField != default(MimeHeaderField)) contentDescription = RFC2822Helper.EnQuote(contentDescriptionField.PrimaryValue);
 				if (contentTransferEncodingField != default(MimeHeaderField)) contentTransferEncoding = RFC2822Helper.EnQuote(contentTransferEncodingField.PrimaryValue);
 
-				// Get the parameter values and add them to the list
-				for (int i = 0; i < mimePart.Header.Fields.Count; i++)
+				// Get the parameter values of the Content-Type field and add them to the list
+				field = contentTypeField;
+				for (int j = 0; field != null && j < field.Parameters.Count; j++)
 				{
-					field = mimePart.Header.Fields[i];
-					for (int j = 0; j < field.Parameters.Count; j++)
-					{
-						param = field.Parameters[j];
-						parameterValues.Add(RFC2822Helper.EnQuote(param.Attribute));
-						parameterValues.Add(RFC2822Helper.EnQuote(param.Value));
-					}
+					param = field.Parameters[j];
+					parameterValues.Add(RFC2822Helper.EnQuote(param.Attribute));
+					parameterValues.Add(RFC2822Helper.EnQuote(RFC2822Helper.DeQuote(param.Value)));
 				}
 
 				plb.AddItem(contentType);
-				plb.AddItem(RFC2822Helper.EnQuote(contentSubtype));
+				plb.AddItem(contentSubtype);
 
 				// Only add the parameter values if we have one, otherwise use NIL or TEXT PLAIN (default 7-bit us-ascii)
 				if (parameterValues.Count > 0)
@@ -658,20 +667,17 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (contentDescriptionField != default(MimeHeaderField)) contentDescription = RFC2822Helper.EnQuote(contentDescriptionField.PrimaryValue);
 				if (contentTransferEncodingField != default(MimeHeaderField)) contentTransferEncoding = RFC2822Helper.EnQuote(contentTransferEncodingField.PrimaryValue);
 
-				// Get the parameter values and add them to the list
-				for (int i = 0; i < mimePart.Header.Fields.Count; i++)
+				// Get the parameter values of the Content-Type field and add them to the list
+				field = contentTypeField;
+				for (int j = 0; field != null && j < field.Parameters.Count; j++)
 				{
-					field = mimePart.Header.Fields[i];
-					for (int j = 0; j < field.Parameters.Count; j++)
-					{
-						param = field.Parameters[j];
-						parameterValues.Add(RFC2822Helper.EnQuote(param.Attribute));
-						parameterValues.Add(RFC2822Helper.EnQuote(param.Value));
-					}
+					param = field.Parameters[j];
+					parameterValues.Add(RFC2822Helper.EnQuote(param.Attribute));
+					parameterValues.Add(RFC2822Helper.EnQuote(RFC2822Helper.DeQuote(param.Value)));
 				}
 
 				plb.AddItem(contentType);
-				plb.AddItem(RFC2822Helper.EnQuote(contentSubtype));
+				plb.AddItem(contentSubtype);
 
 				// Only add the parameter values if we have one, otherwise use NIL or TEXT PLAIN (default 7-bit us-ascii)
 				if (parameterValues.Count > 0)

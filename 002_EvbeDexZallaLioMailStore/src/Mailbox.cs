@@ -213,14 +213,14 @@ namespace EvbeDex.ZallaLio.MailStore
 					folderInfo.noSelect = reader.ReadBoolean();
 					folderInfo.size = reader.ReadInt64();
 
-					// The stored count is ignored; records are read until PeekChar reports end of
-					// stream, because appended records do not update it.
+					// The stored count is ignored; records are read to the end of the stream,
+					// because appended records do not update it.
 					int count = reader.ReadInt32();
 					ArrayList list = new ArrayList();
 					MailMessageInfo info = new MailMessageInfo();
 					MessageFlags flags = null;
 					// Each record is 20 bytes: uid 4, size 4, file time 8, flags 4.
-					while (reader.PeekChar() != -1)
+					while (reader.BaseStream.Position < reader.BaseStream.Length)
 					{
 						info.uid = reader.ReadUInt32();
 						info.size = reader.ReadInt32();
@@ -440,7 +440,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					int arrSize = reader.ReadInt32();
 					lock(messageArr.SyncRoot)
 					{
-						while(reader.PeekChar() != -1)
+						while(reader.BaseStream.Position < reader.BaseStream.Length)
 						{
 							MailMessage msg;
 							MessageFlags flags;
@@ -469,6 +469,8 @@ namespace EvbeDex.ZallaLio.MailStore
 								lastUid = uid;
 						}
 					}
+					// Size is the sum of record sizes, not the stored header.
+					size = mSize;
 				}
 			}
 			catch
@@ -495,9 +497,6 @@ namespace EvbeDex.ZallaLio.MailStore
 					stream.Close();
 			}
 			PerfCounterHelper.IncrementCounter("Folder loading");
-			// Size is the sum of record sizes, not the stored header; after a rebuild mSize is
-			// still the partial sum, overriding the size Rebuild computed.
-			size = mSize;
 			if (sizeUpdateEvent != null)
 				sizeUpdateEvent(name, size);
 		}
@@ -546,6 +545,7 @@ namespace EvbeDex.ZallaLio.MailStore
 							mSize += msgSize;
 						}
 					}
+					size = mSize;
 				}
 			}
 			catch
@@ -562,7 +562,6 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (stream != null)
 					stream.Close();
 			}
-			size = mSize;
 			if (sizeUpdateEvent != null)
 				sizeUpdateEvent(name, size);
 		}
@@ -1068,6 +1067,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				messageArrClone = (ArrayList)messageArr.Clone();
 			}
+			// An empty folder has no first or last message, so every set is empty.
+			if (messageArrClone.Count == 0)
+				return new MessageID[] {};
 
 			foreach (string part in parts)
 			{
@@ -1080,9 +1082,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				else
 					posLowStr = posHighStr = part;
 
-				// A star as the low end means the first message.
+				// A star means the last message, at either end.
 				if (posLowStr == "*")
-					posLow = LowMessage.Uid;
+					posLow = HighMessage.Uid;
 				else
 				{
 					try
@@ -1206,6 +1208,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				messageArr.Clear();
 				messageHash.Clear();
 			}
+			size = 0;
 
 			// Go through each file and create a valid MailMessage from each
 			FileInfo fileInfo;
@@ -1227,13 +1230,12 @@ namespace EvbeDex.ZallaLio.MailStore
 				{
 					uid = Convert.ToUInt32(fileNameParts[1]);
 					messageUidValidityValue = Convert.ToUInt32(fileNameParts[0]);
-					// lastUid is only raised for files in the current validity; a higher validity
-					// adopted mid-scan does not reset lastUid.
+					// lastUid is raised past every uid found, whatever its validity, so new uids
+					// never reuse one.
 					if (messageUidValidityValue > uidValidityValue)
 						uidValidityValue = messageUidValidityValue;
-					else if (messageUidValidityValue == uidValidityValue)
-						if (uid > lastUid)
-							lastUid = uid;
+					if (uid > lastUid)
+						lastUid = uid;
 					fileInfo = new FileInfo(file);
 					// Rebuilt messages are marked seen only; other flags are lost.
 					mMsg = new MailMessage(file, uid, fileInfo.CreationTime, (int) fileInfo.Length, new MessageFlags(true, false, false, false, false, false));
@@ -1252,8 +1254,6 @@ namespace EvbeDex.ZallaLio.MailStore
 					catch {}
 					messageArr.Add(mMsg);
 					messageHash.Add(mMsg.GetHashKey(), mMsg);
-					// Size is not reset before the scan, so it adds to whatever size held before
-					// the rebuild.
 					size = size + mMsg.Size;
 					if (sizeUpdateEvent != null)
 						sizeUpdateEvent(name, size);
@@ -1314,7 +1314,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		/// <summary>
 		/// Creates a mailbox object for the given parameters.  If a config file already exists,
-		/// the existing mailbox is loaded and its UID validity value is advanced.
+		/// the existing mailbox is loaded and, when it holds no messages, its UID validity value
+		/// is advanced.
 		/// </summary>
 		/// <param name="rootPath">Root path value of the mailbox (used with name to create absolute path to the mailbox)</param>
 		/// <param name="name">Name of the mailbox (used with root path to create absolute path to the mailbox)</param>
@@ -1327,9 +1328,15 @@ namespace EvbeDex.ZallaLio.MailStore
 				// Get can return null, which makes the next line throw.
 				mailbox = Mailbox.Get(rootPath, name);
 				// A new validity value makes new file names distinct from the old ones, and
-				// lastUid restarts so uids begin again at 1.
-				mailbox.uidValidityValue++;
-				mailbox.lastUid = 0;
+				// lastUid restarts so uids begin again at 1. A folder that still holds messages
+				// keeps both, since its records name files under the current value.
+				if (mailbox.messageArr.Count == 0)
+				{
+					mailbox.uidValidityValue++;
+					mailbox.lastUid = 0;
+				}
+				// DeleteMailbox left it NoSelect; a created folder is selectable.
+				mailbox.noSelect = false;
 			}
 			else
 				mailbox = new Mailbox(rootPath, name);

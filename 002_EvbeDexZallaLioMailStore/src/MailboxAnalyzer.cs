@@ -60,7 +60,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				switch (searchArguments[searchKeyID].ToUpper())
 				{
-					// ALL adds no key; with no keys at all the matching loop below adds nothing.
+					// ALL adds no key; with no keys every message matches.
 					case "ALL":
 						continue;
 					
@@ -420,13 +420,20 @@ namespace EvbeDex.ZallaLio.MailStore
 						}
 						continue;
 						
-					// The uid operand is consumed but adds no key, so it does not restrict the
-					// result.
 					case "UID":
 						if (searchArguments.Length > searchKeyID + 1)
 						{
 							searchKeyID++;
 							commonArguement = searchArguments[searchKeyID];
+							try
+							{
+								searchKeys.Add(new MessageIDKey(new ArrayList(mailbox.GetMessageSet(commonArguement, true)), true));
+							}
+							catch
+							{
+								rejectionInfo = "invalid arguments";
+								return false;
+							}
 						}
 						else
 						{
@@ -488,19 +495,19 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (!File.Exists(message.FilePath))
 					continue;
 				
-				for (int j = 0; j < searchKeys.Count; j++)
+				int j;
+				for (j = 0; j < searchKeys.Count; j++)
 				{
 					key = (SearchKey)searchKeys[j];
 					if (!key.Match(message))
 					{
 						break;
 					}
-					
-					// A message is recorded only after the last key has matched; any failing key
-					// breaks out first.
-					if (j == searchKeys.Count - 1)
-						matchedMessages.Add(new MessageID(message.Uid, i + 1));
 				}
+				
+				// A message is recorded only when no key failed, so with no keys every message is.
+				if (j == searchKeys.Count)
+					matchedMessages.Add(new MessageID(message.Uid, i + 1));
 			}
 			
 			return true;

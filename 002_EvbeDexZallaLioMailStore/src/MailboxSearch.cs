@@ -21,11 +21,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
-		/// Always false; neither stored key is consulted.
+		/// True when either stored key matches.
 		/// </summary>
 		public override bool Match(MailMessage message)
 		{
-			return false;
+			return searchKey1.Match(message) || searchKey2.Match(message);
 		}
 	}
 
@@ -39,11 +39,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
-		/// Always false, whatever the inner key returns.
+		/// True when the inner key does not match.
 		/// </summary>
 		public override bool Match(MailMessage message)
 		{
-			return false;
+			return !searchKey.Match(message);
 		}
 	}
 }

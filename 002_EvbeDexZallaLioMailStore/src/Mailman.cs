@@ -1207,7 +1207,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			lock (domainAliasList.SyncRoot)
 			{
 				foreach (DomainAlias domainAlias in domainAliasDeletedList)
-					domainAliasList.Remove(domainAlias);
+					domainAliasList.Remove(domainAliasHash[domainAlias.GetHashKey()]);
 			}
 
 			lock (domainAliasHash.SyncRoot)
@@ -1536,8 +1536,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!GetDomain(domainName, out d))
 				return false;
 
-			d.AddList(name, moderator, description);
-			return true;
+			return d.AddList(name, moderator, description);
 		}
 		/// <summary>
 		/// Gets the List object.

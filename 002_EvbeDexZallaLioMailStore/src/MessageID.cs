@@ -53,6 +53,20 @@ namespace EvbeDex.ZallaLio.MailStore
         }
 
         /// <summary>
+        /// Two message ids are equal when both uid and position match.
+        /// </summary>
+        public override bool Equals( object obj )
+        {
+            MessageID other = obj as MessageID;
+            return other != null && other.uid == uid && other.position == position;
+        }
+
+        public override int GetHashCode()
+        {
+            return uid.GetHashCode() ^ position;
+        }
+
+        /// <summary>
         /// Empty MessageID
         /// </summary>
         public static MessageID Empty = new MessageID(uint.MaxValue, int.MaxValue);

@@ -3,8 +3,8 @@ using System.Collections;
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// Search key holding a list of ids and a flag for whether they are uids; its Match always
-	/// returns false.
+	/// Search key holding a list of ids and a flag for whether they are uids; a message matches
+	/// when its uid is in the list.
 	/// </summary>
 	public class MessageIDKey : SearchKey
 	{
@@ -19,6 +19,9 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public override bool Match(MailMessage message)
 		{
+			foreach (MessageID id in uidList)
+				if (id.Uid == message.Uid)
+					return true;
 			return false;
 		}
 	}

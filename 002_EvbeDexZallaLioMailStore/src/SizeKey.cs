@@ -1,7 +1,8 @@
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// Both bounds are inclusive, so a message of exactly the given size matches either direction.
+	/// Both bounds are strict (RFC 3501 LARGER and SMALLER), so a message of exactly the given size
+	/// matches neither direction.
 	/// </summary>
 	public class SizeKey : SearchKey
 	{
@@ -16,9 +17,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		
 		public override bool Match(MailMessage message)
 		{
-			if (lessThan && message.Size <= size)
+			if (lessThan && message.Size < size)
 				return true;
-			else if (!lessThan && message.Size >= size)
+			else if (!lessThan && message.Size > size)
 				return true;
 			else
 				return false;

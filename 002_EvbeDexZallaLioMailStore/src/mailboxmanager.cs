@@ -694,9 +694,10 @@ namespace EvbeDex.ZallaLio.MailStore {
             FillDirectoryList(directories, path);
             foreach (string directory in directories)
             {
-                // Turns the full directory path into a name relative to path, without a leading
-                // separator. Example: path "C:\m" and "C:\m\Work\A" give "Work\A".
-                name = directory.Substring(path.Length, directory.Length - path.Length);
+                // Turns the full directory path into a name relative to path, with '\\' between
+                // levels and without a leading separator. Example: path "C:\m" and "C:\m\Work\A"
+                // give "Work\A".
+                name = directory.Substring(path.Length, directory.Length - path.Length).Replace("/", "\\");
                 name = name.StartsWith("\\") ? name.Substring(1) : name;
                 mailbox = new Mailbox(directory, name);
                 mailbox.Rebuild();
@@ -734,18 +735,19 @@ namespace EvbeDex.ZallaLio.MailStore {
                 if (subFolderName == a.name.ToUpper())
                 {
                     containedFolder = true;
+                    subFolderName = a.name;
                     break;
                 }
             }
             if (containedFolder)
             {
-                // The cache key uses the upper-cased name. The Mailbox is built with that name
-                // too, so its stored name can differ in case from the folder list entry.
+                // The cache key uses the upper-cased name. The Mailbox and its directory use the
+                // name as listed, as CreateMailbox built them, so any case asked for finds them.
                 string key = GetMailboxHashKey(subFolderName);
                 if (mailboxHash.Contains(key)) m = (Mailbox)mailboxHash[key];
                 else
                 {
-                    m = new Mailbox(System.IO.Path.Combine(path, $"{subFolderName}\\"), subFolderName);
+                    m = new Mailbox(System.IO.Path.Combine(path, subFolderName), subFolderName);
                     m.sizeUpdateEvent += UpdateMailboxSize;
                     // Refreshes the stored size from the folder, which also saves the config on
                     // every first load of a folder.
@@ -811,7 +813,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             if (!IsWithinMailboxRoot(subFolderName)) return;
             // Duplicate names, ignoring case, are skipped silently.
             foreach (MailboxInfo a in subMailboxPaths) if (subFolderName.ToUpper() == a.name.ToUpper()) return;
-            mailbox = new Mailbox(System.IO.Path.Combine(path, $"{subFolderName}\\"), subFolderName);
+            mailbox = new Mailbox(System.IO.Path.Combine(path, subFolderName), subFolderName);
             mailbox.sizeUpdateEvent += UpdateMailboxSize;
             subMailboxPaths.Add(new MailboxInfo(subFolderName, mailbox.Size));
             // A newly attached folder is always subscribed.
@@ -1024,15 +1026,13 @@ namespace EvbeDex.ZallaLio.MailStore {
             else //Other folders
             {
                 rejectionInfo = "failed to rename mailbox";
-                // Every entry starting with the old name, children included, gets a new folder. A
-                // name matching the target, or one that cannot be loaded or created, aborts the
-                // rename. Folders already created stay on disk and the list is unchanged.
+                // The old folder and its children, "Work" and "Work\\..." but not "Workshop", each
+                // get a new folder. A new name already listed, or a folder that cannot be loaded or
+                // created, aborts the rename. Folders already created stay on disk and the list is
+                // unchanged.
                 foreach (MailboxInfo mailboxInfo in subMailboxPaths)
                 {
-                    // A plain prefix test, so renaming "Work" also catches "Workshop", and
-                    // "Workshop" becomes "<new>shop".
-                    if (!mailboxInfo.name.ToUpper().StartsWith(oldNameUC)) continue;
-                    if (mailboxInfo.name.ToUpper() == newMailboxName.ToUpper()) return false;
+                    if (mailboxInfo.name.ToUpper() != oldNameUC && !mailboxInfo.name.ToUpper().StartsWith(oldNameUC + "\\")) continue;
                     oldBox = GetMailbox(mailboxInfo.name);
                     if (oldBox == null) return false;
                     oldBoxes.Add(oldBox);
@@ -1040,6 +1040,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                     // Keeps the part after the old prefix. Example: "Work\\A" renamed from "Work"
                     // to "Jobs" gives "Jobs\\A".
                     newName = newMailboxName + mailboxInfo.name.Substring(oldNameUC.Length);
+                    foreach (MailboxInfo listed in subMailboxPaths) if (listed.name.ToUpper() == newName.ToUpper()) return false;
                     newBox = null;
                     // The new folder is created under the new directory but keeps the old name.
                     if (!Mailbox.Create(System.IO.Path.Combine(path, newName), mailboxInfo.name, out newBox)) return false;
@@ -1049,7 +1050,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 for (int i = 0; i < subMailboxPaths.Count; i++)
                 {
                     MailboxInfo mailboxInfo = (MailboxInfo)subMailboxPaths[i];
-                    if (!mailboxInfo.name.ToUpper().StartsWith(oldNameUC)) continue;
+                    if (mailboxInfo.name.ToUpper() != oldNameUC && !mailboxInfo.name.ToUpper().StartsWith(oldNameUC + "\\")) continue;
                     mailboxInfo.name = newMailboxName + mailboxInfo.name.Substring(oldNameUC.Length);
                 }
 
@@ -1120,10 +1121,9 @@ namespace EvbeDex.ZallaLio.MailStore {
                 rejectionInfo = "mailbox does not exist";
                 return false;
             }
-            // The name is added as given, not normalised, and root.cfg is not saved here. Only the
-            // folder's own state is saved.
+            // The name is added as given, not normalised.
             subscribedList.Add(mailboxName);
-            mailbox.SaveState();
+            Save();
             return true;
         }
 
@@ -1135,7 +1135,6 @@ namespace EvbeDex.ZallaLio.MailStore {
         public bool Unsubscribe(string mailboxName, out string rejectionInfo)
         {
             string compareString = mailboxName.ToUpper();
-            Mailbox mailbox = null;
             bool foundMailbox = false;
             rejectionInfo = "";
             for (int i = 0; i < subscribedList.Count; i++)
@@ -1152,10 +1151,8 @@ namespace EvbeDex.ZallaLio.MailStore {
                 rejectionInfo = "mailbox was not subscribed to";
                 return false;
             }
-            // A name can be subscribed without a matching folder, in which case GetMailbox returns
-            // null here.
-            mailbox = GetMailbox(mailboxName);
-            mailbox.SaveState();
+            // A name can be subscribed without a matching folder, so only root.cfg is saved.
+            Save();
             return foundMailbox;
         }
 

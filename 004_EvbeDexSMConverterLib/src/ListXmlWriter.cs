@@ -48,8 +48,8 @@ namespace EvbeDex.SMConverterLib
 			{
 				sw.WriteLine(@"<?xml version=""1.0"" standalone=""yes""?>");
 				sw.WriteLine(@"<ListDataSet xmlns=""http://tempuri.org/ListDataSet.xsd"">");
-				// The name and moderator are written without XML escaping.
-				sw.WriteLine(string.Format(@"<ListInfo><description>{0}</description><moderator>{1}</moderator></ListInfo>", name, moderator));
+				// The moderator is written without XML escaping; the list has no description to carry over.
+				sw.WriteLine(string.Format(@"<ListInfo><description></description><moderator>{0}</moderator></ListInfo>", moderator));
 			}
 
 			isHeaderWritten = true;
@@ -70,23 +70,22 @@ namespace EvbeDex.SMConverterLib
 			using ( StreamWriter sw = new StreamWriter(filePath, true))
 			{
 				sw.WriteLine(@"<ListOptions>");
-				// Bools are written with ToString, so they appear as "True" or "False", unlike the
-				// lowercased values in the config writers.
-				sw.WriteLine(string.Format(@"<allowUnsubscribeViaSubject>{0}</allowUnsubscribeViaSubject>", listOptions.allowUnsubscribeViaSubject));
-				sw.WriteLine(string.Format(@"<disableListCommand>{0}</disableListCommand>", listOptions.disableListCommand));
-				sw.WriteLine(string.Format(@"<disableSubscriptions>{0}</disableSubscriptions>", listOptions.disableSubscriptions));
-				sw.WriteLine(string.Format(@"<enableDigest>{0}</enableDigest>", listOptions.enableDigest));
-				sw.WriteLine(string.Format(@"<enablePosterList>{0}</enablePosterList>", listOptions.enablePosterList));
+				// Bools are lowercased to "true" or "false" as the XML format expects.
+				sw.WriteLine(string.Format(@"<allowUnsubscribeViaSubject>{0}</allowUnsubscribeViaSubject>", listOptions.allowUnsubscribeViaSubject.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<disableListCommand>{0}</disableListCommand>", listOptions.disableListCommand.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<disableSubscriptions>{0}</disableSubscriptions>", listOptions.disableSubscriptions.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<enableDigest>{0}</enableDigest>", listOptions.enableDigest.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<enablePosterList>{0}</enablePosterList>", listOptions.enablePosterList.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<maxMessageSize>{0}</maxMessageSize>", listOptions.maxMessageSize));
 				sw.WriteLine(string.Format(@"<password>{0}</password>", listOptions.password));
 				sw.WriteLine(string.Format(@"<postingPermissions>{0}</postingPermissions>", listOptions.postingPermissions.ToString()));
-				sw.WriteLine(string.Format(@"<prependSubject>{0}</prependSubject>", listOptions.prependSubject));
+				sw.WriteLine(string.Format(@"<prependSubject>{0}</prependSubject>", listOptions.prependSubject.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<recipientsPerMessage>{0}</recipientsPerMessage>", listOptions.recipientsPerMessage));
-				sw.WriteLine(string.Format(@"<replyToList>{0}</replyToList>", listOptions.replyToList));
-				sw.WriteLine(string.Format(@"<requirePassword>{0}</requirePassword>", listOptions.requirePassword));
+				sw.WriteLine(string.Format(@"<replyToList>{0}</replyToList>", listOptions.replyToList.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<requirePassword>{0}</requirePassword>", listOptions.requirePassword.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<subject>{0}</subject>", listOptions.subject));
-				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", listOptions.useHeader));
-				sw.WriteLine(string.Format(@"<useTrailer>{0}</useTrailer>", listOptions.useTrailer));
+				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", listOptions.useHeader.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<useTrailer>{0}</useTrailer>", listOptions.useTrailer.ToString().ToLower()));
 				sw.WriteLine(@"</ListOptions>");
 			}
 		}
@@ -107,10 +106,10 @@ namespace EvbeDex.SMConverterLib
 				sw.WriteLine(@"<DigestOptions>");
 				sw.WriteLine(string.Format(@"<mailbox>{0}</mailbox>", digestOptions.mailbox));
 				sw.WriteLine(string.Format(@"<subject>{0}</subject>", digestOptions.subject));
-				sw.WriteLine(string.Format(@"<stripNonTextAttachments>{0}</stripNonTextAttachments>", digestOptions.stripNonTextAttachments));
-				sw.WriteLine(string.Format(@"<useSeparator>{0}</useSeparator>", digestOptions.useSeparator));
-				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", digestOptions.useHeader));
-				sw.WriteLine(string.Format(@"<useTrailer>{0}</useTrailer>", digestOptions.useTrailer));
+				sw.WriteLine(string.Format(@"<stripNonTextAttachments>{0}</stripNonTextAttachments>", digestOptions.stripNonTextAttachments.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<useSeparator>{0}</useSeparator>", digestOptions.useSeparator.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", digestOptions.useHeader.ToString().ToLower()));
+				sw.WriteLine(string.Format(@"<useTrailer>{0}</useTrailer>", digestOptions.useTrailer.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<sendTriggerType>{0}</sendTriggerType>", digestOptions.sendTriggerType.ToString()));
 				sw.WriteLine(string.Format(@"<sendTriggerSize>{0}</sendTriggerSize>", digestOptions.sendTriggerSize));
 				sw.WriteLine(@"</DigestOptions>");

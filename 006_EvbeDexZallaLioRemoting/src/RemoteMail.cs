@@ -87,6 +87,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <param name="IP"></param>
 		static public void UnblockIP(string sessionStr, string IP)
 		{
+			if (!IsConnected)
+				throw new Exception("Not connected to remote server.");
+
+			mail.UnblockIP(sessionStr, IP);
 		}
 
 		/// <summary>
@@ -1562,9 +1566,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <returns></returns>
 		static public IpBlockInfo[] GetCurrentlyBlockedIPs(string sessionStr)
 		{
-			// This overload never contacts the server and skips the connection check. It always
-			// returns an empty array, even before Connect.
-			return new IpBlockInfo[0];
+			if (!IsConnected)
+				throw new Exception("Not connected to remote server.");
+
+			return mail.GetCurrentlyBlockedIPs(sessionStr);
 		}
 
 		/// <summary>

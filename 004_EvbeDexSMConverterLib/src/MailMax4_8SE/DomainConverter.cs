@@ -22,8 +22,6 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 		/// </summary>
 		public void Convert()
 		{
-			string userDestPath = Path.Combine(domainDestPath, "Users"); 
-
 			WriteDomainConfig(domain, domainDestPath);
 
 			AccountListXmlWriter userListWriter = new AccountListXmlWriter(domainDestPath);
@@ -40,7 +38,9 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 				}
 				try
 				{
-					userConverter = new UserConverter(user, Path.Combine(userDestPath, user.userName), domain.directory);
+					// Users\<name>\ and Alias\<name>\ as Domain.GetUserDirectory and GetAliasDirectory
+					// build them, so the server finds them on every platform.
+					userConverter = new UserConverter(user, Path.Combine(domainDestPath, String.Format("Users\\{0}\\", user.userName)), domain.directory);
 					userConverter.errorEvent += new ErrorDelegate(mailboxConverter_errorEvent);
 					userConverter.Convert();
 					userListWriter.AddUser(user.userName);
@@ -64,7 +64,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 
 		private void WriteAliasList(string aliasName, string[] addresses)
 		{
-			AliasListXmlWriter aliasListWriter = new AliasListXmlWriter(Path.Combine(domainDestPath, String.Format("Alias\\{0}", aliasName)));
+			AliasListXmlWriter aliasListWriter = new AliasListXmlWriter(Path.Combine(domainDestPath, String.Format("Alias\\{0}\\", aliasName)));
 			foreach (string address in addresses)
 			{
 				aliasListWriter.AddAddress(address);

@@ -40,15 +40,16 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 		public MailboxConverter(Mailbox mailbox, string srcDir, string destDir)
 		{
 			this.mailbox = mailbox;
-			// Lowercased so the inbox suffix test below ignores case.
-			this.srcDir = srcDir.ToLower();
-			this.destDir = destDir.ToLower();
+			// The paths keep their case, which a case-sensitive file system needs; the inbox suffix
+			// test below ignores case.
+			this.srcDir = srcDir;
+			this.destDir = destDir;
 
 			try
 			{
 				// "imap\\inbox" is 10 characters, so cutting 10 leaves the user's root folder with
 				// its trailing separator.
-				if (this.srcDir.EndsWith("imap\\inbox"))
+				if (this.srcDir.ToLower().EndsWith(Path.Combine("imap", "inbox")))
 				{
 					userRootDir = this.srcDir.Substring(0, this.srcDir.Length-10);
 					isInbox = true;

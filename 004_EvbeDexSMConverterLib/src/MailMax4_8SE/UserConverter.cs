@@ -159,12 +159,14 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 				try
 				{
 					string srcPath = Path.Combine(parentSrcPath, mailbox.name);
-					string destPath = Path.Combine(parentDestPath, mailbox.name);
 					string mailboxPathFromRoot = "";
 					if ( pathFromMailboxRoot.Length == 0 )
 						mailboxPathFromRoot = mailbox.name;
 					else
 						mailboxPathFromRoot = pathFromMailboxRoot + "/" + mailbox.name;
+					// Each folder is one directory under the user directory named as root.cfg lists
+					// it, '\\' between levels, as MailboxManager opens it.
+					string destPath = Path.Combine(userDestPath, mailboxPathFromRoot.Replace("/", "\\"));
 
 					// Folders that exist in the database but have no source directory are skipped
 					// silently and are not recorded.

@@ -1,0 +1,379 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using EvbeDex.ZallaLio.Service;
+using EvbeDex.ZallaLio.SmartMailSocketLib;
+
+namespace EvbeDex.ZallaLio.Tests
+{
+	/// <summary>
+	/// Hosts smtpserver.local (users alice and bob, password "secret") with its SMTP endpoint on
+	/// 127.0.0.1:2525 and starts ServerControl's SMTP server object directly, behind the licence
+	/// check. The gateway stand-in on 127.0.0.1:25 is bound first, so the server cannot take port
+	/// 25 for another test's domain.
+	/// </summary>
+	public class SmtpServerSetup : IDisposable
+	{
+		public const string DomainName = "smtpserver.local";
+		public const int Port = 2525;
+		public TcpListener Gateway = new TcpListener(IPAddress.Loopback, 25);
+		public Domain Domain;
+
+		public SmtpServerSetup()
+		{
+			MailService.Start();
+			Mailman mailman = Mailman.Get();
+			if (!mailman.GetDomain(DomainName, out Domain))
+			{
+				Assert.True(mailman.AddDomain(DomainName, "Default"));
+				mailman.GetDomain(DomainName, out Domain);
+			}
+			Domain.settings.serverIP = "127.0.0.1";
+			Domain.settings.smtpPort = Port;
+			Domain.settings.altSmtpPort = 0;
+			mailman.AddUser(DomainName, "alice", "secret", "Alice", "A", SecurityFlags.BasicUser, false);
+			mailman.AddUser(DomainName, "bob", "secret", "Bob", "B", SecurityFlags.BasicUser, false);
+			Gateway.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+			Gateway.Start();
+			Assert.True(ServerControl.GetServer(ServerType.Smtp).Start());
+		}
+
+		public void Dispose()
+		{
+			ServerControl.GetServer(ServerType.Smtp).Stop();
+			Gateway.Stop();
+		}
+	}
+
+	[Collection("program")]
+	public class SmtpServerTests : IClassFixture<SmtpServerSetup>
+	{
+		private SmtpServerSetup setup;
+		private GlobalSettings settings = Mailman.Get().settings;
+
+		public SmtpServerTests(SmtpServerSetup setup)
+		{
+			this.setup = setup;
+		}
+
+		/// <summary>
+		/// A client with 10 s reads; Send returns the whole (multi-line) reply.
+		/// </summary>
+		private class Client : IDisposable
+		{
+			private TcpClient client = new TcpClient();
+			private StreamReader reader;
+			private Stream stream;
+
+			public Client()
+			{
+				client.Connect(IPAddress.Loopback, SmtpServerSetup.Port);
+				client.ReceiveTimeout = 10000;
+				stream = client.GetStream();
+				reader = new StreamReader(stream, Encoding.Default);
+			}
+
+			public string Read()
+			{
+				string reply = "", line;
+				do
+				{
+					line = reader.ReadLine();
+					if (line == null)
+						return reply + "(closed)";
+					reply += line + "\n";
+				}
+				while (line.Length > 3 && line[3] == '-');
+				return reply;
+			}
+
+			public string Send(string line)
+			{
+				byte[] bytes = Encoding.Default.GetBytes(line + "\r\n");
+				stream.Write(bytes, 0, bytes.Length);
+				return Read();
+			}
+
+			public void Dispose()
+			{
+				client.Close();
+			}
+		}
+
+		private static string Base64(string text)
+		{
+			return Convert.ToBase64String(Encoding.Default.GetBytes(text));
+		}
+
+		/// <summary>
+		/// The text of the Inbox message of address whose text contains marker, waiting up to 25 s
+		/// for the delivery engine.
+		/// </summary>
+		private static string WaitForMessage(string address, string marker)
+		{
+			MailboxManager mailboxManager;
+			Assert.True(Mailman.Get().GetMailboxManager(address, out mailboxManager));
+			for (int wait = 0; wait < 250; wait++)
+			{
+				Mailbox inbox = mailboxManager.Inbox;
+				for (int i = 1; i <= inbox.MessageArr.Count; i++)
+				{
+					MailMessage message = inbox.GetMessage(i);
+					string text = message == null ? "" : File.ReadAllText(message.FilePath, Encoding.Default);
+					if (text.Contains(marker))
+						return text;
+				}
+				Thread.Sleep(100);
+			}
+			return null;
+		}
+
+		[Fact]
+		public void MessageReachesTwoLocalMailboxes()
+		{
+			string subject = "two mailboxes " + Guid.NewGuid().ToString("N");
+			using (Client client = new Client())
+			{
+				Assert.StartsWith("220 ", client.Read());
+				Assert.StartsWith("250 ", client.Send("HELO client.example"));
+				Assert.StartsWith("250 ", client.Send("MAIL FROM:<sender@outside.example>"));
+				Assert.StartsWith("250 ", client.Send("RCPT TO:<alice@smtpserver.local>"));
+				Assert.StartsWith("250 ", client.Send("RCPT TO: <Bob@smtpserver.local>"));
+				Assert.StartsWith("354 ", client.Send("DATA"));
+				Assert.StartsWith("250 ", client.Send("Subject: " + subject + "\r\n\r\n..a line with a leading dot\r\n."));
+				Assert.StartsWith("221 ", client.Send("QUIT"));
+			}
+			foreach (string address in new string[] { "alice@smtpserver.local", "bob@smtpserver.local" })
+			{
+				string text = WaitForMessage(address, subject);
+				Assert.NotNull(text);
+				Assert.Matches(@"(?m)^Received: from client\.example \(\[127\.0\.0\.1\]\) by \S+ with SMTP; \w{3}, \d{1,2} \w{3} \d{4} ", text);
+				Assert.Contains("\r\n\r\n.a line with a leading dot\r\n", text);
+			}
+		}
+
+		[Fact]
+		public void RelayNeedsAuthAndGoesThroughTheGateway()
+		{
+			string gateway = settings.relayGateway, subject = "relayed " + Guid.NewGuid().ToString("N");
+			int retry = settings.relayToGatewayOnRetry;
+			RelayOption relayOption = settings.relayOption;
+			bool relay = settings.relay;
+			settings.relayGateway = "127.0.0.1";
+			settings.relayToGatewayOnRetry = 0;
+			settings.relayOption = RelayOption.LocalUsers;
+			settings.relay = false;
+			try
+			{
+				using (Client client = new Client())
+				{
+					client.Read();
+					Assert.Contains("250 AUTH LOGIN", client.Send("EHLO client.example"));
+					Assert.StartsWith("250 ", client.Send("MAIL FROM:<someone@outside.example>"));
+					Assert.StartsWith("550 ", client.Send("RCPT TO:<carol@remote.example>"));
+					Assert.StartsWith("334 VXNlcm5hbWU6", client.Send("AUTH LOGIN"));
+					Assert.StartsWith("334 UGFzc3dvcmQ6", client.Send(Base64("alice@smtpserver.local")));
+					Assert.StartsWith("535 ", client.Send(Base64("wrong")));
+					Assert.StartsWith("334 ", client.Send("AUTH LOGIN " + Base64("alice@smtpserver.local")));
+					Assert.StartsWith("235 ", client.Send(Base64("secret")));
+					Assert.StartsWith("250 ", client.Send("RCPT TO:<carol@remote.example>"));
+					Assert.StartsWith("354 ", client.Send("DATA"));
+					Assert.StartsWith("250 ", client.Send("Subject: " + subject + "\r\n\r\nbody\r\n."));
+					client.Send("QUIT");
+				}
+
+				// The gateway stand-in serves the delivery engine's sessions until one carries the message.
+				string text = "";
+				DateTime deadline = DateTime.Now.AddSeconds(25);
+				while (!text.Contains(subject) && DateTime.Now < deadline)
+				{
+					if (!setup.Gateway.Server.Poll(1000000, SelectMode.SelectRead))
+						continue;
+					StringBuilder received = new StringBuilder();
+					using (TcpClient session = setup.Gateway.AcceptTcpClient())
+					{
+						session.ReceiveTimeout = 10000;
+						NetworkStream stream = session.GetStream();
+						StreamReader reader = new StreamReader(stream, Encoding.Default);
+						StreamWriter writer = new StreamWriter(stream, Encoding.ASCII);
+						writer.AutoFlush = true;
+						writer.Write("220 gateway\r\n");
+						bool inData = false;
+						string line;
+						while ((line = reader.ReadLine()) != null)
+						{
+							received.Append(line + "\r\n");
+							if (inData)
+							{
+								inData = line != ".";
+								if (!inData)
+									writer.Write("250 queued\r\n");
+							}
+							else if (line.ToUpper().StartsWith("DATA"))
+							{
+								inData = true;
+								writer.Write("354 go on\r\n");
+							}
+							else if (line.ToUpper().StartsWith("QUIT"))
+							{
+								writer.Write("221 bye\r\n");
+								break;
+							}
+							else
+								writer.Write("250 ok\r\n");
+						}
+					}
+					text = received.ToString();
+				}
+				Assert.Contains("RCPT TO: <carol@remote.example>", text);
+				Assert.Contains("Subject: " + subject, text);
+				Assert.Contains("Received: from client.example ([127.0.0.1])", text);
+			}
+			finally
+			{
+				settings.relayGateway = gateway;
+				settings.relayToGatewayOnRetry = retry;
+				settings.relayOption = relayOption;
+				settings.relay = relay;
+			}
+		}
+
+		[Fact]
+		public void BlockedClientsAndSendersAreRefused()
+		{
+			AccessManager accessManager = settings.smtpAccessManager;
+			KillListManager killListManager = settings.killListManager;
+			int maxSmtpThreads = settings.maxSmtpThreads;
+			try
+			{
+				settings.smtpAccessManager = new AccessManager();
+				settings.smtpAccessManager.AddToBlackList("127.0.0.1");
+				using (Client client = new Client())
+					Assert.StartsWith("554 ", client.Read());
+
+				// Temporary blocking: the second connection within the watch period is the threshold.
+				settings.smtpAccessManager = new AccessManager();
+				settings.smtpAccessManager.SetTempBlocking(TimeSpan.FromMinutes(1), TimeSpan.FromMinutes(1), 2);
+				using (Client client = new Client())
+					Assert.StartsWith("220 ", client.Read());
+				using (Client client = new Client())
+					Assert.StartsWith("554 ", client.Read());
+				settings.smtpAccessManager = accessManager;
+
+				settings.maxSmtpThreads = 1;
+				using (Client client = new Client())
+				{
+					Assert.StartsWith("220 ", client.Read());
+					using (Client second = new Client())
+						Assert.StartsWith("421 ", second.Read());
+				}
+				settings.maxSmtpThreads = maxSmtpThreads;
+
+				settings.killListManager = new KillListManager();
+				settings.killListManager.Add(new KillListItem("spam", KillListComparisonType.BeginsWith));
+				using (Client client = new Client())
+				{
+					client.Read();
+					client.Send("HELO client.example");
+					Assert.StartsWith("550 ", client.Send("MAIL FROM:<Spammer@outside.example>"));
+					Assert.StartsWith("250 ", client.Send("MAIL FROM:<friend@outside.example>"));
+					Assert.StartsWith("550 ", client.Send("RCPT TO:<nobody@smtpserver.local>"));
+				}
+			}
+			finally
+			{
+				settings.smtpAccessManager = accessManager;
+				settings.killListManager = killListManager;
+				settings.maxSmtpThreads = maxSmtpThreads;
+			}
+		}
+
+		[Fact]
+		public void DomainLimitsRefuseMessages()
+		{
+			int maxMessageSize = setup.Domain.settings.maxMessageSize, maxRecipients = setup.Domain.settings.maxRecipients;
+			setup.Domain.settings.maxMessageSize = 1;
+			setup.Domain.settings.maxRecipients = 1;
+			try
+			{
+				using (Client client = new Client())
+				{
+					client.Read();
+					client.Send("HELO client.example");
+					client.Send("MAIL FROM:<sender@outside.example>");
+					Assert.StartsWith("250 ", client.Send("RCPT TO:<alice@smtpserver.local>"));
+					Assert.StartsWith("452 ", client.Send("RCPT TO:<bob@smtpserver.local>"));
+					client.Send("DATA");
+					Assert.StartsWith("552 ", client.Send("Subject: too big\r\n\r\n" + new string('x', 3000) + "\r\n."));
+					// The session goes on.
+					client.Send("MAIL FROM:<sender@outside.example>");
+					client.Send("RCPT TO:<alice@smtpserver.local>");
+					client.Send("DATA");
+					Assert.StartsWith("250 ", client.Send("Subject: small\r\n\r\nsmall\r\n."));
+				}
+			}
+			finally
+			{
+				setup.Domain.settings.maxMessageSize = maxMessageSize;
+				setup.Domain.settings.maxRecipients = maxRecipients;
+			}
+		}
+
+		[Fact]
+		public void BadCommandsEndTheSession()
+		{
+			using (Client client = new Client())
+			{
+				client.Read();
+				Assert.StartsWith("503 ", client.Send("MAIL FROM:<sender@outside.example>"));
+				client.Send("HELO client.example");
+				Assert.StartsWith("503 ", client.Send("RCPT TO:<alice@smtpserver.local>"));
+				Assert.StartsWith("503 ", client.Send("DATA"));
+				Assert.StartsWith("501 ", client.Send("MAIL <sender@outside.example>"));
+				for (int i = 4; i < settings.smtpMaxBadCommands - 1; i++)
+					Assert.StartsWith("500 ", client.Send("BOGUS"));
+				Assert.StartsWith("500 ", client.Send("BOGUS"));
+				Assert.StartsWith("421 ", client.Read());
+				Assert.Equal("(closed)", client.Read());
+			}
+		}
+
+		[Fact]
+		public void RemoteServersShowsTheServerAndTheLicence()
+		{
+			User user;
+			string session = Sessions.Login("", settings.sysAdminUserName, settings.sysAdminPassword, out user).sessionStr;
+			RemoteServers.Connect("127.0.0.1");
+			Assert.Throws<SessionTimeOutException>(() => RemoteServers.GetStats("no session"));
+			using (Client client = new Client())
+			{
+				client.Read();
+				Assert.True(RemoteServers.IsSMTPRunning);
+				Assert.True(RemoteServers.GetStats(session).CurrentStats.SmtpThreadCount >= 1);
+				ServerConnection connection = RemoteServers.GetConnectionInfoByIP(session, ServerType.Smtp).First();
+				Assert.Equal("127.0.0.1", connection.connectedName);
+				Assert.True(connection.count >= 1);
+			}
+			Assert.Equal(settings.LocalIpList.Select(a => a.ToString()), RemoteServers.GetIpList().Select(a => a.ToString()));
+			Assert.False(RemoteServers.GetLicenseInfo().isActivated);
+			try
+			{
+				RemoteServers.StopSMTPServer();
+				Assert.False(RemoteServers.IsSMTPRunning);
+				RemoteServers.StartSMTPServer();
+				Assert.False(RemoteServers.IsSMTPRunning);
+			}
+			finally
+			{
+				ServerControl.GetServer(ServerType.Smtp).Start();
+			}
+		}
+	}
+}
