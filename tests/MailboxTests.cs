@@ -21,7 +21,7 @@ namespace EvbeDex.ZallaLio.Tests
 			Mailman mailman = Mailman.Get();
 			Domain domain;
 			if (!mailman.GetDomain(DomainName, out domain))
-				Assert.True(mailman.AddDomain(DomainName, "Default"));
+				Assert.True(mailman.AddDomain(DomainName, Path.GetFullPath(Path.Combine(mailman.settings.rootMailPath, "Domains", DomainName))));
 			Assert.True(mailman.AddUser(DomainName, userName, "secret", "Box", "Test", SecurityFlags.BasicUser, false));
 			MailboxManager mm;
 			Assert.True(mailman.GetMailboxManager(DomainName, userName, out mm));

@@ -46,9 +46,9 @@ namespace EvbeDex.ZallaLio.Tests
 				bob = Login("bob");
 				eve = Login("eve");
 				string base64 = Convert.ToBase64String(attachment, Base64FormattingOptions.InsertLineBreaks);
-				Send(bob, A("bob"), "Alpha", "Fri, 3 Jan 2020 10:00:00 +0000", "From: Carol <carol@elsewhere.example>", "Alpha body");
-				Send(bob, A("bob"), "Bravo", "Wed, 1 Jan 2020 10:00:00 +0000", "From: Bob <" + A("bob") + ">", "Bravo body");
-				Send(bob, A("bob"), "Charlie", "Thu, 2 Jan 2020 10:00:00 +0000", "From: " + A("bob") + "\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"XYZ\"",
+				Send("Alpha", "Fri, 3 Jan 2020 10:00:00 +0000", "From: Carol <carol@elsewhere.example>", "Alpha body");
+				Send("Bravo", "Wed, 1 Jan 2020 10:00:00 +0000", "From: Bob <" + A("bob") + ">", "Bravo body");
+				Send("Charlie", "Thu, 2 Jan 2020 10:00:00 +0000", "From: " + A("bob") + "\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"XYZ\"",
 					"--XYZ\r\nContent-Type: text/plain; charset=us-ascii\r\n\r\nSee the attachment.\r\n--XYZ\r\nContent-Type: application/octet-stream; name=\"data.bin\"\r\n" +
 					"Content-Transfer-Encoding: base64\r\nContent-Disposition: attachment; filename=\"data.bin\"\r\n\r\n" + base64 + "\r\n--XYZ--");
 				Assert.True(WaitUntil(() => Inbox().Length == 3), "the three messages do not reach ann's Inbox");
@@ -63,12 +63,13 @@ namespace EvbeDex.ZallaLio.Tests
 			return RemoteMail.Login("", Encoding.Default.GetBytes(A(user)), Encoding.Default.GetBytes("pw")).sessionStr;
 		}
 
-		private static void Send(string session, string from, string subject, string date, string headers, string body)
+		/// <summary>Bob sends ann a message.</summary>
+		private static void Send(string subject, string date, string headers, string body)
 		{
-			RemoteMail.SendMessage(session, from, new string[] { A("ann") }, headers + "\r\nTo: Ann <" + A("ann") + ">\r\nSubject: " + subject + "\r\nDate: " + date + "\r\n\r\n" + body + "\r\n");
+			RemoteMail.SendMessage(bob, A("bob"), new string[] { A("ann") }, headers + "\r\nTo: Ann <" + A("ann") + ">\r\nSubject: " + subject + "\r\nDate: " + date + "\r\n\r\n" + body + "\r\n");
 		}
 
-		/// <summary>The subjects of ann's Inbox sorted by subject.</summary>
+		/// <summary>Ann's Inbox sorted by subject.</summary>
 		private static MessageInfo[] Inbox()
 		{
 			return RemoteMail.GetMessageList(ann, A("ann"), "Inbox", MessageSortType.Subject, true).MessageInfoList;

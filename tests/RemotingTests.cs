@@ -456,10 +456,13 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Equal("spooled", RemoteSpool.GetSpoolMessage(admin, name).subject);
 
 			RemoteSpool.RemoveMessage(admin, name);
-			for (int i = 0; i < 100 && File.Exists(path + ".hdr"); i++)
+			for (int i = 0; i < 100 && message != null; i++)
+			{
 				Thread.Sleep(200);
-			Assert.False(File.Exists(path + ".eml"));
-			Assert.Null(Array.Find(RemoteSpool.GetSpoolMessages(admin).messages, m => m.fileName == name));
+				message = Array.Find(RemoteSpool.GetSpoolMessages(admin).messages, m => m.fileName == name);
+			}
+			Assert.Null(message);
+			Assert.False(File.Exists(path + ".hdr") || File.Exists(path + ".eml"));
 			Assert.Throws<UnauthorizedAccessException>(() => RemoteSpool.GetSpoolMessages(RemoteMail.InitializeSession()));
 		}
 	}

@@ -123,7 +123,7 @@ namespace EvbeDex.ZallaLio.Tests
 			for (int wait = 0; wait < 250; wait++)
 			{
 				Mailbox inbox = mailboxManager.Inbox;
-				for (int i = 1; i <= inbox.MessageArr.Count; i++)
+				for (int i = 1; inbox != null && i <= inbox.MessageArr.Count; i++)
 				{
 					MailMessage message = inbox.GetMessage(i);
 					string text = message == null ? "" : File.ReadAllText(message.FilePath, Encoding.Default);

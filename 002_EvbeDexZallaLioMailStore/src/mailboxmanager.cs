@@ -1054,14 +1054,17 @@ namespace EvbeDex.ZallaLio.MailStore {
                     mailboxInfo.name = newMailboxName + mailboxInfo.name.Substring(oldNameUC.Length);
                 }
 
-                // Messages move only after the list is renamed. The cache is then cleared so later
-                // lookups load the folders from their new paths. The old directories are left on
-                // disk.
+                // Messages move only after the list is renamed. The renamed folders then leave the
+                // cache so later lookups load them from their new paths; the others, the Inbox
+                // among them, keep their one Mailbox object. The old directories are left on disk.
                 TransferMessages(oldBoxes, newBoxes);
                 lock (mailboxArr.SyncRoot)
                 {
-                    mailboxArr.Clear();
-                    mailboxHash.Clear();
+                    foreach (Mailbox box in oldBoxes)
+                    {
+                        mailboxArr.Remove(box);
+                        foreach (object key in new ArrayList(mailboxHash.Keys)) if (mailboxHash[key] == box) mailboxHash.Remove(key);
+                    }
                 }
 
             }

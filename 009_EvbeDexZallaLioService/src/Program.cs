@@ -46,6 +46,11 @@ namespace EvbeDex.ZallaLio.Service
 
 				Mailman mailman = Mailman.Get();
 				GlobalSettings settings = mailman.settings;
+				// Relative paths (as in the shipped mailConfig.xml) are fixed to the program folder, so
+				// the paths built from them are the same for every part.
+				settings.rootMailPath = Path.GetFullPath(settings.rootMailPath);
+				settings.spoolPath = Path.GetFullPath(settings.spoolPath);
+				settings.logPath = Path.GetFullPath(settings.logPath);
 				Mailman.log = new Log(Path.Combine(settings.logPath, "mailman.log"), settings.LogLevel);
 
 				DeliveryManager.Get().Start();
