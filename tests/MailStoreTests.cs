@@ -353,10 +353,15 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.True(mailman.GetDomain(name, out domain));
 			Assert.Equal(-1, domain.Size);
 
-			// A list whose directory cannot be made is reported as not added.
-			File.WriteAllText(domain.GetListDirectory("blocked"), "");
-			Assert.False(mailman.AddList(name, "blocked", "", ""));
-			Assert.False(mailman.IsList("blocked@" + name));
+			// A name the domain refuses (already in accountList.xml, not loaded) is reported as not added.
+			AddressesDataSet accounts = DataManager.GetAddressesDataSet(domain.directory);
+			AddressesDataSet.AddressRow row = accounts.Address.NewAddressRow();
+			row.name = "taken";
+			row.type = "alias";
+			accounts.Address.AddAddressRow(row);
+			Assert.True(DataManager.Save(accounts, domain.directory));
+			Assert.False(mailman.AddList(name, "taken", "", ""));
+			Assert.False(mailman.IsList("taken@" + name));
 
 			Assert.True(mailman.AddDomainAlias("one-" + name, name));
 			Assert.True(mailman.AddDomainAlias("two-" + name, name));

@@ -20,6 +20,8 @@ namespace EvbeDex.ZallaLio.Tests
 		{
 			Mailman mailman = Mailman.Get();
 			Domain domain;
+			// An absolute path: under MONO_IOMAP, '\' in a relative path is mapped for files but
+			// not for new directories, which would split the domain in two.
 			if (!mailman.GetDomain(DomainName, out domain))
 				Assert.True(mailman.AddDomain(DomainName, Path.GetFullPath(Path.Combine(mailman.settings.rootMailPath, "Domains", DomainName))));
 			Assert.True(mailman.AddUser(DomainName, userName, "secret", "Box", "Test", SecurityFlags.BasicUser, false));

@@ -17,6 +17,9 @@ namespace EvbeDex.ZallaLio.Tests
 				Directory.Delete(Path.Combine(dir, "ZallaLio"), true);
 			File.Delete(Path.Combine(dir, "domainList.xml"));
 			MailService.Start();
+			// RemoteMail registers the "tcp" client channel in its static constructor; it must run
+			// before RemoteServers or RemoteSpool make Mono register a default one.
+			EvbeDex.ZallaLio.Remoting.RemoteMail.Connect("127.0.0.1");
 		}
 	}
 
