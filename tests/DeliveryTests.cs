@@ -326,7 +326,8 @@ namespace EvbeDex.ZallaLio.Tests
 			{
 				WithRelay(true, delegate(FakeSmtp smtp)
 				{
-					string marker = Spool(A("sender"), "later" + Guid.NewGuid().ToString("N") + "@" + Remote);
+					string rcpt = "later" + Guid.NewGuid().ToString("N");
+					string marker = Spool(A("sender"), rcpt + "@" + Remote);
 					SpoolMessage sm = null;
 					string name = Spooled(marker, true)[0];
 					Assert.True(WaitUntil(() => DeliveryManager.Get().GetSpoolMessage(name, out sm) && sm.RelayAttempts == 1 && sm.NextRelayAttempt > DateTime.Now.AddSeconds(30)));
@@ -334,7 +335,7 @@ namespace EvbeDex.ZallaLio.Tests
 					Assert.True(sm.NextRelayAttempt <= DateTime.Now.AddMinutes(1));
 
 					DeliveryManager.Get().PushDelivery(name);
-					Assert.True(WaitUntil(() => smtp.With(marker).Length == 2 && sm.RelayAttempts == 2));
+					Assert.True(WaitUntil(() => smtp.With(rcpt).Length == 2 && sm.RelayAttempts == 2));
 					DeliveryManager.Get().Kill(name);
 					WaitUnspooled(marker);
 				});
@@ -352,21 +353,21 @@ namespace EvbeDex.ZallaLio.Tests
 			GlobalSettings s = mailman.settings;
 			bool oldRun = s.runExecutableOnSpoolMessages;
 			string oldCmd = s.spoolExecutableCmdLine;
-			string copy = Path.Combine(Path.GetTempPath(), "DeliveryTest Copy.eml");
-			File.Delete(copy);
+			string dir = Path.Combine(Path.GetTempPath(), "DeliveryTest Copies");
+			Directory.CreateDirectory(dir);
 			// The program is quoted apart from its arguments, and the spool path keeps its case.
-			s.spoolExecutableCmdLine = "\"/bin/cp\" %FilePath \"" + copy + "\"";
+			s.spoolExecutableCmdLine = "\"/bin/cp\" %FilePath \"" + dir + "\"";
 			s.runExecutableOnSpoolMessages = true;
 			try
 			{
 				string marker = Spool(A("sender"), A("ann"));
-				Assert.True(WaitUntil(() => File.Exists(copy) && File.ReadAllText(copy).Contains(marker)));
+				Assert.True(WaitUntil(() => Array.Exists(Directory.GetFiles(dir), f => File.ReadAllText(f).Contains(marker))));
 			}
 			finally
 			{
 				s.runExecutableOnSpoolMessages = oldRun;
 				s.spoolExecutableCmdLine = oldCmd;
-				File.Delete(copy);
+				Directory.Delete(dir, true);
 			}
 		}
 
@@ -401,8 +402,9 @@ namespace EvbeDex.ZallaLio.Tests
 				// An empty return path marks a bounce, which is never bounced again.
 				WithRelay(true, delegate(FakeSmtp smtp)
 				{
-					marker = Spool("", "reject" + Guid.NewGuid().ToString("N") + "@" + Remote);
-					Assert.True(WaitUntil(() => smtp.With(marker).Length > 0));
+					string rcpt = "reject" + Guid.NewGuid().ToString("N");
+					marker = Spool("", rcpt + "@" + Remote);
+					Assert.True(WaitUntil(() => smtp.With(rcpt).Length > 0));
 					WaitUnspooled(marker);
 				});
 				Assert.Equal(option == DoubleBounceOption.SendToPostmaster ? 1 : 0, Messages(A("pm"), "Inbox", "Subject: " + marker).Length);

@@ -38,7 +38,7 @@ namespace EvbeDex.ZallaLio.Tests
 				Domain domain;
 				if (!mailman.GetDomain(D, out domain))
 				{
-					Assert.True(mailman.AddDomain(D, "Default"));
+					Assert.True(mailman.AddDomain(D, Path.GetFullPath(Path.Combine(mailman.settings.rootMailPath, "Domains", D))));
 					foreach (string user in "ann bob eve dave".Split(' '))
 						Assert.True(mailman.AddUser(D, user, "pw", "", "", SecurityFlags.BasicUser, false));
 				}
