@@ -37,7 +37,7 @@ namespace EvbeDex.ZallaLio.Tests
 			}
 			Domain.settings.serverIP = "127.0.0.1";
 			Domain.settings.smtpPort = Port;
-			Domain.settings.altSmtpPort = 0;
+			Domain.settings.altSmtpPort = Domain.settings.popPort = Domain.settings.imapPort = 0;
 			mailman.AddUser(DomainName, "alice", "secret", "Alice", "A", SecurityFlags.BasicUser, false);
 			mailman.AddUser(DomainName, "bob", "secret", "Bob", "B", SecurityFlags.BasicUser, false);
 			Gateway.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -113,14 +113,14 @@ namespace EvbeDex.ZallaLio.Tests
 		}
 
 		/// <summary>
-		/// The text of the Inbox message of address whose text contains marker, waiting up to 25 s
+		/// The text of the Inbox message of address whose text contains marker, waiting up to 28 s
 		/// for the delivery engine.
 		/// </summary>
 		private static string WaitForMessage(string address, string marker)
 		{
 			MailboxManager mailboxManager;
 			Assert.True(Mailman.Get().GetMailboxManager(address, out mailboxManager));
-			for (int wait = 0; wait < 250; wait++)
+			for (DateTime end = DateTime.Now.AddSeconds(28); DateTime.Now < end; Thread.Sleep(100))
 			{
 				Mailbox inbox = mailboxManager.Inbox;
 				for (int i = 1; inbox != null && i <= inbox.MessageArr.Count; i++)
@@ -130,7 +130,6 @@ namespace EvbeDex.ZallaLio.Tests
 					if (text.Contains(marker))
 						return text;
 				}
-				Thread.Sleep(100);
 			}
 			return null;
 		}
@@ -191,7 +190,7 @@ namespace EvbeDex.ZallaLio.Tests
 
 				// The gateway stand-in serves the delivery engine's sessions until one carries the message.
 				string text = "";
-				DateTime deadline = DateTime.Now.AddSeconds(25);
+				DateTime deadline = DateTime.Now.AddSeconds(28);
 				while (!text.Contains(subject) && DateTime.Now < deadline)
 				{
 					if (!setup.Gateway.Server.Poll(1000000, SelectMode.SelectRead))

@@ -219,10 +219,9 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 try
                 {
-                    // Read through a stream like the other files: the file-name overload goes
-                    // through a URI, which under Mono turns the directory's backslashes into '/'.
-                    using (Stream inputStream = File.OpenRead(filePath))
-                        accountsDS.ReadXml(inputStream);
+                    // Unlike the stream-based reads, this overload opens the file with the
+                    // framework's default sharing.
+                    accountsDS.ReadXml(filePath);
                 }
                 catch 
                 { }
