@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -439,78 +437,6 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Single(notice);
 			Assert.Contains("X-ZallaLio-SizeLimitExceeded: true", notice[0]);
 			Assert.Empty(Messages(A("full"), "Inbox", marker));
-		}
-
-		/// <summary>
-		/// SMTP server on 127.0.0.1:25 (the outbound client's fixed port) that refuses recipients
-		/// containing "reject" with 550 and those containing "later" with 451, and keeps the text of every session.
-		/// </summary>
-		private class FakeSmtp : IDisposable
-		{
-			private readonly List<string> sessions = new List<string>();
-			private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 25);
-
-			public FakeSmtp()
-			{
-				listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-				listener.Start();
-				Thread thread = new Thread(delegate()
-				{
-					try
-					{
-						while (true)
-							using (TcpClient client = listener.AcceptTcpClient())
-								Serve(client);
-					}
-					catch { }
-				});
-				thread.IsBackground = true;
-				thread.Start();
-			}
-
-			/// <summary>The sessions whose text contains text.</summary>
-			public string[] With(string text)
-			{
-				lock (sessions)
-					return sessions.FindAll(s => s.Contains(text)).ToArray();
-			}
-
-			private void Serve(TcpClient client)
-			{
-				client.ReceiveTimeout = 10000;
-				StreamReader reader = new StreamReader(client.GetStream(), Encoding.Default);
-				StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII);
-				writer.AutoFlush = true;
-				StringBuilder text = new StringBuilder();
-				bool inData = false;
-				string line;
-				try
-				{
-					writer.Write("220 fake\r\n");
-					while ((line = reader.ReadLine()) != null)
-					{
-						text.Append(line + "\r\n");
-						string cmd = line.ToUpper();
-						if (inData)
-						{
-							if (line == ".") { inData = false; writer.Write("250 queued\r\n"); }
-						}
-						else if (cmd.StartsWith("QUIT")) { writer.Write("221 bye\r\n"); break; }
-						else if (cmd.StartsWith("RCPT") && cmd.Contains("REJECT")) writer.Write("550 no such user\r\n");
-						else if (cmd.StartsWith("RCPT") && cmd.Contains("LATER")) writer.Write("451 try later\r\n");
-						else if (cmd.StartsWith("DATA")) { inData = true; writer.Write("354 go on\r\n"); }
-						else writer.Write("250 ok\r\n");
-					}
-				}
-				catch (IOException) { }
-				lock (sessions)
-					sessions.Add(text.ToString());
-			}
-
-			public void Dispose()
-			{
-				listener.Stop();
-			}
 		}
 	}
 }

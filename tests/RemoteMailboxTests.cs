@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -266,13 +264,7 @@ namespace EvbeDex.ZallaLio.Tests
 			GlobalSettings settings = mailman.settings;
 			string oldGateway = settings.relayGateway;
 			int oldRetry = settings.relayToGatewayOnRetry;
-			StringBuilder received = new StringBuilder();
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 25);
-			listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-			listener.Start();
-			Thread thread = new Thread(delegate() { try { while (true) Serve(listener.AcceptTcpClient(), received); } catch { } });
-			thread.IsBackground = true;
-			thread.Start();
+			FakeSmtp smtp = new FakeSmtp();
 			try
 			{
 				settings.relayGateway = "127.0.0.1";
@@ -281,49 +273,15 @@ namespace EvbeDex.ZallaLio.Tests
 				RemoteMail.SendMessage(bob, A("bob"), new[] { A("dave"), "carl@remote.mailboxremote.example" }, "From: " + A("bob") + "\r\nSubject: " + marker + "\r\n\r\nHello\r\n");
 				string dave = Login("dave");
 				Assert.True(WaitUntil(() => RemoteMail.SearchMailbox(dave, A("dave"), "Inbox", MailboxSearchType.Subject, marker).Length == 1), "not in dave's Inbox");
-				Assert.True(WaitUntil(() => { lock (received) return received.ToString().Contains(marker); }), "not at the gateway");
-				lock (received)
-				{
-					Assert.Matches(@"(?i)MAIL FROM: ?<bob@mailboxremote\.local>", received.ToString());
-					Assert.Matches(@"(?i)RCPT TO: ?<carl@remote\.mailboxremote\.example>", received.ToString());
-				}
+				Assert.True(WaitUntil(() => smtp.With(marker).Length > 0), "not at the gateway");
+				Assert.Matches(@"(?i)MAIL FROM: ?<bob@mailboxremote\.local>", smtp.With(marker)[0]);
+				Assert.Matches(@"(?i)RCPT TO: ?<carl@remote\.mailboxremote\.example>", smtp.With(marker)[0]);
 			}
 			finally
 			{
-				listener.Stop();
+				smtp.Dispose();
 				settings.relayGateway = oldGateway;
 				settings.relayToGatewayOnRetry = oldRetry;
-			}
-		}
-
-		/// <summary>One SMTP session that accepts everything, appended to received.</summary>
-		private static void Serve(TcpClient client, StringBuilder received)
-		{
-			using (client)
-			{
-				client.ReceiveTimeout = 10000;
-				StreamReader reader = new StreamReader(client.GetStream(), Encoding.Default);
-				StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII);
-				writer.AutoFlush = true;
-				writer.Write("220 test\r\n");
-				bool inData = false;
-				string line;
-				try
-				{
-					while ((line = reader.ReadLine()) != null)
-					{
-						lock (received)
-							received.Append(line + "\r\n");
-						if (inData)
-						{
-							if (line == ".") { inData = false; writer.Write("250 queued\r\n"); }
-						}
-						else if (line.ToUpper().StartsWith("QUIT")) { writer.Write("221 bye\r\n"); break; }
-						else if (line.ToUpper().StartsWith("DATA")) { inData = true; writer.Write("354 go on\r\n"); }
-						else writer.Write("250 ok\r\n");
-					}
-				}
-				catch (IOException) { }
 			}
 		}
 

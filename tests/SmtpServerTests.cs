@@ -23,7 +23,7 @@ namespace EvbeDex.ZallaLio.Tests
 	{
 		public const string DomainName = "smtpserver.local";
 		public const int Port = 2525;
-		public TcpListener Gateway = new TcpListener(IPAddress.Loopback, 25);
+		public FakeSmtp Gateway = new FakeSmtp();
 		public Domain Domain;
 
 		public SmtpServerSetup()
@@ -40,15 +40,13 @@ namespace EvbeDex.ZallaLio.Tests
 			Domain.settings.altSmtpPort = Domain.settings.popPort = Domain.settings.imapPort = 0;
 			mailman.AddUser(DomainName, "alice", "secret", "Alice", "A", SecurityFlags.BasicUser, false);
 			mailman.AddUser(DomainName, "bob", "secret", "Bob", "B", SecurityFlags.BasicUser, false);
-			Gateway.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-			Gateway.Start();
 			Assert.True(ServerControl.GetServer(ServerType.Smtp).Start());
 		}
 
 		public void Dispose()
 		{
 			ServerControl.GetServer(ServerType.Smtp).Stop();
-			Gateway.Stop();
+			Gateway.Dispose();
 		}
 	}
 
@@ -188,49 +186,11 @@ namespace EvbeDex.ZallaLio.Tests
 					client.Send("QUIT");
 				}
 
-				// The gateway stand-in serves the delivery engine's sessions until one carries the message.
-				string text = "";
-				DateTime deadline = DateTime.Now.AddSeconds(28);
-				while (!text.Contains(subject) && DateTime.Now < deadline)
-				{
-					if (!setup.Gateway.Server.Poll(1000000, SelectMode.SelectRead))
-						continue;
-					StringBuilder received = new StringBuilder();
-					using (TcpClient session = setup.Gateway.AcceptTcpClient())
-					{
-						session.ReceiveTimeout = 10000;
-						NetworkStream stream = session.GetStream();
-						StreamReader reader = new StreamReader(stream, Encoding.Default);
-						StreamWriter writer = new StreamWriter(stream, Encoding.ASCII);
-						writer.AutoFlush = true;
-						writer.Write("220 gateway\r\n");
-						bool inData = false;
-						string line;
-						while ((line = reader.ReadLine()) != null)
-						{
-							received.Append(line + "\r\n");
-							if (inData)
-							{
-								inData = line != ".";
-								if (!inData)
-									writer.Write("250 queued\r\n");
-							}
-							else if (line.ToUpper().StartsWith("DATA"))
-							{
-								inData = true;
-								writer.Write("354 go on\r\n");
-							}
-							else if (line.ToUpper().StartsWith("QUIT"))
-							{
-								writer.Write("221 bye\r\n");
-								break;
-							}
-							else
-								writer.Write("250 ok\r\n");
-						}
-					}
-					text = received.ToString();
-				}
+				// Up to 28 s for the gateway session that carries the message.
+				string[] sessions = new string[0];
+				for (DateTime deadline = DateTime.Now.AddSeconds(28); sessions.Length == 0 && DateTime.Now < deadline; Thread.Sleep(100))
+					sessions = setup.Gateway.With(subject);
+				string text = string.Concat(sessions);
 				Assert.Contains("RCPT TO: <carol@remote.example>", text);
 				Assert.Contains("Subject: " + subject, text);
 				Assert.Contains("Received: from client.example ([127.0.0.1])", text);
