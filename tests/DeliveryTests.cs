@@ -7,6 +7,7 @@ using System.Threading;
 using Xunit;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
+using EvbeDex.ZallaLio.Service;
 
 namespace EvbeDex.ZallaLio.Tests
 {
@@ -246,6 +247,7 @@ namespace EvbeDex.ZallaLio.Tests
 			string copy = WaitFor(A("member2"), "Inbox", marker);
 			Assert.Contains("[news] " + marker, copy);
 			Assert.Contains("-- the news footer --", copy);
+			Assert.DoesNotMatch("[^\r]\n", copy);
 			Assert.Contains("Text of " + marker, copy);
 			WaitFor(A("member"), "Inbox", marker);
 		}
@@ -265,6 +267,12 @@ namespace EvbeDex.ZallaLio.Tests
 			string marker = Spool(A("moderator"), A("weekly"), A("quiet"));
 			WaitFor(A("weekly"), "Digest", marker);
 			WaitFor(A("quiet"), "Digest", marker);
+			User admin;
+			string session = Sessions.Login("", mailman.settings.sysAdminUserName, mailman.settings.sysAdminPassword, out admin).sessionStr;
+			MailboxManager mm;
+			Assert.True(mailman.GetMailboxManager(A("weekly"), out mm));
+			Assert.True(mm.GetMailbox("Digest").Size > 0);
+			Assert.Equal(mm.GetMailbox("Digest").Size, Remoting.RemoteMail.GetMailListDigestSettings(session, A("weekly")).digestSize);
 			quiet.digestSettings.nextSendDate = DateTime.MaxValue;
 			DeliveryManager.Get().SendMailListDigest(A("weekly"));
 			DeliveryManager.Get().SendMailListDigest(A("quiet"));
@@ -273,6 +281,7 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.True(quiet.digestSettings.nextSendDate < DateTime.Now.AddDays(8));
 			string digest = WaitFor(A("digester"), "Inbox", marker);
 			Assert.Contains("digest for " + A("weekly"), digest);
+			Assert.DoesNotMatch("[^\r]\n", digest);
 			Assert.Empty(Messages(A("weekly"), "Digest", marker));
 		}
 

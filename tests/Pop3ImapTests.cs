@@ -325,6 +325,21 @@ namespace EvbeDex.ZallaLio.Tests
 		}
 
 		[Fact]
+		public void ImapExamineFetchLeavesSeenUnset()
+		{
+			int n = PopImapSetup.Find(PopImapSetup.Imap, setup.Multi);
+			using (Client client = ImapLogin())
+			{
+				client.Imap("SELECT INBOX");
+				client.Imap("STORE " + n + " -FLAGS.SILENT (\\Seen)");
+				client.Imap("EXAMINE INBOX");
+				client.Imap("FETCH " + n + " (BODY[] RFC822)");
+				Assert.DoesNotContain("\\SEEN", client.Imap("FETCH " + n + " (FLAGS)"));
+			}
+			Assert.False(PopImapSetup.Inbox(PopImapSetup.Imap).GetMessage(n).Flags.isSeen);
+		}
+
+		[Fact]
 		public void ImapStoresSearchesAndCopies()
 		{
 			Mailbox inbox = PopImapSetup.Inbox(PopImapSetup.Imap);

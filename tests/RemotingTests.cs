@@ -120,6 +120,18 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.False(RemoteMail.GetDomain(admin, "rt-domains2.local").IsEnabled);
 			Assert.Equal("bob", RemoteMail.ListUsers(admin, "rt-domains2.local", "b")[0].userName);
 
+			// With checkMx, only a name whose mail exchanger resolves to the domain's server.
+			string zone = Path.GetTempFileName();
+			File.WriteAllText(zone, "rt-mx-alias.local MX 10 127.0.0.1\n");
+			Environment.SetEnvironmentVariable("ZALLALIO_DNS_ZONE", zone);
+			Domain renamed;
+			Assert.True(mailman.GetDomain("rt-domains2.local", out renamed));
+			renamed.settings.serverIP = "127.0.0.1";
+			Assert.Throws<Exception>(() => RemoteMail.AddDomainAlias(admin, "rt-alias.local", "rt-domains2.local", true));
+			RemoteMail.AddDomainAlias(admin, "rt-mx-alias.local", "rt-domains2.local", true);
+			RemoteMail.DeleteDomainAlias(admin, "rt-mx-alias.local");
+			Environment.SetEnvironmentVariable("ZALLALIO_DNS_ZONE", null);
+			File.Delete(zone);
 			RemoteMail.AddDomainAlias(admin, "rt-alias.local", "rt-domains2.local", false);
 			Assert.Equal("rt-alias.local", RemoteMail.GetDomainAliases(admin, "rt-domains2.local")[0].Name);
 			Assert.Equal("rt-domains2.local", RemoteMail.GetDomain(admin, "rt-alias.local").name);
@@ -225,6 +237,10 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Equal(ContentFilterActionType.MoveToFolder, user.Settings.contentFilters[0].action.type);
 			Assert.True(user.Settings.isEnabled);
 			Assert.Equal("FULL", RemoteMail.GetUsersMailSettings(admin, "bob@rt-user-settings.local").headerDisplay);
+			settings.maxSize = 5;
+			RemoteMail.SetUsersMailSettings(admin, "bob@rt-user-settings.local", settings);
+			Assert.Equal(5, DataManager.GetUserDataSet(userDir).UserConfig[0].maxMailboxSize);
+			Assert.Equal(5, RemoteMail.GetUsersMailSettings(bob, "bob@rt-user-settings.local").maxSize);
 
 			RemoteMail.SetUsersAutoResponseSettings(bob, "bob@rt-user-settings.local", new UserAutoResponseData(true, "Away", "Back soon", AutoResponseRestrictionType.None));
 			Assert.Equal("None", DataManager.GetUserDataSet(userDir).AutoResponders[0].restriction);

@@ -70,8 +70,10 @@ namespace EvbeDex.ZallaLio.Tests
 			private StreamReader reader;
 			private Stream stream;
 
-			public Client()
+			public Client(IPAddress local = null)
 			{
+				if (local != null)
+					client = new TcpClient(new IPEndPoint(local, 0));
 				client.Connect(IPAddress.Loopback, SmtpServerSetup.Port);
 				client.ReceiveTimeout = 10000;
 				stream = client.GetStream();
@@ -111,16 +113,16 @@ namespace EvbeDex.ZallaLio.Tests
 		}
 
 		/// <summary>
-		/// The text of the Inbox message of address whose text contains marker, waiting up to 28 s
-		/// for the delivery engine.
+		/// The text of the message in folder of address whose text contains marker, waiting up to
+		/// 28 s for the delivery engine.
 		/// </summary>
-		private static string WaitForMessage(string address, string marker)
+		private static string WaitForMessage(string address, string marker, string folder = "Inbox")
 		{
 			MailboxManager mailboxManager;
 			Assert.True(Mailman.Get().GetMailboxManager(address, out mailboxManager));
 			for (DateTime end = DateTime.Now.AddSeconds(28); DateTime.Now < end; Thread.Sleep(100))
 			{
-				Mailbox inbox = mailboxManager.Inbox;
+				Mailbox inbox = mailboxManager.GetMailbox(folder);
 				for (int i = 1; inbox != null && i <= inbox.MessageArr.Count; i++)
 				{
 					MailMessage message = inbox.GetMessage(i);
@@ -153,6 +155,66 @@ namespace EvbeDex.ZallaLio.Tests
 				Assert.NotNull(text);
 				Assert.Matches(@"(?m)^Received: from client\.example \(\[127\.0\.0\.1\]\) by \S+ with SMTP; \w{3}, \d{1,2} \w{3} \d{4} ", text);
 				Assert.Contains("\r\n\r\n.a line with a leading dot\r\n", text);
+			}
+		}
+
+		/// <summary>
+		/// Sends one message from sender to alice@smtpserver.local, from the local address given.
+		/// </summary>
+		private static void Send(string sender, string data, IPAddress local = null)
+		{
+			using (Client client = new Client(local))
+			{
+				client.Read();
+				client.Send("HELO client.example");
+				client.Send("MAIL FROM:<" + sender + ">");
+				client.Send("RCPT TO:<alice@smtpserver.local>");
+				client.Send("DATA");
+				Assert.StartsWith("250 ", client.Send(data + "\r\n."));
+			}
+		}
+
+		[Fact]
+		public void SenderFilterMatchesTheReturnPath()
+		{
+			string subject = "filtered " + Guid.NewGuid().ToString("N");
+			MailboxManager mailboxManager;
+			Assert.True(Mailman.Get().GetMailboxManager("alice@smtpserver.local", out mailboxManager));
+			mailboxManager.CreateMailbox("Filtered");
+			ContentFilter[] filters = setup.Domain.settings.contentFilters;
+			setup.Domain.settings.contentFilters = new ContentFilter[] {
+				new ContentFilter("sendertest", 0, ContentFilterFieldType.Sender, ContentFilterType.Contains, ContentFilterActionType.MoveToFolder, "Filtered") };
+			try
+			{
+				Send("sendertest@remote.test", "Subject: " + subject + "\r\n\r\nbody");
+				Assert.StartsWith("Return-Path: <sendertest@remote.test>\r\nReceived: ", WaitForMessage("alice@smtpserver.local", subject, "Filtered"));
+			}
+			finally
+			{
+				setup.Domain.settings.contentFilters = filters;
+			}
+		}
+
+		/// <summary>
+		/// 127.0.0.2 has no reverse name, so the check marks the message and rewrites it.
+		/// </summary>
+		[Fact]
+		public void SpamHeaderRewriteKeepsCrlf()
+		{
+			string subject = "spam " + Guid.NewGuid().ToString("N");
+			SpamFilter[] filters = setup.Domain.settings.spamFilters;
+			setup.Domain.settings.spamFilters = new SpamFilter[] { new SpamFilter(settings.SpamChecks.First(c => c.name == "Reverse Dns Lookup"), 1) };
+			try
+			{
+				Send("sender@outside.example", "Subject: " + subject + "\r\nContent-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n" +
+					"--b1\r\nContent-Type: text/plain\r\n\r\ntext\r\n--b1\r\nContent-Type: application/octet-stream\r\nContent-Transfer-Encoding: base64\r\n\r\nAAEC\r\n--b1--", IPAddress.Parse("127.0.0.2"));
+				string text = WaitForMessage("alice@smtpserver.local", subject);
+				Assert.Contains("x-zallalio-spam: REVERSE DNS LOOKUP\r\n", text);
+				Assert.DoesNotMatch("[^\r]\n", text);
+			}
+			finally
+			{
+				setup.Domain.settings.spamFilters = filters;
 			}
 		}
 
@@ -194,6 +256,7 @@ namespace EvbeDex.ZallaLio.Tests
 				Assert.Contains("RCPT TO: <carol@remote.example>", text);
 				Assert.Contains("Subject: " + subject, text);
 				Assert.Contains("Received: from client.example ([127.0.0.1])", text);
+				Assert.DoesNotContain("Return-Path", text);
 			}
 			finally
 			{

@@ -115,6 +115,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			using (sw = new StreamWriter(filePath, false, System.Text.Encoding.Default))
 			{
+				sw.NewLine = "\r\n";
 				// Build Header
 				header["MIME-Version"] = "1.0";
 				header["Content-Type"] = String.Format("multipart/mixed;\r\n\tcharset={0};\r\n\tboundary={1}", System.Text.Encoding.Default.HeaderName, Boundary);

@@ -1279,6 +1279,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				return;
 			using (stm = new StreamWriter(path, false, System.Text.Encoding.Default))
 			{
+				stm.NewLine = "\r\n";
                 stm.WriteLine("Return-Path: <>");
                 stm.WriteLine("From: System Administrator");
                 stm.WriteLine("To: <>");

@@ -73,6 +73,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
                 using( StreamWriter sw = new StreamWriter( newFilePath, false, System.Text.Encoding.Default ) )
                 {
+                    sw.NewLine = "\r\n";
                     // The header text ends with CRLF after each line but no blank line, so any
                     // blank separator must come from its ToString.
                     sw.Write( header.ToString() );

@@ -601,6 +601,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     {
                         using (StreamWriter sw = new StreamWriter(tmpPath, false, System.Text.Encoding.Default))
                         {
+                            sw.NewLine = "\r\n";
                             fileLine = sr.ReadLine();
                             while (fileLine != null)
                             {
@@ -1237,6 +1238,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 filePath = Path.Combine(spoolPath, "autoSpamNotification.eml");
                 using (StreamWriter sw = new StreamWriter(filePath, false, Encoding.Default))
                 {
+                    sw.NewLine = "\r\n";
                     sw.WriteLine(string.Format("Date: {0}", RFC2822Formatter.FormatDate(DateTime.Now)));
                     sw.WriteLine("Mime-Version: 1.0");
                     sw.WriteLine("Content-Type: text/plain; charset=us-ascii");

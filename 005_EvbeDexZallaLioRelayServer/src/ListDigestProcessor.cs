@@ -176,7 +176,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			}
 		}
 
-		private long GetDigestSize(string listAddress)
+		public long GetDigestSize(string listAddress)
 		{
 			MailboxManager mm = null;
 			Mailbox mb = null;

@@ -550,7 +550,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 			else
 				return;
 			
-			// The body always ends with CRLF.
+			// The body always ends with CRLF, and every line does.
+			messageText = messageText.Replace("\r\n", "\n").Replace("\n", "\r\n");
 			if(!messageText.EndsWith("\r\n"))
 				messageText += "\r\n";
 

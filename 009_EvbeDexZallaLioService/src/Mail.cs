@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -9,7 +10,9 @@ using System.Threading;
 using EvbeDex.Licensing;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.DataSets;
+using EvbeDex.ZallaLio.RelayServer;
 using EvbeDex.ZallaLio.Remoting;
+using EvbeDex.ZallaLio.SmtpClient;
 
 namespace EvbeDex.ZallaLio.Service
 {
@@ -330,15 +333,29 @@ namespace EvbeDex.ZallaLio.Service
 		}
 
 		/// <summary>
-		/// checkMx is not acted on: nothing here looks up mail exchangers.
+		/// With checkMx, one of the alias name's mail exchangers must resolve to this server or to
+		/// the domain's serverIP.
 		/// </summary>
 		public void AddDomainAlias(string sessionStr, string aliasName, string domainName, bool checkMx)
 		{
 			Domain domain = FindDomain(sessionStr, domainName);
 			if (mailman.GetDomainAliases(domain.name).Length >= domain.settings.maxDomainAliases)
 				throw new DomainLimitExceededException();
-			if (!mailman.AddDomainAlias(aliasName, domain.name))
+			if ((checkMx && !RoutesHere(aliasName, domain.settings.serverIP)) || !mailman.AddDomainAlias(aliasName, domain.name))
 				throw new Exception(string.Format("The domain alias {0} could not be added.", aliasName));
+		}
+
+		private bool RoutesHere(string name, string serverIP)
+		{
+			ArrayList addresses = new ArrayList();
+			addresses.Add(serverIP);
+			foreach (IPAddress address in mailman.settings.LocalIpList)
+				addresses.Add(address.ToString());
+			foreach (MXRecord mx in MXLookupBackup.GetMXRecords(name))
+				foreach (string ip in mx.IPs)
+					if (addresses.Contains(ip))
+						return true;
+			return false;
 		}
 
 		public void DeleteDomainAlias(string sessionStr, string aliasName)
@@ -451,9 +468,11 @@ namespace EvbeDex.ZallaLio.Service
 
 		public UserMailSettingsData GetUsersMailSettings(string sessionStr, string emailAddress)
 		{
-			MailSettings settings = GetUser(Sessions.Get(sessionStr), emailAddress).Settings;
+			User user = GetUser(Sessions.Get(sessionStr), emailAddress);
+			MailSettings settings = user.Settings;
 			UserMailSettingsData data = new UserMailSettingsData();
 			CopyFields(settings, data);
+			data.maxSize = user.maxMailboxSize;
 			data.autoPurgeOnDelete = settings.autoExpunge;
 			data.messageRefreshRateInSeconds = settings.messagesPageRefreshRate;
 			data.contentFilterRules = ToContentFilterRules(settings.contentFilters);
@@ -461,7 +480,8 @@ namespace EvbeDex.ZallaLio.Service
 		}
 
 		/// <summary>
-		/// Only an admin of the domain may enable or disable the account.
+		/// Only an admin of the domain may enable or disable the account or change its mailbox
+		/// limit (maxSize, in MB as delivery enforces it).
 		/// </summary>
 		public void SetUsersMailSettings(string sessionStr, string emailAddress, UserMailSettingsData settings)
 		{
@@ -472,6 +492,8 @@ namespace EvbeDex.ZallaLio.Service
 			CopyFields(settings, user.Settings);
 			if (!session.IsDomainAdmin(emailAddress.Split('@')[1]))
 				user.Settings.isEnabled = isEnabled;
+			else
+				user.maxMailboxSize = settings.maxSize;
 			user.Settings.autoExpunge = settings.autoPurgeOnDelete;
 			user.Settings.messagesPageRefreshRate = settings.messageRefreshRateInSeconds;
 			user.Settings.contentFilters = contentFilters;
@@ -1174,12 +1196,13 @@ namespace EvbeDex.ZallaLio.Service
 		}
 
 		/// <summary>
-		/// digestSize is not kept.
+		/// digestSize is the size of the pending digest, as the digest processor measures it.
 		/// </summary>
 		public MailListDigestSettings GetMailListDigestSettings(string sessionStr, string listAddress)
 		{
 			MailListDigestSettings data = new MailListDigestSettings();
 			CopyFields(FindList(sessionStr, listAddress).digestSettings, data);
+			data.digestSize = new ListDigestProcessor(null).GetDigestSize(listAddress);
 			return data;
 		}
 

@@ -498,11 +498,18 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			response = new MemoryStream();
 			Feed(Encoding.Default.GetBytes(string.Format("* {0} FETCH (", id.Position)));
 			ImapMessageWrapper wrapper = new ImapMessageWrapper(message, new MessageByteFeederDelegate(Feed));
+			bool seen = message.Flags.isSeen, recent = message.Flags.isRecent;
 			for (int i = 0; i < items.Length; i++)
 			{
 				if (i > 0)
 					Feed(new byte[] { (byte)' ' });
 				wrapper.GetPart(items[i]);
+				// EXAMINE is read-only: fetching neither sets \Seen nor clears \Recent.
+				if (readOnly)
+				{
+					message.Flags.isSeen = seen;
+					message.Flags.isRecent = recent;
+				}
 			}
 			Feed(new byte[] { (byte)')', (byte)'\r', (byte)'\n' });
 			Send(response.ToArray());

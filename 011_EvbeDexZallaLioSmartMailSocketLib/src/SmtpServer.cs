@@ -332,9 +332,9 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		}
 
 		/// <summary>
-		/// Spools the message: the .eml (starting with this server's Received line) is created
-		/// first, then the .hdr as Writing; when the data is complete the .hdr becomes Written, else
-		/// Failed, which the delivery engine removes.
+		/// Spools the message: the .eml (starting with the Return-Path and this server's Received
+		/// line) is created first, then the .hdr as Writing; when the data is complete the .hdr
+		/// becomes Written, else Failed, which the delivery engine removes.
 		/// </summary>
 		private void Data()
 		{
@@ -352,7 +352,7 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			bool complete = false;
 			using (FileStream message = new FileStream(Path.Combine(settings.spoolPath, fileName + ".eml"), FileMode.Create, FileAccess.Write))
 			{
-				byte[] received = Encoding.Default.GetBytes(string.Format("Received: from {0} ([{1}]) by {2} with SMTP; {3}\r\n", helo, ClientIP, settings.hostName, RFC2822Formatter.FormatDate(DateTime.Now)));
+				byte[] received = Encoding.Default.GetBytes(string.Format("Return-Path: <{4}>\r\nReceived: from {0} ([{1}]) by {2} with SMTP; {3}\r\n", helo, ClientIP, settings.hostName, RFC2822Formatter.FormatDate(DateTime.Now), reversePath));
 				message.Write(received, 0, received.Length);
 				SpoolMessage.WriteToSpool(headerFilePath, ref header);
 				Reply(SmtpStatusCode.StartMailInput, "Start mail input; end with <CRLF>.<CRLF>");
