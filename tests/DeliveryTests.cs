@@ -143,6 +143,25 @@ namespace EvbeDex.ZallaLio.Tests
 		}
 
 		[Fact]
+		public void SpoolHeaderTakesRecipientWithoutRecipientsLine()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".hdr");
+			try
+			{
+				// A file not there yet, then a file with no recipients line.
+				new SpoolHeader(path).AddRecipient(A("ann"), true);
+				Assert.Equal("Writing\r\n\r\n" + A("ann") + "\r\n", File.ReadAllText(path));
+				File.WriteAllText(path, "Written\r\n" + A("sender") + "\r\n");
+				new SpoolHeader(path).AddRecipient(A("bob"), true);
+				Assert.Equal("Written\r\n" + A("sender") + "\r\n" + A("bob") + "\r\n", File.ReadAllText(path));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void ExpandsAlias()
 		{
 			Alias alias;
@@ -283,6 +302,28 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Contains("digest for " + A("weekly"), digest);
 			Assert.DoesNotMatch("[^\r]\n", digest);
 			Assert.Empty(Messages(A("weekly"), "Digest", marker));
+		}
+
+		[Fact]
+		public void FailedDigestKeepsItsMessages()
+		{
+			NewList("stuck");
+			MailboxManager mm;
+			Assert.True(mailman.GetMailboxManager(A("stuck"), out mm));
+			if (mm.GetMailbox("Digest") == null)
+				mm.CreateMailbox("Digest");
+			Mailbox digest = mm.GetMailbox("Digest");
+			string marker = "dg" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			string kept = "Subject: " + marker + "\r\n\r\nkept\r\n", gone = "Subject: gone\r\n\r\ngone\r\n";
+			digest.AddMessage(ref kept, new MessageFlags(false, false, false, false, false, true));
+			digest.AddMessage(ref gone, new MessageFlags(false, false, false, false, false, true));
+			// The second file is gone, so building the digest fails after the first message.
+			MailMessage lost = (MailMessage)digest.MessageArr[digest.MessageArr.Count - 1];
+			File.Delete(lost.FilePath);
+			DeliveryManager.Get().SendMailListDigest(A("stuck"));
+			lost.Flags.isDeleted = true;
+			digest.Expunge();
+			Assert.Single(Messages(A("stuck"), "Digest", marker));
 		}
 
 		[Fact]

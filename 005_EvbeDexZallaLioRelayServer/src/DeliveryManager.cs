@@ -439,8 +439,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                 startInfo.UseShellExecute = false;
                 System.Diagnostics.Process.Start(startInfo);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
             }
         }
 
@@ -451,9 +452,12 @@ namespace EvbeDex.ZallaLio.RelayServer
         /// </summary>
         private void ProcessMessage(SpoolMessage spoolMessage)
         {
-            // There is no return after this, so a failed message is still run through the rest of
-            // the method on this pass.
-            if (spoolMessage.Failed) RemoveSpoolMessage(spoolMessage);
+            // A failed message is removed and goes no further on this pass.
+            if (spoolMessage.Failed)
+            {
+                RemoveSpoolMessage(spoolMessage);
+                return;
+            }
             if (spoolMessage.Kill)
             {
                 if (spoolMessage.IsProcessing) spoolMessage.ProcessingThread.Abort();

@@ -101,6 +101,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			string msgPath = System.IO.Path.Combine(mailman.settings.spoolPath, filename + ".eml");
 			DigestBuilder combinor = null;
 			Mime.RFC2822Header hdr = null;
+			System.Collections.ArrayList msgList = null;
 
 			if (mb == null)
 			{
@@ -122,7 +123,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					combinor.Separator = list.GetFileText(ListFileType.DigestSeparator);
 
 					//--The Inbox message list will get modified, creates a deadlock, so lets work with a copy
-					System.Collections.ArrayList msgList = (System.Collections.ArrayList)mb.MessageArr.Clone();
+					msgList = (System.Collections.ArrayList)mb.MessageArr.Clone();
 
 					for (int i = 0; i < msgList.Count; i++)
 					{
@@ -141,6 +142,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 						System.IO.File.Delete(msgPath);
 					}
 					catch { }
+
+					//--Messages not sent stay in the digest mailbox for the next run.
+					for (int i = 0; msgList != null && i < msgList.Count; i++)
+						((MailMessage)msgList[i]).Flags.isDeleted = false;
 
 					if (log != null)
 						log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
@@ -161,6 +166,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 					}
 					catch (System.Exception ex)
 					{
+						for (int i = 0; i < msgList.Count; i++)
+							((MailMessage)msgList[i]).Flags.isDeleted = false;
+
 						if (log != null)
 							log.Add(System.String.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 					}

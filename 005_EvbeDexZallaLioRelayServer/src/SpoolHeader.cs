@@ -69,7 +69,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 		{
 			if(recipients == null) Load();
 			// File layout is three lines: status, return path, then recipients joined by commas.
-			return string.Format("{0}\r\n{1}\r\n{2}\r\n", (isWriting ? "Writing" : "Written"), returnPath, GetRecipientLine());
+			lock(recipients.SyncRoot)
+				return string.Format("{0}\r\n{1}\r\n{2}\r\n", (isWriting ? "Writing" : "Written"), returnPath, GetRecipientLine());
 		}
 
 		/// <summary>
@@ -80,6 +81,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public void AddRecipient(string recipient, bool write)
 		{
 			if(recipients == null) Load();
+			// A header file that does not exist yet, or has no recipients line, starts an empty list.
+			if(recipients == null) recipients = new ArrayList();
 			// Duplicates are detected case-insensitively; the first spelling added is kept.
 			string	recLow	= recipient.ToUpper();
 			lock(recipients.SyncRoot)

@@ -267,11 +267,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public ArrayList GetPendingRecipientsCopy()
 		{
 			ArrayList pendingRecipientCopies = new ArrayList();
-            // Only the remote list's lock is taken, even though the local list is copied as well.
+            // Each list is copied under its own lock.
             lock (remoteRecipients)
             {
-                for (int i = 0; i < localRecipients.Count; i++)
-                    pendingRecipientCopies.Add(localRecipients[i]);
+                lock (localRecipients)
+                    for (int i = 0; i < localRecipients.Count; i++)
+                        pendingRecipientCopies.Add(localRecipients[i]);
 
                 for (int i = 0; i < remoteRecipients.Count; i++)
                     pendingRecipientCopies.Add(remoteRecipients[i]);
@@ -327,7 +328,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public void ReportDeliveries()
 		{
 			Domain remoteDomain = null;
-			lock(namesList)
+			lock(namesList.SyncRoot)
 			{
 				foreach(MessageTrackItem trackItem in namesList)
 				{
