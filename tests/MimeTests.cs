@@ -80,10 +80,15 @@ namespace EvbeDex.ZallaLio.Tests
 				fed.SetLength(0);
 				reader.FeedMessagePart(new MessageByteFeederDelegate(delegate(byte[] b) { fed.Write(b, 0, b.Length); }), textPart.BodyStartFilePosition, textPart.BodySize);
 				Assert.Equal("caf\u00e9 \u00ff\r\nsecond line of the first part, long enough to need more than one 200 byte chunk of the feed.", Encoding.Default.GetString(fed.ToArray()));
+
+				// written back as it was read, in the same encoding and with one blank line
+				new MimeWriter(path).Write(path + ".out");
+				Assert.Equal(bytes, File.ReadAllBytes(path + ".out"));
 			}
 			finally
 			{
 				File.Delete(path);
+				File.Delete(path + ".out");
 			}
 		}
 
@@ -148,6 +153,12 @@ namespace EvbeDex.ZallaLio.Tests
 				MimeHeader header = new MimeHeader(ref headerText, "text", "plain");
 				Assert.Equal("text/plain", header.ContentType + "/" + header.ContentSubtype);
 			}
+			// a header whose lines end with LF alone
+			string lfText = "Content-Type: multipart/mixed;\n\tboundary=b\nX-Other: y\n\n";
+			MimeHeader lf = new MimeHeader(ref lfText, "text", "plain");
+			Assert.Equal("multipart/mixed", lf.ContentType + "/" + lf.ContentSubtype);
+			Assert.Equal("b", lf["content-type"]["boundary"]);
+			Assert.Equal("y", lf["x-other"].Value);
 			string digestText = "X-Other: y\r\n\r\n";
 			MimeHeader digest = new MimeHeader(ref digestText, "message", "rfc822");
 			Assert.Equal("message/rfc822", digest.ContentType + "/" + digest.ContentSubtype);
@@ -173,6 +184,24 @@ namespace EvbeDex.ZallaLio.Tests
 
 			Assert.Equal("NIL", new RFC2822AddressLine("<>").Addresses[0].ToParenthesizedList());
 			Assert.Empty(new RFC2822AddressLine("").Addresses);
+		}
+
+		[Fact]
+		public void LongLineWithoutLineFeed()
+		{
+			// a body of many 500-byte chunks with no LF, parsed without running out of stack
+			byte[] bytes = Encoding.Default.GetBytes("Subject: x\r\n\r\n" + new string('a', 40000000));
+			string path = WriteFile(bytes);
+			try
+			{
+				MimeReader reader = new MimeReader(path);
+				Assert.Equal(bytes.Length, reader.MainPart.Size);
+				Assert.Equal(1, reader.MainPart.BodyLineCount);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 
 		[Fact]

@@ -69,54 +69,54 @@ namespace EvbeDex.ZallaLio.Mime
 		/// <returns></returns>
 		private bool GetLine ()
 		{            
-			// look for the new line character
-			for ( int i = bufferIndex; i < bytesRead; i++ )
-				if ( buffer [ i ] == newLine )
-				{
-					// add the this line segment to the count and set it to the current line
-					tempLineLength = i - bufferIndex + 1;                   
-					// lengths include the LF byte and any CR before it, so after a line
-					// FilePosition is the byte offset where the next line starts; e.g. "Hi\r\n"
-					// read at offset 0 gives LineLength 4 and FilePosition 4
-					lineLength += tempLineLength;
-					filePosition += tempLineLength;
-					// only LF-terminated lines are counted; a last line without LF is returned but
-					// does not raise LineNumber
-					lineNumber++;
+			// no LF in the rest of a chunk: the partial text is kept and the next chunk is read, so
+			// LineLength and FilePosition add up across chunks until a LF or the end of the file
+			do
+			{
+				// look for the new line character
+				for ( int i = bufferIndex; i < bytesRead; i++ )
+					if ( buffer [ i ] == newLine )
+					{
+						// add the this line segment to the count and set it to the current line
+						tempLineLength = i - bufferIndex + 1;                   
+						// lengths include the LF byte and any CR before it, so after a line
+						// FilePosition is the byte offset where the next line starts; e.g. "Hi\r\n"
+						// read at offset 0 gives LineLength 4 and FilePosition 4
+						lineLength += tempLineLength;
+						filePosition += tempLineLength;
+						// only LF-terminated lines are counted; a last line without LF is returned but
+						// does not raise LineNumber
+						lineNumber++;
 
-					// build the line string
-					sb.Append ( Encoding.Default.GetString ( buffer, bufferIndex, tempLineLength ) );                
+						// build the line string
+						sb.Append ( chars, 0, decoder.GetChars ( buffer, bufferIndex, tempLineLength, chars, 0 ) );                
 
-					// advance to the new index
-					bufferIndex = i + 1;
+						// advance to the new index
+						bufferIndex = i + 1;
 
-					// we found the line, done
-					return true;  
-				}
+						// we found the line, done
+						return true;  
+					}
 
-			// need to get another chunk of text
-			// calculate the current line length
-			tempLineLength = bytesRead - bufferIndex;
-			// no LF in the rest of this chunk: the partial text is kept and the next chunk is
-			// read, so LineLength and FilePosition add up across chunks; each extra 500 bytes of
-			// one line adds one nested call
-			lineLength += tempLineLength;
-			filePosition += tempLineLength;
+				// need to get another chunk of text
+				// calculate the current line length
+				tempLineLength = bytesRead - bufferIndex;
+				lineLength += tempLineLength;
+				filePosition += tempLineLength;
 
-			// add the previous line to the line string
-			sb.Append ( Encoding.Default.GetString ( buffer, bufferIndex, tempLineLength ) );
+				// add the previous line to the line string; the decoder keeps the first bytes of a
+				// character split between two chunks until the next chunk completes it
+				sb.Append ( chars, 0, decoder.GetChars ( buffer, bufferIndex, tempLineLength, chars, 0 ) );
 
-			// read next chunk
-			bytesRead = br.Read ( buffer, 0, BUFFERSIZE );
+				// read next chunk
+				bytesRead = br.Read ( buffer, 0, BUFFERSIZE );
 
-			// faster than setting it to 0
-			bufferIndex = 0;                
-
+				// faster than setting it to 0
+				bufferIndex = 0;                
+			}
 			// try to get the next part of the line
-			if ( bytesRead > 0 )
-				GetLine ();
-			else
-				eof = true;              
+			while ( bytesRead > 0 );
+			eof = true;              
 
 			// only return true if some text is found
 			return lineLength > 0;
@@ -160,6 +160,10 @@ namespace EvbeDex.ZallaLio.Mime
 
 		// data chunk        
 		private byte [] buffer = new byte [ 500 ];   
+
+		// decodes the chunks as one text, and room for the characters of one chunk
+		private Decoder decoder = Encoding.Default.GetDecoder ();
+		private char [] chars = new char [ Encoding.Default.GetMaxCharCount ( BUFFERSIZE ) ];
       
 		// index of start position of data chunk
 		private int bufferIndex = 0;            

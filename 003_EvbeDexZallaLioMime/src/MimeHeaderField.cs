@@ -131,7 +131,7 @@ namespace EvbeDex.ZallaLio.Mime
 			if ( header.EndsWith ( "\r\n" ) ) header = header.Substring ( 0, header.Length - 2 );
 			// convert all line termination combinations to a character we know
 			// we'll be using (this covers bad messages, e.g. only <CR> or <LF>)
-			string[] textLines = header.Replace ( "\r\n", "\r" ).Split ( new char [] {'\r'} );
+			string[] textLines = header.Replace ( "\r\n", "\r" ).Replace ( '\n', '\r' ).Split ( new char [] {'\r'} );
 
 			for ( i = 0; i < textLines.Length; i++ )
 			{                

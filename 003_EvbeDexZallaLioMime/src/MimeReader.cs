@@ -376,7 +376,6 @@ namespace EvbeDex.ZallaLio.Mime
 			{ 					
 				if ( header == null )
 				{
-					PerfCounterHelper.IncrementCounter ( "HDR reads / sec" );
 					LoadHeader ();
 				}
 				return header; 

@@ -21,11 +21,11 @@ namespace EvbeDex.ZallaLio.Mime
 				string val;
 
 				fs = new BufferedStream ( new FileStream ( filePath, FileMode.Open, FileAccess.Read, FileShare.Read ) );
-				sr = new StreamReader ( fs );
+				sr = new StreamReader ( fs, Encoding.Default );
 
 				// the header ends at the first empty line, which is consumed; the body is the rest
-				// of the file as decoded, and a StreamReader with no encoding given defaults to
-				// UTF-8
+				// of the file, decoded with Encoding.Default as MimeReader reads messages and Write
+				// writes them
 				val = sr.ReadLine ();
 				while ( val != "" && val != null )
 				{
@@ -76,7 +76,8 @@ namespace EvbeDex.ZallaLio.Mime
 		{
 			// the capacity is only a starting size; a wrong estimate just makes the builder grow
 			StringBuilder sb = new StringBuilder ( header.Size + body.Length + 10 );
-			sb.AppendFormat ( "{0}\r\n{1}", header.ToString (), body );
+			// the header text already ends with the blank line that separates it from the body
+			sb.AppendFormat ( "{0}{1}", header.ToString (), body );
 			text = sb.ToString ();
 		}
 
