@@ -190,7 +190,7 @@ namespace EvbeDex.ZallaLio.Tests
 		public void LongLineWithoutLineFeed()
 		{
 			// a body of many 500-byte chunks with no LF, parsed without running out of stack
-			byte[] bytes = Encoding.Default.GetBytes("Subject: x\r\n\r\n" + new string('a', 40000000));
+			byte[] bytes = Encoding.Default.GetBytes("Subject: x\r\n\r\n" + new string('a', 50000000));
 			string path = WriteFile(bytes);
 			try
 			{
