@@ -102,9 +102,10 @@ namespace EvbeDex.ZallaLio.Tests
 				Exec(c, "INSERT INTO [Domain] VALUES (2, 'mmconv2.local', @p0, '127.0.0.1', 0)", store2);
 				Exec(c, "INSERT INTO Users VALUES (10, 1, 'Post', 'Master', 'postmaster', 'pm', '', '', 0, 0, 0)");
 				Exec(c, "INSERT INTO Users VALUES (11, 1, 'Bob', 'Smith', 'Bob', 'Secret1', '', '', 0, 1, 5000)");
-				Exec(c, "INSERT INTO Users VALUES (12, 1, 'Carol', 'Jones', 'carol', 'Secret2', 'Away', 'Back on Monday', 1, 0, 0)");
+				Exec(c, "INSERT INTO Users VALUES (12, 1, 'Carol', 'Jones & Co', 'carol', 'Secret2', 'Away', 'Back on <Monday> & later', 1, 0, 0)");
 				Exec(c, "INSERT INTO Users VALUES (21, 2, 'Dave', 'Brown', 'dave', 'Secret3', '', '', 0, 0, 0)");
 				Exec(c, "INSERT INTO UserAlias VALUES (11, 'robert')");
+				Exec(c, "INSERT INTO UserAlias VALUES (12, 'c&j')");
 				Exec(c, "INSERT INTO Forwards VALUES (11, 'bob@elsewhere.local')");
 				Exec(c, "INSERT INTO Mailboxes VALUES (11, 0, 'Work', 1, 501)");
 				Exec(c, "INSERT INTO Mailboxes VALUES (11, 501, 'Old', 0, 502)");
@@ -138,6 +139,10 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Equal("bob@elsewhere.local", user.ForwardList[0]);
 			Assert.True(mailman.GetUser("carol@mmconv1.local", out user));
 			Assert.True(user.Settings.useAutoResponse);
+			// Text with '&' and '<' is escaped in the written XML and read back as it was.
+			Assert.Equal("Jones & Co", user.lastName);
+			Assert.Equal("Back on <Monday> & later", user.Settings.autoResponder.body);
+			Assert.True(mailman.GetAlias("c&j@mmconv1.local", out alias));
 			Assert.True(mailman.GetMailboxManager("bob@mmconv1.local", out mm));
 			Assert.Equal(9u, mm.GetMailbox("Work").LastUid);
 			Assert.True(mailman.Login("dave@mmconv2.local", "Secret3"));

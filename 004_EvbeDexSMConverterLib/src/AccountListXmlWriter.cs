@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 
 namespace EvbeDex.SMConverterLib
 {
@@ -91,7 +92,7 @@ namespace EvbeDex.SMConverterLib
 		public void AddAddress(string name, string type)
 		{
 			// The type must be "alias", "list" or "mailbox", as used by AddUser, AddList and
-			// AddAlias. Names are written without XML escaping.
+			// AddAlias.
 			if ( isClosed )
 				throw new Exception("Can't add an address to accountList.xml.  The file has already been closed.");
 			if ( !isHeaderWritten )
@@ -100,7 +101,7 @@ namespace EvbeDex.SMConverterLib
 			lock(writeLockObj)
 			{
 				using ( StreamWriter sw = new StreamWriter(filePath, true) )
-					sw.WriteLine(string.Format(@"<Address d2p1:name=""{0}"" d2p1:type=""{1}"" xmlns:d2p1=""http://tempuri.org/AddressesDataSet.xsd"" />", name, type));
+					sw.WriteLine(string.Format(@"<Address d2p1:name=""{0}"" d2p1:type=""{1}"" xmlns:d2p1=""http://tempuri.org/AddressesDataSet.xsd"" />", SecurityElement.Escape(name), type));
 			}
 		}
 

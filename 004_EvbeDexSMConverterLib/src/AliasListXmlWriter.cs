@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Security;
 using EvbeDex;
 
 namespace EvbeDex.SMConverterLib
@@ -71,8 +72,8 @@ namespace EvbeDex.SMConverterLib
 				// are.
 				using ( StreamWriter sw = new StreamWriter(filePath, true) )
 				{
-					// The name goes into the attribute unescaped.
-					sw.WriteLine(string.Format("<Address d2p1:address=\"{0}\" xmlns:d2p1=\"http://tempuri.org/AliasDataSet.xsd\" />", name));
+					// The name goes into the attribute with XML escaping.
+					sw.WriteLine(string.Format("<Address d2p1:address=\"{0}\" xmlns:d2p1=\"http://tempuri.org/AliasDataSet.xsd\" />", SecurityElement.Escape(name)));
 				}
 			}
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Security;
 using EvbeDex.ZallaLio.MailStore.DataSets;
 
 namespace EvbeDex.SMConverterLib
@@ -37,16 +38,13 @@ namespace EvbeDex.SMConverterLib
 				if ( File.Exists(filePath) )
 				{
 					Stream dataFile = null;
-					// An unreadable or malformed file is treated as empty, and the rewrite then
-					// replaces it.
+					// An unreadable or malformed file throws, so the rewrite never replaces it with
+					// the entries read so far.
 					try 
 					{
 						dataFile = new BufferedStream(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read));
 						ds.ReadXml(dataFile);
 					} 
-					catch 
-					{
-					}
 					finally 
 					{
 						if (dataFile != null )
@@ -69,8 +67,9 @@ namespace EvbeDex.SMConverterLib
 						domainAliasHash.Add(name, domainAliasRow.domain);
 				}
 			}
-			catch
+			catch ( Exception ex )
 			{
+				throw new Exception(string.Format("Can't read {0}: {1}", filePath, ex.Message), ex);
 			}
 		}
 
@@ -82,11 +81,15 @@ namespace EvbeDex.SMConverterLib
 				{
 					sw.WriteLine(@"<?xml version=""1.0"" standalone=""yes""?>");
 					sw.WriteLine(@"<DomainsDataSet xmlns=""http://tempuri.org/DomainsDataSet.xsd"">");
-					foreach ( string domainName in domainHash.Keys )
-						sw.WriteLine(string.Format(@"<Domain d2p1:name=""{0}"" d2p1:directory=""{1}"" xmlns:d2p1=""http://tempuri.org/DomainsDataSet.xsd"" />", 
-							domainName, (string)domainHash[domainName]));
-					foreach ( string domainAliasName in domainAliasHash.Keys )
-						sw.WriteLine(string.Format(@"<Alias><name>{0}</name><domain>{1}</domain></Alias>", domainAliasName, (string)domainAliasHash[domainAliasName]));
+					// The tables are enumerated under the locks AddDomain and AddDomainAlias change
+					// them under.
+					lock(domainHash.SyncRoot)
+						foreach ( string domainName in domainHash.Keys )
+							sw.WriteLine(string.Format(@"<Domain d2p1:name=""{0}"" d2p1:directory=""{1}"" xmlns:d2p1=""http://tempuri.org/DomainsDataSet.xsd"" />", 
+								SecurityElement.Escape(domainName), SecurityElement.Escape((string)domainHash[domainName])));
+					lock(domainAliasHash.SyncRoot)
+						foreach ( string domainAliasName in domainAliasHash.Keys )
+							sw.WriteLine(string.Format(@"<Alias><name>{0}</name><domain>{1}</domain></Alias>", SecurityElement.Escape(domainAliasName), SecurityElement.Escape((string)domainAliasHash[domainAliasName])));
 					// Write, not WriteLine, so the file ends exactly with the end tag. The appends
 					// below depend on that.
 					sw.Write(@"</DomainsDataSet>");
@@ -126,7 +129,7 @@ namespace EvbeDex.SMConverterLib
 						// and writes the new entry in its place before restoring the tag.
 						sw.BaseStream.Seek(-17, SeekOrigin.End);
 						sw.WriteLine(string.Format(@"<Domain d2p1:name=""{0}"" d2p1:directory=""{1}"" xmlns:d2p1=""http://tempuri.org/DomainsDataSet.xsd"" />", 
-							domainName, domainPath));
+							SecurityElement.Escape(domainName), SecurityElement.Escape(domainPath)));
 						sw.Write(@"</DomainsDataSet>");
 					}
 				}
@@ -162,7 +165,7 @@ namespace EvbeDex.SMConverterLib
 						// Relies on the file ending with exactly the 17-byte closing tag with
 						// nothing after it, as Rewrite leaves it.
 						sw.BaseStream.Seek(-17, SeekOrigin.End);
-						sw.WriteLine(string.Format(@"<Alias><name>{0}</name><domain>{1}</domain></Alias>", domainAliasName, domainName));
+						sw.WriteLine(string.Format(@"<Alias><name>{0}</name><domain>{1}</domain></Alias>", SecurityElement.Escape(domainAliasName), SecurityElement.Escape(domainName)));
 						sw.Write(@"</DomainsDataSet>");
 					}
 				}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using EvbeDex.ZallaLio.MailStore;
 
 namespace EvbeDex.SMConverterLib
@@ -48,8 +49,8 @@ namespace EvbeDex.SMConverterLib
 			{
 				sw.WriteLine(@"<?xml version=""1.0"" standalone=""yes""?>");
 				sw.WriteLine(@"<ListDataSet xmlns=""http://tempuri.org/ListDataSet.xsd"">");
-				// The moderator is written without XML escaping; the list has no description to carry over.
-				sw.WriteLine(string.Format(@"<ListInfo><description></description><moderator>{0}</moderator></ListInfo>", moderator));
+				// The list has no description to carry over.
+				sw.WriteLine(string.Format(@"<ListInfo><description></description><moderator>{0}</moderator></ListInfo>", SecurityElement.Escape(moderator)));
 			}
 
 			isHeaderWritten = true;
@@ -77,13 +78,13 @@ namespace EvbeDex.SMConverterLib
 				sw.WriteLine(string.Format(@"<enableDigest>{0}</enableDigest>", listOptions.enableDigest.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<enablePosterList>{0}</enablePosterList>", listOptions.enablePosterList.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<maxMessageSize>{0}</maxMessageSize>", listOptions.maxMessageSize));
-				sw.WriteLine(string.Format(@"<password>{0}</password>", listOptions.password));
+				sw.WriteLine(string.Format(@"<password>{0}</password>", SecurityElement.Escape(listOptions.password)));
 				sw.WriteLine(string.Format(@"<postingPermissions>{0}</postingPermissions>", listOptions.postingPermissions.ToString()));
 				sw.WriteLine(string.Format(@"<prependSubject>{0}</prependSubject>", listOptions.prependSubject.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<recipientsPerMessage>{0}</recipientsPerMessage>", listOptions.recipientsPerMessage));
 				sw.WriteLine(string.Format(@"<replyToList>{0}</replyToList>", listOptions.replyToList.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<requirePassword>{0}</requirePassword>", listOptions.requirePassword.ToString().ToLower()));
-				sw.WriteLine(string.Format(@"<subject>{0}</subject>", listOptions.subject));
+				sw.WriteLine(string.Format(@"<subject>{0}</subject>", SecurityElement.Escape(listOptions.subject)));
 				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", listOptions.useHeader.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<useTrailer>{0}</useTrailer>", listOptions.useTrailer.ToString().ToLower()));
 				sw.WriteLine(@"</ListOptions>");
@@ -104,8 +105,8 @@ namespace EvbeDex.SMConverterLib
 			using ( StreamWriter sw = new StreamWriter(filePath, true))
 			{
 				sw.WriteLine(@"<DigestOptions>");
-				sw.WriteLine(string.Format(@"<mailbox>{0}</mailbox>", digestOptions.mailbox));
-				sw.WriteLine(string.Format(@"<subject>{0}</subject>", digestOptions.subject));
+				sw.WriteLine(string.Format(@"<mailbox>{0}</mailbox>", SecurityElement.Escape(digestOptions.mailbox)));
+				sw.WriteLine(string.Format(@"<subject>{0}</subject>", SecurityElement.Escape(digestOptions.subject)));
 				sw.WriteLine(string.Format(@"<stripNonTextAttachments>{0}</stripNonTextAttachments>", digestOptions.stripNonTextAttachments.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<useSeparator>{0}</useSeparator>", digestOptions.useSeparator.ToString().ToLower()));
 				sw.WriteLine(string.Format(@"<useHeader>{0}</useHeader>", digestOptions.useHeader.ToString().ToLower()));
@@ -134,7 +135,7 @@ namespace EvbeDex.SMConverterLib
 				// Passing an empty array still writes an empty PostList element. Passing null
 				// throws.
 				foreach ( string addr in posters )
-					sw.WriteLine(string.Format(@"<address>{0}</address>", addr));
+					sw.WriteLine(string.Format(@"<address>{0}</address>", SecurityElement.Escape(addr)));
 				sw.WriteLine(@"</PostList>");
 			}
 		}
@@ -155,7 +156,7 @@ namespace EvbeDex.SMConverterLib
 			{
 				sw.WriteLine(@"<KillList>");
 				foreach ( string addr in killList )
-					sw.WriteLine(string.Format(@"<address>{0}</address>", addr));
+					sw.WriteLine(string.Format(@"<address>{0}</address>", SecurityElement.Escape(addr)));
 				sw.WriteLine(@"</KillList>");
 			}
 		}

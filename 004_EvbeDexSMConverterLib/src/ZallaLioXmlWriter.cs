@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using EvbeDex.ZallaLio.Utilities;
 
 namespace EvbeDex.SMConverterLib
@@ -35,16 +36,15 @@ namespace EvbeDex.SMConverterLib
 			string filePath = Path.Combine(directory, "domainConfig.xml");
 			if ( !Directory.Exists(directory) )
 				Directory.CreateDirectory(directory);
-			// FileMode.Create truncates any existing domainConfig.xml. Values are written into the
-			// XML without escaping.
+			// FileMode.Create truncates any existing domainConfig.xml.
 			FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.Read);
 			using ( StreamWriter sw = new StreamWriter(fs) )
 			{
 				sw.WriteLine(@"<?xml version=""1.0"" standalone=""yes""?>");
 				sw.WriteLine(@"<DomainConfigDataSet xmlns=""http://tempuri.org/DomainConfigDataSet.xsd"">");
 				sw.WriteLine(@"<DomainConfig>");
-				sw.WriteLine(string.Format(@"<serverIP>{0}</serverIP>", ip));
-				sw.WriteLine(string.Format(@"<mainDomainAdmin>{0}</mainDomainAdmin>", primaryDomainAdmin));
+				sw.WriteLine(string.Format(@"<serverIP>{0}</serverIP>", SecurityElement.Escape(ip)));
+				sw.WriteLine(string.Format(@"<mainDomainAdmin>{0}</mainDomainAdmin>", SecurityElement.Escape(primaryDomainAdmin)));
 				sw.WriteLine(string.Format(@"<maxSize>{0}</maxSize>", sizeLimit));
 				// The bool is lowercased to "true" or "false" as the XML format expects.
 				sw.WriteLine(string.Format(@"<showListMenu>{0}</showListMenu>", showListMenu.ToString().ToLower()));
@@ -99,19 +99,19 @@ namespace EvbeDex.SMConverterLib
 				sw.WriteLine(@"<?xml version=""1.0"" standalone=""yes""?>");
 				sw.WriteLine(@"<UserDataSet xmlns=""http://tempuri.org/UserDataSet.xsd"">");
 				sw.WriteLine(@"<UserConfig>");
-				sw.WriteLine(string.Format(@"<firstName>{0}</firstName>", firstName));
-				sw.WriteLine(string.Format(@"<lastName>{0}</lastName>", lastName));
-				sw.WriteLine(string.Format(@"<userName>{0}</userName>", userName));
+				sw.WriteLine(string.Format(@"<firstName>{0}</firstName>", SecurityElement.Escape(firstName)));
+				sw.WriteLine(string.Format(@"<lastName>{0}</lastName>", SecurityElement.Escape(lastName)));
+				sw.WriteLine(string.Format(@"<userName>{0}</userName>", SecurityElement.Escape(userName)));
 				sw.WriteLine(string.Format(@"<password>{0}</password>", encodedPass));
-				sw.WriteLine(string.Format(@"<securityLevel>{0}</securityLevel>", securityLevel));
+				sw.WriteLine(string.Format(@"<securityLevel>{0}</securityLevel>", SecurityElement.Escape(securityLevel)));
 				sw.WriteLine(string.Format(@"<maxMailboxSize>{0}</maxMailboxSize>", sizeLimit));
 				sw.WriteLine(@"</UserConfig>");
 				if ( forwardAddress.Length > 0 )
-					sw.WriteLine(string.Format(@"<ForwardList><address>{0}</address></ForwardList>", forwardAddress));
+					sw.WriteLine(string.Format(@"<ForwardList><address>{0}</address></ForwardList>", SecurityElement.Escape(forwardAddress)));
 				// Auto-response is forced off when both the subject and the body are blank, so the
 				// server never gets an enabled responder with no text.
 				if ( autoResponderSubject.Trim().Length + autoResponderBody.Trim().Length > 0 )
-					sw.WriteLine(string.Format(@"<AutoResponders><subject>{0}</subject><body>{1}</body></AutoResponders>", autoResponderSubject, autoResponderBody));
+					sw.WriteLine(string.Format(@"<AutoResponders><subject>{0}</subject><body>{1}</body></AutoResponders>", SecurityElement.Escape(autoResponderSubject), SecurityElement.Escape(autoResponderBody)));
 				else
                     useAutoResponse = false;
 				sw.WriteLine(@"<UserSettings>");

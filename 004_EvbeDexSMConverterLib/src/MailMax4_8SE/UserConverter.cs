@@ -299,14 +299,16 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 							inbox.size += message.size;
 						}
 					}
-					catch
+					catch(Exception ex)
 					{
+						if ( errorEvent != null )
+							errorEvent(user.userName, ex.Message, ex.StackTrace);
 					}
 				}
 
 				// newUid has already been incremented past the last assigned id. With ids 6 to 8
-				// assigned, lastUid is stored as 9.
-				inbox.lastUid = newUid;
+				// assigned, lastUid is stored as 8.
+				inbox.lastUid = newUid - 1;
 				inbox.messages = (MailMessageInfo[])inboxMessages.ToArray(typeof(MailMessageInfo));
 				EvbeDex.ZallaLio.MailStore.Mailbox.Serialize(destPath, inbox);
 			}
