@@ -45,7 +45,27 @@ namespace EvbeDex.ZallaLio.Tests
 					server.Sessions.ToArray());
 				Assert.True(results["one@smtptest.local"].succeeded);
 				Assert.True(results["two@smtptest.local"].succeeded);
+
+				// Text given with LF line ends goes out line by line too.
+				SmtpSend send = new SmtpSend("", "", Helo, 10000);
+				send.UseGateway("127.0.0.1");
+				send.Send("<sender@smtptest.local>", new string[] { "one@smtptest.local" }, "From: sender@smtptest.local\nSubject: hi\n\nbody\n");
+				Assert.Contains("DATA\r\nFrom: sender@smtptest.local\r\nSubject: hi\r\n\r\nbody\r\n", server.Sessions[2]);
 			}
+		}
+
+		[Fact]
+		public void UnreachableServerFailsWithoutWaitingForTheTimeout()
+		{
+			// Nothing listens on port 25 of this address, so the connection is refused.
+			SmtpRecipientResult result = null;
+			SmtpSend send = new SmtpSend("", "", Helo, 20000);
+			send.recipientCompletionEvent += delegate(string rcpt, SmtpRecipientResult r) { result = r; };
+			send.UseGateway("127.0.0.9");
+			DateTime start = DateTime.Now;
+			send.Send("<sender@smtptest.local>", new string[] { "one@smtptest.local" }, "Subject: x\r\n\r\nx\r\n");
+			Assert.True((DateTime.Now - start).TotalSeconds < 10);
+			Assert.False(result.succeeded);
 		}
 
 		[Fact]

@@ -2,17 +2,15 @@
  * Stand-in for the Windows dnsapi.dll, which DnsApiWrapper/DNS.cs calls through
  * DllImport("dnsapi.dll"). Built as libdnsapi.so, the name Mono probes for it.
  *
- * Exports DnsQuery_A only. Instead of asking a DNS server it answers A and MX queries (and
- * ALL) from a plain zone file named by the environment variable ZALLALIO_DNS_ZONE, one record
- * a line, '#' starting a comment:
+ * Exports DnsQuery_A and DnsRecordListFree. Instead of asking a DNS server it answers A and MX
+ * queries (and ALL) from a plain zone file named by the environment variable ZALLALIO_DNS_ZONE,
+ * one record a line, '#' starting a comment:
  *     example.test      MX  10 mx1.example.test
  *     mx1.example.test  A   127.0.0.1
  *
  * Records are laid out as DNS.cs reads them on 64-bit: a 32-byte DNS_RECORD header with the
- * type data right after it. DNS.cs takes the result through a 4-byte slot and walks it with
- * 32-bit pointers, so every record sits below 2 GiB (mmap MAP_32BIT). Nothing ever frees a
- * result (DNS.cs never calls DnsRecordListFree), so the library keeps the memory; calls may come
- * from several delivery threads at once.
+ * type data right after it. Each answer is one malloc'd block that starts with its first record,
+ * so DnsRecordListFree frees it in one call.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -20,8 +18,6 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
-#include <pthread.h>
-#include <sys/mman.h>
 #include <arpa/inet.h>
 
 #define DNS_TYPE_A 1
@@ -58,36 +54,6 @@ typedef struct
 	char name[256];
 	char exchange[256];
 } ZONE_ENTRY;
-
-static pthread_mutex_t arenaLock = PTHREAD_MUTEX_INITIALIZER;
-static char *arenaNext = NULL;
-static size_t arenaLeft = 0;
-
-/* Hands out 8-aligned memory below 2 GiB from chunks that are never returned. */
-static void *ArenaAlloc(size_t size)
-{
-	void *p = NULL;
-	size = (size + 7) & ~(size_t)7;
-	pthread_mutex_lock(&arenaLock);
-	if(size > arenaLeft)
-	{
-		size_t chunk = size > 65536 ? size : 65536;
-		char *m = mmap(NULL, chunk, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_32BIT, -1, 0);
-		if(m != MAP_FAILED)
-		{
-			arenaNext = m;
-			arenaLeft = chunk;
-		}
-	}
-	if(size <= arenaLeft)
-	{
-		p = arenaNext;
-		arenaNext += size;
-		arenaLeft -= size;
-	}
-	pthread_mutex_unlock(&arenaLock);
-	return p;
-}
 
 /* Compares names case-insensitively, ignoring one trailing dot on either. */
 static int SameName(const char *a, const char *b)
@@ -128,7 +94,7 @@ static int ParseLine(char *line, ZONE_ENTRY *e)
 	return 0;
 }
 
-uint32_t DnsQuery_A(const char *name, uint16_t type, uint32_t options, uint32_t extra, uint32_t *ppResults, uint32_t reserved)
+uint32_t DnsQuery_A(const char *name, uint16_t type, uint32_t options, uint32_t extra, DNS_RECORD **ppResults, uint32_t reserved)
 {
 	const char *zone = getenv("ZALLALIO_DNS_ZONE");
 	ZONE_ENTRY *hits = NULL;
@@ -172,7 +138,7 @@ uint32_t DnsQuery_A(const char *name, uint16_t type, uint32_t options, uint32_t 
 	/* One block per answer: the records with their data, then the names they point to. */
 	for(i = 0; i < count; i++)
 		size += sizeof(DNS_RECORD) + (hits[i].type == DNS_TYPE_MX ? sizeof(DNS_MX_DATA) + strlen(hits[i].exchange) + 1 : sizeof(uint32_t)) + strlen(hits[i].name) + 1 + 8;
-	block = ArenaAlloc(size);
+	block = malloc(size);
 	if(block == NULL)
 	{
 		free(hits);
@@ -207,11 +173,16 @@ uint32_t DnsQuery_A(const char *name, uint16_t type, uint32_t options, uint32_t 
 		block += strlen(block) + 1;
 		block = (char *)(((uintptr_t)block + 7) & ~(uintptr_t)7);
 		if(prev == NULL)
-			*ppResults = (uint32_t)(uintptr_t)r;
+			*ppResults = r;
 		else
 			prev->pNext = r;
 		prev = r;
 	}
 	free(hits);
 	return 0;
+}
+
+void DnsRecordListFree(DNS_RECORD *list, int freeType)
+{
+	free(list);
 }

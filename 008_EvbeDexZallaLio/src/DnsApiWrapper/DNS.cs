@@ -11,7 +11,9 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 	public class DNS
 	{
 		[DllImport("dnsapi.dll", EntryPoint="DnsQuery_A")]
-		private static extern UInt32 DnsQuery( [MarshalAs(UnmanagedType.LPStr)] string lpstrName, [MarshalAs(UnmanagedType.U2)] UInt16 wType, [MarshalAs(UnmanagedType.U4)] UInt32 fOptions, [MarshalAs(UnmanagedType.U4)] UInt32 t1, ref UInt32 prr, [MarshalAs(UnmanagedType.U4)] UInt32 t3);
+		private static extern UInt32 DnsQuery( [MarshalAs(UnmanagedType.LPStr)] string lpstrName, [MarshalAs(UnmanagedType.U2)] UInt16 wType, [MarshalAs(UnmanagedType.U4)] UInt32 fOptions, [MarshalAs(UnmanagedType.U4)] UInt32 t1, ref IntPtr prr, [MarshalAs(UnmanagedType.U4)] UInt32 t3);
+		[DllImport("dnsapi.dll")]
+		private static extern void DnsRecordListFree(IntPtr pRecordList, int FreeType);
 
 		public ArrayList	LookupAll( string strDomain)
 		{
@@ -37,7 +39,7 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 		{
 			DNS_RECORD	dnsRecord;
 			DNS_WRAPPER dnsWRecord;
-			UInt32		queryResult = 0;
+			IntPtr		queryResult = IntPtr.Zero;
 			UInt32		options = 0;
 			object		Data = new object();
 			ArrayList	WrapArr = new ArrayList();
@@ -45,20 +47,21 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 			try 
 			{
 				// A return of zero means success; queryResult then holds the address of the first
-				// record in an unmanaged linked list.
+				// record in an unmanaged linked list, freed once it has been copied.
 				if( DnsQuery(strDomain,dnstype,querytype,options,ref queryResult,0) == (UInt32)0) 
 				{
-					IntPtr p = new IntPtr((long)queryResult);
+					IntPtr p = queryResult;
 					// Walks the list by pNext until it reaches a null pointer.
 					do {
 						dnsRecord = (DNS_RECORD)Marshal.PtrToStructure(p,typeof(DNS_RECORD));
-						GetData(p.ToInt32(),ref dnsRecord,ref Data);
+						GetData(p.ToInt64(),ref dnsRecord,ref Data);
 						dnsWRecord = new DNS_WRAPPER();
 						dnsWRecord.dnsType = dnsRecord.wType;
 						dnsWRecord.dnsData = Data;
 						WrapArr.Add(dnsWRecord);
 						p = dnsRecord.pNext;	
-					}while(p.ToInt32() != 0);
+					}while(p != IntPtr.Zero);
+					DnsRecordListFree(queryResult, 1);
 				}			
 			} 
 			catch{} 
@@ -69,7 +72,7 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 		/// The typed data for a record sits directly after the fixed DNS_RECORD header, so the
 		/// header size is added to the record address.
 		/// </summary>
-		private void GetData(int ptr, ref DNS_RECORD dnsrec, ref object Data) 
+		private void GetData(long ptr, ref DNS_RECORD dnsrec, ref object Data) 
 		{
 			ptr += Marshal.SizeOf(dnsrec);
 			switch ( dnsrec.wType) 

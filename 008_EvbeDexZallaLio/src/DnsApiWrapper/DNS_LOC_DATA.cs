@@ -12,6 +12,7 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
         public UInt16 wVersion;
         public UInt16 wSize;
         public UInt16 wHorPrec;
+        public UInt16 wVerPrec;
         public UInt32 dwLatitude;
         public UInt32 dwLongitude;
         public UInt32 dwAltitude;

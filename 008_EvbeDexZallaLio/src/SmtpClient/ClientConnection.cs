@@ -50,6 +50,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 				isConnected = false;
 				if(errorEvent != null)
 					errorEvent(exc.Message);
+				throw;
 			}
 		}
 

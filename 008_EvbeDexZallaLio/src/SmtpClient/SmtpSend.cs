@@ -175,9 +175,8 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			}
 			else
 			{
-				// Removing LF and splitting on CR turns CRLF-ended text into lines; text with
-				// LF-only endings becomes a single line.
-				string[] emailLines = emailText.Replace("\n","").Split('\r');
+				// Splitting on CRLF, LF or CR turns the text into lines, whichever line ends it uses.
+				string[] emailLines = emailText.Split(new string[] {"\r\n", "\n", "\r"}, StringSplitOptions.None);
 				for(int i = SkipReturnPath(emailLines); i < emailLines.Length; i++)
 				{
 					if(emailLines[i].StartsWith("."))

@@ -20,7 +20,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			this.emailAddress = emailAddress.Replace("<","").Replace(">","").Replace("\r","").Replace("\n","").Trim();
 			domainParts = this.emailAddress.Split('@');
 			// Any postmaster address counts as valid without contacting a server.
-			if(domainParts.Length != 2)
+			if(domainParts.Length != 2 && this.emailAddress.ToUpper() != "POSTMASTER")
 				return false;
 			else if(emailAddress.ToUpper() == "POSTMASTER" || domainParts[0].ToUpper() == "POSTMASTER")
 				return true;
