@@ -52,6 +52,19 @@ namespace EvbeDex.ZallaLio.Tests
 			message.mainPart.encoding = "quoted-printable";
 			message.mainPart.text = "caf=E9 =\r\nna=EFve=";
 			Assert.Equal("caf\u00e9 na\u00efve", message.GetPlainText());
+
+			// A bare-LF soft break is removed; a '=' without two hex digits after it stays as text.
+			message.mainPart.text = "caf=E9 =\nna=EFve =ZZ=3D";
+			Assert.Equal("caf\u00e9 na\u00efve =ZZ=", message.GetPlainText());
+		}
+
+		[Fact]
+		public void NullOnTheLeftComparesUnequal()
+		{
+			Assert.False((Folder)null == new Folder("Inbox", 1, 0));
+			Assert.False((MessageInfo)null == new MessageInfo(1, 1));
+			Assert.True((SecurityFlagsData)null != new SecurityFlagsData());
+			Assert.False(new Folder("Inbox", 1, 0).Equals("Inbox"));
 		}
 	}
 }

@@ -412,14 +412,14 @@ namespace EvbeDex.ZallaLio.Remoting {
 		}
 
 		/// <summary>
-		/// Soft line breaks are removed first so that "=\r\n" is not read as a hex escape. After
-		/// that, each '=' takes the next two characters as a hex byte. Text between escapes is
-		/// written with Encoding.Default. For example, "A=3DB" gives the bytes 0x41, 0x3D, 0x42.
-		/// A '=' ending the text is a soft line break too; a '=' with one character after it is
-		/// kept as text.
+		/// Soft line breaks, "=\r\n" or "=\n", are removed first so that they are not read as hex
+		/// escapes. After that, each '=' takes the next two characters as a hex byte. Text between
+		/// escapes is written with Encoding.Default. For example, "A=3DB" gives the bytes 0x41, 0x3D,
+		/// 0x42. A '=' ending the text is a soft line break too; a '=' not followed by two hex digits
+		/// is kept as text.
 		/// </summary>
 		private static byte[] GetBytesFromQP(string text, string charset){
-			text = text.Replace("=\r\n", string.Empty);
+			text = text.Replace("=\r\n", string.Empty).Replace("=\n", string.Empty);
 			if(text.EndsWith("="))
 				text = text.Substring(0, text.Length - 1);
 			System.IO.MemoryStream mem = new MemoryStream();
@@ -428,7 +428,7 @@ namespace EvbeDex.ZallaLio.Remoting {
 			int len = 0;
 			for(int i = 0; i < text.Length; i++){
 				//Find beginning of Quoted-Printable sequence
-				if(text[i] == '=' && i + 2 < text.Length){
+				if(text[i] == '=' && i + 2 < text.Length && Uri.IsHexDigit(text[i + 1]) && Uri.IsHexDigit(text[i + 2])){
 					//The house keeping as to where we were before we found this Quoted-Printable sequence
 					len = i - origPtr;
 					if(len >= 0){

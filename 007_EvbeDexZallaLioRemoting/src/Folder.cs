@@ -83,7 +83,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		public override bool Equals(System.Object obj)
 		{
 			// If parameter is null return false.
-			Folder	fObj = (Folder)obj;
+			Folder	fObj = obj as Folder;
 
 			if ((Folder)fObj == (Folder)null)	return false;
 
@@ -109,7 +109,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 
 			if((object)rhs == (object)lhs)		return true;
-			if((object)rhs == null)				return false;
+			if((object)rhs == null || (object)lhs == null)				return false;
 
 			// Unlike Equals, this ignores TotalMessages and UnRead, so == and Equals can disagree
 			// for the same pair.

@@ -120,8 +120,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			// The cast throws InvalidCastException when obj is not a MessageInfo.
-			MessageInfo mObj = (MessageInfo)obj;
+			// An object of another type becomes null and so is not equal.
+			MessageInfo mObj = obj as MessageInfo;
 
 			if(mObj == (MessageInfo)null) return false;
 
@@ -150,9 +150,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 			// Casting to object avoids calling this operator again; it also makes two nulls equal.
 			if((object)rhs == (object)lhs)return true;
-			// A null lhs with a non-null rhs reaches the field comparison below and throws
-			// NullReferenceException.
-			if((object)rhs == null)return false;
+			if((object)rhs == null || (object)lhs == null)return false;
 
 			if( lhs.UidValidityValue == rhs.UidValidityValue && lhs.Uid == rhs.Uid && rhs.subject == lhs.subject && rhs.from == lhs.from &&
 				rhs.dateSent == lhs.dateSent && rhs.internalDate == lhs.internalDate &&

@@ -43,7 +43,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public override bool Equals(object obj)
 		{
-			SecurityFlagsData sfObj = (SecurityFlagsData)obj;
+			SecurityFlagsData sfObj = obj as SecurityFlagsData;
 
 			// This == call goes through the overloaded operator, which handles a null right side
 			// without recursion.
@@ -68,7 +68,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 
 			if((object)rhs == (object)lhs)return true;
-			if((object)rhs == null)return false;
+			if((object)rhs == null || (object)lhs == null)return false;
 
 			if(	lhs.isDomainAdmin == rhs.isDomainAdmin &&
 				lhs.isSystemAdmin == rhs.isSystemAdmin)
