@@ -148,16 +148,19 @@ namespace EvbeDex.ZallaLio.MailStore
             block.timeOut = timeOut;
 
             string hashKey = block.GetHashKey();
-            if(!temporaryBlockedIPHash.Contains(hashKey))
+            lock(temporaryBlockedIPHash.SyncRoot)
             {
-                temporaryBlockedIPHash.Add(hashKey, block);
-
-                // Expired entries are also removed one at a time when Check sees them. This
-                // periodic sweep catches addresses that never connect again.
-                if(++cleanTempBlockHashCounter > 1000)
+                if(!temporaryBlockedIPHash.Contains(hashKey))
                 {
-                    CleanTemporaryHash();
-                    cleanTempBlockHashCounter = 0;
+                    temporaryBlockedIPHash.Add(hashKey, block);
+
+                    // Expired entries are also removed one at a time when Check sees them. This
+                    // periodic sweep catches addresses that never connect again.
+                    if(++cleanTempBlockHashCounter > 1000)
+                    {
+                        CleanTemporaryHash();
+                        cleanTempBlockHashCounter = 0;
+                    }
                 }
             }
         }
@@ -166,8 +169,11 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             string hashKey = Block.GetHashKey(ip);
 
-            if(temporaryBlockedIPHash.Contains(hashKey))
-                temporaryBlockedIPHash.Remove(ip);
+            lock(temporaryBlockedIPHash.SyncRoot)
+            {
+                if(temporaryBlockedIPHash.Contains(hashKey))
+                    temporaryBlockedIPHash.Remove(ip);
+            }
         }
 
         /// <summary>
@@ -177,14 +183,17 @@ namespace EvbeDex.ZallaLio.MailStore
         public void CleanTemporaryHash()
         {
             ArrayList removableIPArr = new ArrayList();
-            foreach(TemporaryBlock block in temporaryBlockedIPHash.Values)
+            lock(temporaryBlockedIPHash.SyncRoot)
             {
-                if(block.timeOut < DateTime.Now)
-                    removableIPArr.Add(block);
-            }
+                foreach(TemporaryBlock block in temporaryBlockedIPHash.Values)
+                {
+                    if(block.timeOut < DateTime.Now)
+                        removableIPArr.Add(block);
+                }
 
-            foreach(TemporaryBlock block in removableIPArr)
-                temporaryBlockedIPHash.Remove(block.GetHashKey());
+                foreach(TemporaryBlock block in removableIPArr)
+                    temporaryBlockedIPHash.Remove(block.GetHashKey());
+            }
         }
 
         /// <summary>

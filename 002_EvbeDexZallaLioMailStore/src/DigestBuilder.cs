@@ -112,6 +112,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			StreamWriter sw = null;
 			int lineCount = 0;
 			MimePart[] parts = null;
+			bool messageWritten = false;
 
 			using (sw = new StreamWriter(filePath, false, System.Text.Encoding.Default))
 			{
@@ -142,13 +143,14 @@ namespace EvbeDex.ZallaLio.MailStore
 					// summary part written for it.
 					if (parts.Length == 0)
 						continue;
-					// The separator goes between messages only, never before the first; a skipped
-					// first message still leaves i above zero for the next one.
-					if ((i > 0) && (separator.Length > 0))
+					// The separator goes between written messages only, never before the first one
+					// written.
+					if (messageWritten && (separator.Length > 0))
 					{
 						sw.Write("\r\n--{0}\r\nContent-Type: text/plain; charset=\"us-ascii\"\r\nContent-Transfer-Encoding: 7bit\r\n\r\n", Boundary);
 						sw.Write(String.Format("{0}\r\n", separator));
 					}
+					messageWritten = true;
 					sw.Write("\r\n--{0}\r\nContent-Type: text/plain; charset=\"us-ascii\"\r\nContent-Transfer-Encoding: 7bit\r\n\r\n", Boundary);
 					sw.Write(String.Format("From: {0}\r\nDate: {1}\r\nSubject: {2}\r\n",
 						messages[i].Header["from"], messages[i].Header["date"], messages[i].Header["subject"]));

@@ -66,7 +66,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 if (!allUsersLoaded)
                     LoadAllUsers();
-                return (ArrayList)((ArrayList)usersArr).Clone();
+                lock (usersArr.SyncRoot)
+                    return (ArrayList)((ArrayList)usersArr).Clone();
             }
         }
 
@@ -164,11 +165,12 @@ namespace EvbeDex.ZallaLio.MailStore
                     mailboxManagerInfoList.Add(new MailboxManagerInfo(mailboxAddress, mailboxSize));
                     tempsize += mailboxSize;
                 }
+
+                // The domain size is replaced by the recomputed sum on every call, so a stale value
+                // does not build up over time. The file is rewritten on every update.
+                size = tempsize;
             }
 
-            // The domain size is replaced by the recomputed sum on every call, so a stale value
-            // does not build up over time. The file is rewritten on every update.
-            size = tempsize;
             SaveConfig();
         }
         
@@ -624,7 +626,8 @@ namespace EvbeDex.ZallaLio.MailStore
                     ds.Address.AddAddressRow(newRow);
                     DataManager.Save(ds, directory);
 
-                    usersArr.Add(newUser);
+                    lock (usersArr.SyncRoot)
+                        usersArr.Add(newUser);
                     usersHash.Add(newUser.GetHashKey(), newUser);
 
 
@@ -662,12 +665,15 @@ namespace EvbeDex.ZallaLio.MailStore
                 // matches.
                 usersHash.Remove(User.GetHashKey(userName));
 
-                for (int i = 0; i < usersArr.Count; i++)
+                lock (usersArr.SyncRoot)
                 {
-                    if (userName.ToUpper() == ((User)usersArr[i]).UserName.ToUpper())
+                    for (int i = 0; i < usersArr.Count; i++)
                     {
-                        usersArr.RemoveAt(i);
-                        break;
+                        if (userName.ToUpper() == ((User)usersArr[i]).UserName.ToUpper())
+                        {
+                            usersArr.RemoveAt(i);
+                            break;
+                        }
                     }
                 }
 

@@ -66,6 +66,10 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// </summary>
 		private static Mailman mailman = null;
 		/// <summary>
+		/// Lock for creating the static Mailman object.
+		/// </summary>
+		private static object getLockObj = new object();
+		/// <summary>
 		/// Cache housekeeping counter.  When it's time for clean check it tests the quantity of stored objects.
 		/// </summary>
 		private int cacheCounter = 10;
@@ -641,6 +645,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			User u = null;
 			Domain d = null;
 			Alias a = null;
+			List l = null;
 
 			recipientAddress = StripEmail(recipientAddress);
 
@@ -650,9 +655,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (settings.relay)
 				return true;
 
-			// Lists and command addresses are not checked here, so only users and aliases of a
-			// hosted domain are accepted when relaying is off.
-			if(GetUser(recipientAddress, out u))
+			// Users, lists and list command addresses are served as mailboxes, so each is accepted
+			// when relaying is off, as are the aliases of a hosted domain below.
+			if(GetUser(recipientAddress, out u) || GetList(recipientAddress, out l) || IsCommandAddress(recipientAddress))
 				return true;
 
 			if (emailParts.Length == 2 && GetDomain(emailParts[1], out d))
@@ -1611,10 +1616,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>THE mailman object</returns>
 		public static Mailman Get()
 		{
-			// The singleton is created on first call without a lock, so two threads calling this
-			// at the same time can each build an instance.
-			if (mailman == null)
-				mailman = new Mailman();
+			// The singleton is created on first call under a lock, so two threads calling this
+			// at the same time get the same instance.
+			lock (getLockObj)
+			{
+				if (mailman == null)
+					mailman = new Mailman();
+			}
 
 			return mailman;
 		}

@@ -492,52 +492,64 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public void MessageReceived(int size)
 		{
-			// The counters hold only the current hour's totals because each write overwrites that
-			// hour's slot. Crossing into a new hour must start them from zero.
-			if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
-				lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
-				traffic.Reset();
+			lock (statLockObj)
+			{
+				// The counters hold only the current hour's totals because each write overwrites that
+				// hour's slot. Crossing into a new hour must start them from zero.
+				if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
+					lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
+					traffic.Reset();
 
-			traffic.bytesReceived += size;
-			traffic.messagesReceived += 1;
+				traffic.bytesReceived += size;
+				traffic.messagesReceived += 1;
 
-			WriteReceived();
+				WriteReceived();
+			}
 		}
 
 		public void MessagesReceived(long bytesReceived, int messagesReceived)
 		{
-			if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
-				lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
-				traffic.Reset();
+			lock (statLockObj)
+			{
+				if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
+					lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
+					traffic.Reset();
 
-			traffic.bytesReceived += bytesReceived;
-			traffic.messagesReceived += messagesReceived;
+				traffic.bytesReceived += bytesReceived;
+				traffic.messagesReceived += messagesReceived;
 
-			WriteReceived();
+				WriteReceived();
+			}
 		}
 
 		public void MessageSent(int size)
 		{
-			if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
-				lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
-				traffic.Reset();
+			lock (statLockObj)
+			{
+				if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
+					lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
+					traffic.Reset();
 
-			traffic.bytesSent += size;
-			traffic.messagesSent += 1;
+				traffic.bytesSent += size;
+				traffic.messagesSent += 1;
 
-			WriteSent();
+				WriteSent();
+			}
 		}
 
 		public void MessagesSent(long bytesSent, int messagesSent)
 		{
-			if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
-				lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
-				traffic.Reset();
+			lock (statLockObj)
+			{
+				if (lastWriteDate.Hour != DateTime.Now.Hour || lastWriteDate.Day != DateTime.Now.Day ||
+					lastWriteDate.Month != DateTime.Now.Month || lastWriteDate.Year != DateTime.Now.Year)
+					traffic.Reset();
 
-			traffic.bytesSent += bytesSent;
-			traffic.messagesSent += messagesSent;
+				traffic.bytesSent += bytesSent;
+				traffic.messagesSent += messagesSent;
 
-			WriteSent();
+				WriteSent();
+			}
 		}
 
 		public void WriteTest()
@@ -557,44 +569,53 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			FileStream statFile = null;
 			BinaryWriter binWriter = null;
+			// The test month's offsets come from its own header; the live header is put back
+			// afterwards, since making the file replaces it.
+			StatHeader liveHeader = currentHeader;
 
-			// make sure the file exists
-			if (!File.Exists(filePath) && !CreateNewStatFile(filePath))
-				throw new Exception("Failed to create stat file '" + filePath + "'");
-
-			try
+			lock (statLockObj)
 			{
-				statFile = File.OpenWrite(filePath);
-				binWriter = new BinaryWriter(statFile);
-
-				while (testDate.Month == 2)
+				try
 				{
-					position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.BytesReceived);
-					binWriter.Seek(position, SeekOrigin.Begin);
-					binWriter.Write((long)1000);
+					// make sure the file exists, with a block for each default type
+					if (!File.Exists(filePath) && !CreateNewStatFile(filePath, defaultTypes))
+						throw new Exception("Failed to create stat file '" + filePath + "'");
 
-					position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.BytesSent);
-					binWriter.Seek(position, SeekOrigin.Begin);
-					binWriter.Write((long)500);
+					testHeader.Load(filePath);
+					currentHeader = testHeader;
+					statFile = File.OpenWrite(filePath);
+					binWriter = new BinaryWriter(statFile);
 
-					position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.MessagesReceived);
-					binWriter.Seek(position, SeekOrigin.Begin);
-					binWriter.Write((long)testDate.Day);
+					while (testDate.Month == 2)
+					{
+						position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.BytesReceived);
+						binWriter.Seek(position, SeekOrigin.Begin);
+						binWriter.Write((long)1000);
 
-					position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.MessagesSent);
-					binWriter.Seek(position, SeekOrigin.Begin);
-					// Writes 29 minus the day, which gives 0 on February 29.
-					binWriter.Write((long)(29 - testDate.Day));
+						position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.BytesSent);
+						binWriter.Seek(position, SeekOrigin.Begin);
+						binWriter.Write((long)500);
 
-					testDate = testDate.AddHours(1);
+						position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.MessagesReceived);
+						binWriter.Seek(position, SeekOrigin.Begin);
+						binWriter.Write((long)testDate.Day);
+
+						position = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.MessagesSent);
+						binWriter.Seek(position, SeekOrigin.Begin);
+						// Writes 29 minus the day, which gives 0 on February 29.
+						binWriter.Write((long)(29 - testDate.Day));
+
+						testDate = testDate.AddHours(1);
+					}
 				}
-			}
-			finally
-			{
-				if (binWriter != null)
-					binWriter.Close();
-				else if (statFile != null)
-					statFile.Close();
+				finally
+				{
+					if (binWriter != null)
+						binWriter.Close();
+					else if (statFile != null)
+						statFile.Close();
+					currentHeader = liveHeader;
+				}
 			}
 		}
 
@@ -655,6 +676,10 @@ namespace EvbeDex.ZallaLio.MailStore
 			DateTime now = DateTime.Now;
 			lastWriteDate = now;
 			string filePath = GetFilePath(now);
+			// A new month's file is made first, since making it empties the header the offsets
+			// below are looked up in.
+			if (!File.Exists(filePath) && !CreateNewStatFile(filePath))
+				throw new Exception("Failed to create stat file '" + filePath + "'");
 			int bytesReceivedPos = GetFilePosition(now.Day, now.Hour, StatisticDataType.BytesReceived);
 			int messagesReceivedPos = GetFilePosition(now.Day, now.Hour, StatisticDataType.MessagesReceived);
 			FileStream statFile = null;
@@ -674,11 +699,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			lock (statLockObj)
 			{
-
-				// make sure the file exists
-				if (!File.Exists(filePath) && !CreateNewStatFile(filePath))
-					throw new Exception("Failed to create stat file '" + filePath + "'");
-
 				try
 				{
 					statFile = File.OpenWrite(filePath);
@@ -704,6 +724,10 @@ namespace EvbeDex.ZallaLio.MailStore
 			DateTime now = DateTime.Now;
 			lastWriteDate = now;
 			string filePath = GetFilePath(now);
+			// A new month's file is made first, since making it empties the header the offsets
+			// below are looked up in.
+			if (!File.Exists(filePath) && !CreateNewStatFile(filePath))
+				throw new Exception("Failed to create stat file '" + filePath + "'");
 			int bytesSentPos = GetFilePosition(now.Day, now.Hour, StatisticDataType.BytesSent);
 			int messagesSentPos = GetFilePosition(now.Day, now.Hour, StatisticDataType.MessagesSent);
 			FileStream statFile = null;
@@ -721,10 +745,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			lock (statLockObj)
 			{
-				// make sure the file exists
-				if (!File.Exists(filePath) && !CreateNewStatFile(filePath))
-					throw new Exception("Failed to create stat file '" + filePath + "'");
-
 				try
 				{
 					statFile = File.OpenWrite(filePath);

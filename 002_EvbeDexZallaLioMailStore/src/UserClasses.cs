@@ -43,23 +43,31 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		/// <summary>
 		/// Q-encodes the subject only when it has a character above 127. A plain ASCII subject is
-		/// returned unchanged.
+		/// returned unchanged. The charset is ISO-8859-1, or UTF-8 when a character is above 255.
 		/// </summary>
 		public string Get7bitSubject()
 		{
 			System.Text.StringBuilder result = new System.Text.StringBuilder(subject.Length * 3);
 			bool isExtended = false;
+			System.Text.Encoding charset = System.Text.Encoding.GetEncoding(28591);
+
+			for (int ix = 0; ix < subject.Length; ix++)
+				if (subject[ix] > 255)
+					charset = System.Text.Encoding.UTF8;
 
 			for (int ix = 0; ix < subject.Length; ix++)
 			{
-				if (subject[ix] == '=' || subject[ix] == '_')
+				if (subject[ix] == '=' || subject[ix] == '_' || subject[ix] == '?')
 					result.AppendFormat("={0:X2}", (int)subject[ix]);
 				else if (subject[ix] > 127)
 				{
 					isExtended = true;
-					// Characters above 255 give more than two hex digits and cannot be written in
-					// ISO-8859-1.
-					result.AppendFormat("={0:X2}", (int)subject[ix]);
+					// Each byte of the character in the charset is written, and a surrogate pair
+					// is taken whole.
+					int length = char.IsSurrogatePair(subject, ix) ? 2 : 1;
+					foreach (byte b in charset.GetBytes(subject.Substring(ix, length)))
+						result.AppendFormat("={0:X2}", b);
+					ix += length - 1;
 				}
 				else if (subject[ix] == ' ')
 					result.Append('_');
@@ -68,7 +76,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			if (isExtended)
-				return String.Format("=?ISO-8859-1?Q?{0}?=", result.ToString());
+				return String.Format("=?{0}?Q?{1}?=", charset.WebName.ToUpper(), result.ToString());
 			else
 				return this.subject;
 		}
