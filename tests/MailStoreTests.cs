@@ -138,6 +138,12 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.Equal("Away", user.Settings.autoResponder.subject);
 			Assert.Equal(AutoResponseRestrictionOptions.None, user.Settings.autoResponder.restriction);
 			Assert.Equal(MessageSortingOptions.Subject, user.Settings.sortBy);
+			// The auto-response subject is Q-encoded byte by byte in a charset that holds it.
+			AutoResponder responder = new AutoResponder();
+			responder.subject = "Caf\u00e9 ok?";
+			Assert.Equal("=?ISO-8859-1?Q?Caf=E9_ok=3F?=", responder.Get7bitSubject());
+			responder.subject = "Price 5\u20ac";
+			Assert.Equal("=?UTF-8?Q?Price_5=E2=82=AC?=", responder.Get7bitSubject());
 			Assert.True(File.Exists(Path.Combine(user.MailboxPath, "root.cfg")));
 
 			Alias alias;
@@ -148,6 +154,11 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.True(mailman.GetList(name, "news", out list));
 			Assert.Equal("bob@" + name, list.moderator);
 			Assert.Equal("Store news", list.description);
+			// With relaying off, the list and the list command address are taken as recipients.
+			Assert.False(mailman.settings.relay);
+			Assert.True(mailman.ValidateRecipient("<News@" + name + ">", false));
+			Assert.True(mailman.ValidateRecipient(reloaded.settings.listCommandAddress + "@" + name, false));
+			Assert.False(mailman.ValidateRecipient("nobody@" + name, false));
 
 			Assert.Single(DataManager.GetDomainsData().Alias.Select("name = 'alias-storetest.local' and domain = 'storetest.local'"));
 			Assert.True(mailman.GetDomain("alias-" + name, out reloaded));
@@ -290,6 +301,23 @@ namespace EvbeDex.ZallaLio.Tests
 			StatData carl = StatReader.ReadRange(Path.Combine(domain.Path, "Stats\\carl"), start, DateTime.Now);
 			Assert.Equal(1200, carl.bytesReceived);
 			Assert.Equal(300, carl.bytesSent);
+
+			// A month file that is not there yet (as at the start of a month) is made with the counts.
+			string dir = Path.Combine(domain.Path, "Stats\\month");
+			StatWriter writer = new StatWriter(dir);
+			writer.MessagesReceived(70, 1);
+			File.Delete(Directory.GetFiles(dir)[0]);
+			writer.MessagesReceived(30, 1);
+			writer.MessagesSent(20, 1);
+			// The test month's file is made with its own layout and leaves the current file alone.
+			writer.WriteTest();
+			writer.MessagesSent(5, 1);
+			StatData month = StatReader.ReadRange(dir, start, DateTime.Now);
+			Assert.Equal(writer.Traffic.bytesReceived, month.bytesReceived);
+			Assert.Equal(writer.Traffic.messagesReceived, month.messagesReceived);
+			Assert.Equal(25, month.bytesSent);
+			Assert.Equal(2, month.messagesSent);
+			Assert.Equal(1000, StatReader.ReadRange(dir, new DateTime(2003, 2, 3, 4, 0, 0), new DateTime(2003, 2, 3, 4, 0, 0)).bytesReceived);
 		}
 
 		[Fact]
