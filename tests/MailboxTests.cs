@@ -113,13 +113,17 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.True(mm.DeleteMailbox("Workshop", out reason));
 			Assert.False(mm.DeleteMailbox("Workshop", out reason));
 
-			// CreateMailbox subscribes; "Work" stays subscribed after the rename although no
-			// folder has that name any more.
-			Assert.True(mm.Unsubscribe("Work", out reason));
+			// CreateMailbox subscribes, and the rename takes the subscriptions along.
 			Assert.False(mm.Unsubscribe("Work", out reason));
+			Assert.True(mm.Unsubscribe("Jobs", out reason));
+			Assert.False(mm.Unsubscribe("Jobs", out reason));
 			Assert.False(mm.Subscribe("Nothing", out reason));
 			Assert.True(mm.Subscribe("Jobs", out reason));
 			Assert.False(mm.Subscribe("JOBS", out reason));
+			// '/' and '\\' both separate levels.
+			Assert.False(mm.Subscribe("Jobs/Sub", out reason));
+			Assert.True(mm.Unsubscribe("Jobs/Sub", out reason));
+			Assert.True(mm.Subscribe("Jobs/Sub", out reason));
 
 			MailboxManager loaded = Reload(mm);
 			string[] names = new string[loaded.MailboxNames.Count];
@@ -127,12 +131,23 @@ namespace EvbeDex.ZallaLio.Tests
 				names[i] = loaded.MailboxNames[i].ToString();
 			Array.Sort(names);
 			Assert.Equal(new[] { "Inbox", "Jobs", "Jobs\\Sub" }, names);
-			Assert.Equal(new[] { "Work\\Sub", "Jobs" }, (string[])loaded.SubscribedList.ToArray(typeof(string)));
+			Assert.Equal(new[] { "Jobs", "Jobs\\Sub" }, (string[])loaded.SubscribedList.ToArray(typeof(string)));
 			Mailbox sub = loaded.GetMailbox("Jobs/Sub");
 			Assert.Equal(1, sub.MessageArr.Count);
 			Assert.Equal("sub", sub.GetMessage(1).Header["subject"]);
 			Assert.Equal(size, Listed(loaded, "Jobs\\Sub").size);
 			Assert.Equal(0, loaded.GetMailbox("Jobs").MessageArr.Count);
+
+			// The static pair reads back the non-ASCII names it writes.
+			string dir = Path.Combine(Path.GetTempPath(), "rootcfg_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			MailboxManager.Serialize(dir, new[] { new MailboxInfo("Caf\u00e9/\u00dcber", 5) }, new[] { "Caf\u00e9" });
+			MailboxInfo[] infos;
+			string[] subscribed;
+			MailboxManager.Deserialize(dir, out infos, out subscribed);
+			Assert.Equal("Caf\u00e9\\\u00dcber", infos[0].name);
+			Assert.Equal(new[] { "Caf\u00e9" }, subscribed);
+			Directory.Delete(dir, true);
 		}
 
 		[Fact]
@@ -202,6 +217,11 @@ namespace EvbeDex.ZallaLio.Tests
 			Assert.False(mm.GetMailbox("Archive").NoSelect);
 			long size = Deliver(mm, "Archive", "one") + Deliver(mm, "Archive", "two");
 			string dir = Path.GetDirectoryName(mm.GetMailbox("Archive").GetMessage(1).FilePath);
+			// Created again over an index that still holds messages, the folder keeps them.
+			Mailbox again;
+			Assert.True(Mailbox.Create(dir, "Archive", out again));
+			Assert.Equal(validity, again.UidValidityValue);
+			Assert.Equal("two", again.GetMessage(2).Header["subject"]);
 			File.Delete(Path.Combine(dir, "mailbox.cfg"));
 
 			MailboxManager loaded = Reload(mm);

@@ -306,7 +306,7 @@ namespace EvbeDex.ZallaLio.Tests
 			using (Client client = ImapLogin())
 			{
 				client.Imap("EXAMINE INBOX");
-				string reply = client.Imap("FETCH " + n + " (FLAGS ENVELOPE BODYSTRUCTURE INTERNALDATE)");
+				string reply = client.Imap("FETCH " + n + " (FLAGS ENVELOPE BODYSTRUCTURE INTERNALDATE BODY)");
 				Assert.Matches(@"FLAGS \([^)]*\)", reply);
 				Assert.Contains("ENVELOPE (\"", reply);
 				Assert.Contains("\"" + setup.Multi + "\" ((\"Sender\" NIL \"sender\" \"outside.example\"))", reply);
@@ -314,6 +314,8 @@ namespace EvbeDex.ZallaLio.Tests
 				Assert.Contains("BODYSTRUCTURE ((\"text\" \"plain\" (\"charset\" \"iso-8859-1\") NIL NIL \"7bit\" 10 1 NIL NIL NIL)" +
 					"(\"application\" \"octet-stream\" (\"name\" \"a.bin\") NIL NIL \"base64\" 4 NIL NIL NIL)", reply);
 				Assert.Contains(" \"mixed\" (\"boundary\" \"b1\") NIL NIL)", reply);
+				Assert.Contains(" BODY ((\"text\" \"plain\" (\"charset\" \"iso-8859-1\") NIL NIL \"7bit\" 10 1)" +
+					"(\"application\" \"octet-stream\" (\"name\" \"a.bin\") NIL NIL \"base64\" 4)(", reply);
 				Assert.Matches(@"INTERNALDATE ""\d{2}-[A-Z][a-z]{2}-\d{4} \d{2}:\d{2}:\d{2} [+-]\d{4}""", reply);
 
 				Assert.Contains(string.Format("BODY[] {{{0}}}\r\n{1})", text.Length, text), client.Imap("UID FETCH " + inbox.GetMessage(n).Uid + " BODY.PEEK[]"));
@@ -321,6 +323,9 @@ namespace EvbeDex.ZallaLio.Tests
 				reply = client.Imap("FETCH " + n + " (BODY[1] BODY[TEXT] RFC822.TEXT BODY[3.HEADER] BODY[3.TEXT])");
 				Assert.Contains("BODY[1] {10}\r\nfirst part BODY[TEXT] {" + body.Length + "}\r\n" + body + " RFC822.TEXT {" + body.Length + "}\r\n" + body +
 					" BODY[3.HEADER] {18}\r\nSubject: inner\r\n\r\n BODY[3.TEXT] {10}\r\ninner body)", reply);
+				reply = client.Imap("FETCH " + n + " (BODY[TEXT]<2.8> BODY[HEADER]<0.5> BODY[3.TEXT]<6.9>)");
+				Assert.Contains("BODY[TEXT]<2> {8}\r\n" + body.Substring(2, 8) + " BODY[HEADER]<0> {5}\r\n" + text.Substring(0, 5) +
+					" BODY[3.TEXT]<6> {4}\r\nbody)", reply);
 			}
 		}
 
@@ -356,6 +361,8 @@ namespace EvbeDex.ZallaLio.Tests
 				Assert.Contains("* SEARCH " + n + "\r\n", client.Imap("SEARCH SUBJECT \"" + setup.Plain + "\""));
 				Assert.Contains("* SEARCH " + message.Uid + "\r\n", client.Imap("UID SEARCH SUBJECT " + setup.Plain));
 				Assert.Contains("* SEARCH " + string.Join(" ", Enumerable.Range(1, inbox.MessageArr.Count)) + "\r\n", client.Imap("SEARCH ALL"));
+				Assert.Contains("* SEARCH " + n + "\r\n", client.Imap("SEARCH UID " + message.Uid));
+				Assert.Equal(new[] { "((A) B)", "C" }, ImapParser.ParseArgumentLine("((A) B) C"));
 				Assert.True(new OrKey(new HeaderKey("SUBJECT", "no such"), new HeaderKey("SUBJECT", setup.Plain)).Match(message));
 				Assert.False(new NotKey(new HeaderKey("SUBJECT", setup.Plain)).Match(message));
 
@@ -370,7 +377,7 @@ namespace EvbeDex.ZallaLio.Tests
 		[Fact]
 		public void ImapAppendsExpungesAndManagesFolders()
 		{
-			string first = "Subject: first\r\n\r\nfirst body\r\n", second = "Subject: second\r\n\r\nsecond body\r\n";
+			string first = "Subject: first\r\n\r\nfirst body\r\n", second = "Subject: second\r\nTo: a@x.example, B <b@x.example>\r\n\r\nsecond body\r\n";
 			using (Client client = ImapLogin())
 			{
 				Assert.Contains(" OK ", client.Imap("CREATE Work/Drafts"));
@@ -382,6 +389,7 @@ namespace EvbeDex.ZallaLio.Tests
 				client.Imap("STORE 1 +FLAGS.SILENT (\\Deleted)");
 				Assert.Contains("* 1 EXPUNGE\r\n", client.Imap("EXPUNGE"));
 				Assert.Contains("BODY[] {" + second.Length + "}\r\n" + second + ")", client.Imap("FETCH 1 BODY[]"));
+				Assert.Contains(" ((NIL NIL \"a\" \"x.example\")(\"B\" NIL \"b\" \"x.example\")) ", client.Imap("FETCH 1 ENVELOPE"));
 				client.Imap("CLOSE");
 
 				Assert.Contains(" OK ", client.Imap("RENAME Work/Drafts Work/Old"));

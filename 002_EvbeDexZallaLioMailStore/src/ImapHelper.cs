@@ -50,8 +50,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public static string WrapInLiteral(string text)
 		{
 			// An IMAP literal is "{length}" followed by CRLF and then the text. The length counts
-			// characters, which equals bytes only for single-byte text.
-			return String.Format("{{{0}}}\r\n{1}", text.Length, text);
+			// the bytes the text takes in Encoding.Default, the encoding it is sent in.
+			return String.Format("{{{0}}}\r\n{1}", Encoding.Default.GetByteCount(text), text);
 		}
 	}
 
@@ -368,14 +368,11 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (partItem.StartsWith(ImapKeywords.BODY))
 			{
 				BodySection bs = ImapParser.ParseBodySection(partItem);
-				string partValue;
 				switch (bs.sectionName)
 				{
 					case ImapKeywords.HEADER:
 						headerText = message.Header.ToString();
-						partValue = String.Format("{0} {{{1}}}\r\n", bs.responseItem, headerText.Length);
-						byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-						byteFeeder.Invoke(Encoding.Default.GetBytes(headerText));
+						FeedText(bs, headerText);
 						break;
 					case "HEADER.FIELDS":
 						sb = new StringBuilder();
@@ -389,11 +386,7 @@ namespace EvbeDex.ZallaLio.MailStore
 								sb.AppendFormat("{0}\r\n", field.ToString());
 						}
 						sb.Append("\r\n");
-						// The length is taken in characters before encoding, so non-ASCII header
-						// text can make the count differ from the bytes that are sent.
-						partValue = String.Format("{0} {{{1}}}\r\n", bs.responseItem, sb.Length);
-						byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-						byteFeeder.Invoke(Encoding.Default.GetBytes(sb.ToString()));
+						FeedText(bs, sb.ToString());
 						break;
 					case "HEADER.FIELDS.NOT":
 						sb = new StringBuilder();
@@ -411,20 +404,13 @@ namespace EvbeDex.ZallaLio.MailStore
 								sb.AppendFormat("{0}\r\n", field.ToString());
 						}
 						sb.Append("\r\n");
-						partValue = String.Format("{0} {{{1}}}\r\n", bs.responseItem, sb.Length);
-						byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-						byteFeeder.Invoke(Encoding.Default.GetBytes(sb.ToString()));
+						FeedText(bs, sb.ToString());
 						break;
 					case ImapKeywords.TEXT:
-						FeedFileRange(bs.responseItem, message.MainPart.BodyStartFilePosition, message.MainPart.BodySize);
+						FeedFileRange(bs, message.MainPart.BodyStartFilePosition, message.MainPart.BodySize);
 						break;
 					case ImapKeywords.MIME:
-						// The text is encoded first so the literal count matches the bytes
-						// actually sent.
-						byte[] byteArray = Encoding.Default.GetBytes(message.MainPart.Header.Text);
-						partValue = String.Format("{0} {{{1}}}\r\n", bs.responseItem, byteArray.Length);
-						byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-						byteFeeder.Invoke(byteArray);
+						FeedText(bs, message.MainPart.Header.Text);
 						break;
 					case "SUBSECTION":
 						this.ExtractSubSection(partItem, bs);
@@ -477,16 +463,11 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			if (getHeader)
-				GetMessagePartHeader(mimePart, bodySection.responseItem);
+				GetMessagePartHeader(mimePart, bodySection);
 			else if (getText)
-				GetMessagePartText(mimePart, bodySection.responseItem);
+				GetMessagePartText(mimePart, bodySection);
 			else if (getMimeHeader)
-			{
-				byte[] byteArray = Encoding.Default.GetBytes(mimePart.Header.Text);
-				partValue = String.Format("{0} {{{1}}}\r\n", bodySection.responseItem, byteArray.Length);
-				byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-				byteFeeder.Invoke(byteArray);
-			}
+				FeedText(bodySection, mimePart.Header.Text);
 			else
 			{
 				// A startOffset of -1 means no partial range was asked for, so counting begins at
@@ -522,20 +503,20 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// The header of the message a message/rfc822 part holds (its only child); any other part
 		/// gives its own header.
 		/// </summary>
-		private void GetMessagePartHeader(MimePart mimePart, string responseItem)
+		private void GetMessagePartHeader(MimePart mimePart, BodySection bodySection)
 		{
 			if (mimePart.Header.ContentType.Trim().ToLower() == "message" &&
 				mimePart.Header.ContentSubtype.Trim().ToLower() == "rfc822" && mimePart.Parts.Count > 0)
 				mimePart = mimePart.Parts[0];
-			FeedFileRange(responseItem, mimePart.HeaderStartFilePosition, mimePart.BodyStartFilePosition - mimePart.HeaderStartFilePosition);
+			FeedFileRange(bodySection, mimePart.HeaderStartFilePosition, mimePart.BodyStartFilePosition - mimePart.HeaderStartFilePosition);
 		}
 
-		private void GetMessagePartText(MimePart mimePart, string responseItem)
+		private void GetMessagePartText(MimePart mimePart, BodySection bodySection)
 		{
 			if (mimePart.Header.ContentType.Trim().ToLower() == "message" &&
 				mimePart.Header.ContentSubtype.Trim().ToLower() == "rfc822" && mimePart.Parts.Count > 0)
 				mimePart = mimePart.Parts[0];
-			FeedFileRange(responseItem, mimePart.BodyStartFilePosition, mimePart.BodySize);
+			FeedFileRange(bodySection, mimePart.BodyStartFilePosition, mimePart.BodySize);
 		}
 
 		/// <summary>
@@ -545,6 +526,32 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			byteFeeder.Invoke(Encoding.Default.GetBytes(String.Format("{0} {{{1}}}\r\n", responseItem, count)));
 			message.FeedMessagePart(new MessageByteFeederDelegate(ByteFeeder), start, count);
+		}
+
+		/// <summary>
+		/// Sends the bytes of the section from start, count long, that its &lt;offset.length&gt;
+		/// range selects, as the literal of its response item.
+		/// </summary>
+		private void FeedFileRange(BodySection bodySection, int start, int count)
+		{
+			// Clamped as ExtractSubSection clamps its range.
+			int offset = Math.Min(Math.Max(bodySection.startOffset, 0), count);
+			FeedFileRange(bodySection.responseItem, start + offset, Math.Max(Math.Min(bodySection.maxBytes, count - offset), 0));
+		}
+
+		/// <summary>
+		/// Sends text, encoded as it goes out so the literal counts bytes, cut to the section's
+		/// &lt;offset.length&gt; range, as the literal of its response item.
+		/// </summary>
+		private void FeedText(BodySection bodySection, string text)
+		{
+			byte[] bytes = Encoding.Default.GetBytes(text);
+			int offset = Math.Min(Math.Max(bodySection.startOffset, 0), bytes.Length);
+			int count = Math.Max(Math.Min(bodySection.maxBytes, bytes.Length - offset), 0);
+			byteFeeder.Invoke(Encoding.Default.GetBytes(String.Format("{0} {{{1}}}\r\n", bodySection.responseItem, count)));
+			byte[] range = new byte[count];
+			Array.Copy(bytes, offset, range, 0, count);
+			byteFeeder.Invoke(range);
 		}
 
 		private string GetBody(MimePart mimePart)
@@ -557,11 +564,14 @@ namespace EvbeDex.ZallaLio.MailStore
 				contentDescription = ImapKeywords.NIL;
 
 			// A multipart gives only its children and its subtype. BODY leaves out the extension
-			// data that BODYSTRUCTURE adds.
+			// data that BODYSTRUCTURE adds. The child lists run together with no space between
+			// them, as in "(...)(...) "mixed"".
 			if (contentType.ToUpper() == "\"MULTIPART\"") // Handle nested MIME parts
 			{
+				string children = "";
 				for (int i = 0; i < mimePart.Parts.Count; i++)
-					plb.AddItem(GetBody(mimePart.Parts[i]));
+					children += GetBody(mimePart.Parts[i]);
+				plb.AddItem(children);
 				plb.AddItem(contentSubtype);
 				return plb.ToString();
 			}
@@ -726,9 +736,13 @@ namespace EvbeDex.ZallaLio.MailStore
 				return ImapKeywords.NIL;
 			else
 			{
+				// The address structures run together with no space between them, as in
+				// "((...)(...))".
 				ParenthesizedListBuilder plb = new ParenthesizedListBuilder();
+				string addresses = "";
 				foreach (RFC2822Address partAddress in line.Addresses)
-					plb.AddItem(partAddress.ToParenthesizedList());
+					addresses += partAddress.ToParenthesizedList();
+				plb.AddItem(addresses);
 				plb.Close();
 				return plb.ToString();
 			}

@@ -70,36 +70,36 @@ namespace EvbeDex.ZallaLio.MailStore
 				// Anything unrecognised, including a dotted part number like 1.2.3, is split on
 				// '.' into the part path; an empty section yields no arguments.
 				bodySection.sectionArgs			= bodyItem.Length > 0 ? bodyItem.Split('.') : new string[]{};
-
-				// The range is read from the raw item, not from the bracket contents. With
-				// "<10.200>" startOffset becomes 10 and maxBytes 200; a range without exactly two
-				// numbers, or with non-numeric values, is ignored.
-				int startOffsetArgPos	= partItem.IndexOf("<");
-				if(startOffsetArgPos != -1 && partItem.EndsWith(">"))
-				{
-					// then this request comes with a start offset
-					string offsetArg		= partItem.Substring(startOffsetArgPos + 1, partItem.Length - startOffsetArgPos - 2);
-					string[] offsets		= offsetArg.Split('.');
-					if(offsets.Length == 2)
-					{
-						try
-						{
-							bodySection.startOffset	= Convert.ToInt32(offsets[0]);
-							bodySection.maxBytes	= Convert.ToInt32(offsets[1]);
-						}
-						catch{}
-					}
-				}
-				// The response name keeps only the text up to ']' and re-adds just the start
-				// offset, so "BODY[]<10.200>" is answered as "BODY[]<10>".
-				bodySection.responseItem 	= partItem.Substring(0, partItem.IndexOf("]") + 1);
-				// A startOffset of -1 here means no range was given; it is then reset to 0 so
-				// callers always read from a valid offset.
-				if(bodySection.startOffset != -1)
-					bodySection.responseItem	+= string.Format("<{0}>", bodySection.startOffset);
-				else
-					bodySection.startOffset	= 0;
 			}
+
+			// The range of any section is read from the raw item, not from the bracket contents.
+			// With "<10.200>" startOffset becomes 10 and maxBytes 200; a range without exactly two
+			// numbers, or with non-numeric values, is ignored.
+			int startOffsetArgPos	= partItem.IndexOf("<");
+			if(startOffsetArgPos != -1 && partItem.EndsWith(">"))
+			{
+				// then this request comes with a start offset
+				string offsetArg		= partItem.Substring(startOffsetArgPos + 1, partItem.Length - startOffsetArgPos - 2);
+				string[] offsets		= offsetArg.Split('.');
+				if(offsets.Length == 2)
+				{
+					try
+					{
+						bodySection.startOffset	= Convert.ToInt32(offsets[0]);
+						bodySection.maxBytes	= Convert.ToInt32(offsets[1]);
+					}
+					catch{}
+				}
+			}
+			// The response name keeps only the text up to ']' and re-adds just the start
+			// offset, so "BODY[]<10.200>" is answered as "BODY[]<10>".
+			bodySection.responseItem 	= partItem.Substring(0, partItem.IndexOf("]") + 1);
+			// A startOffset of -1 here means no range was given; it is then reset to 0 so
+			// callers always read from a valid offset.
+			if(bodySection.startOffset != -1)
+				bodySection.responseItem	+= string.Format("<{0}>", bodySection.startOffset);
+			else
+				bodySection.startOffset	= 0;
 
 			return bodySection;
 		}
@@ -180,7 +180,9 @@ namespace EvbeDex.ZallaLio.MailStore
 						}
 						else
 						{
-							parenthesis	= 1;
+							// The character after '(' is already read, so a list that opens with
+							// a list, as in "((A) B)", counts it here.
+							parenthesis	= argumentLine[endPos] == '(' ? 2 : 1;
 							// Counts nested parentheses so "(A (B C))" is returned as one
 							// argument; quotes inside the list are not treated specially.
 							while(parenthesis > 0 && ++endPos < argumentLine.Length)

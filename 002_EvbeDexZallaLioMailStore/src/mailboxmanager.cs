@@ -338,7 +338,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             string configFilePath = System.IO.Path.Combine(path, "root.cfg");
             ArrayList arrSubMailboxPaths = new ArrayList();
             ArrayList arrSubscribedList = new ArrayList();
-            using (BinaryReader reader = new BinaryReader(new FileStream(configFilePath, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read)))
+            using (BinaryReader reader = new BinaryReader(new FileStream(configFilePath, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read), System.Text.Encoding.Default))
             {
                 reader.ReadInt64();
                 int count = reader.ReadInt32();
@@ -754,8 +754,14 @@ namespace EvbeDex.ZallaLio.MailStore {
                     UpdateMailboxSize(subFolderName, m.Size);
                     lock (mailboxArr.SyncRoot)
                     {
-                        mailboxArr.Add(m);
-                        mailboxHash.Add(key, m);
+                        // Another session may have loaded the folder meanwhile; its Mailbox is
+                        // the one kept and returned.
+                        if (mailboxHash.Contains(key)) m = (Mailbox)mailboxHash[key];
+                        else
+                        {
+                            mailboxArr.Add(m);
+                            mailboxHash.Add(key, m);
+                        }
                     }
                 }
             }
@@ -1053,6 +1059,13 @@ namespace EvbeDex.ZallaLio.MailStore {
                     if (mailboxInfo.name.ToUpper() != oldNameUC && !mailboxInfo.name.ToUpper().StartsWith(oldNameUC + "\\")) continue;
                     mailboxInfo.name = newMailboxName + mailboxInfo.name.Substring(oldNameUC.Length);
                 }
+                // Subscriptions to the renamed folders follow them to their new names.
+                for (int i = 0; i < subscribedList.Count; i++)
+                {
+                    string subscribed = (string)subscribedList[i];
+                    if (subscribed.ToUpper() != oldNameUC && !subscribed.ToUpper().StartsWith(oldNameUC + "\\")) continue;
+                    subscribedList[i] = newMailboxName + subscribed.Substring(oldNameUC.Length);
+                }
 
                 // Messages move only after the list is renamed. The renamed folders then leave the
                 // cache so later lookups load them from their new paths; the others, the Inbox
@@ -1107,6 +1120,7 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// <param name="rejectionInfo">Reason when unable to subscribe to the mailbox</param>
         public bool Subscribe(string mailboxName, out string rejectionInfo)
         {
+            mailboxName = mailboxName.Replace("/", "\\");
             string compareString = mailboxName.ToUpper();
             Mailbox mailbox = null;
             rejectionInfo = "";
@@ -1124,7 +1138,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 rejectionInfo = "mailbox does not exist";
                 return false;
             }
-            // The name is added as given, not normalised.
+            // The name is added as given, with '\\' between levels as in the folder list.
             subscribedList.Add(mailboxName);
             Save();
             return true;
@@ -1137,7 +1151,7 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// <param name="rejectionInfo">Reason when unable to unsubscribe from the mailbox</param>
         public bool Unsubscribe(string mailboxName, out string rejectionInfo)
         {
-            string compareString = mailboxName.ToUpper();
+            string compareString = mailboxName.Replace("/", "\\").ToUpper();
             bool foundMailbox = false;
             rejectionInfo = "";
             for (int i = 0; i < subscribedList.Count; i++)
