@@ -289,6 +289,9 @@ namespace EvbeDex.ZallaLio.Tests
 					Assert.StartsWith("554 ", client.Read());
 				settings.smtpAccessManager = accessManager;
 
+				// The refused sessions end on the server's own threads; the limit counts them until then.
+				for (int i = 0; i < 50 && ServerControl.GetServer(ServerType.Smtp).SessionCount > 0; i++)
+					System.Threading.Thread.Sleep(100);
 				settings.maxSmtpThreads = 1;
 				using (Client client = new Client())
 				{
