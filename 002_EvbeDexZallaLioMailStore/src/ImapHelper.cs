@@ -422,13 +422,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		private void ExtractSubSection(string partItem, BodySection bodySection)
 		{
 			MimePart mimePart = message.MainPart;
-			string tempString, partValue;
+			string tempString;
 			int num;
 			bool getHeader = false;
 			bool getText = false;
 			bool getMimeHeader = false;
-			int startOffset = 0;
-			int maxBytes = 0;
 
 			// Numeric arguments walk down the MIME tree using 1-based part numbers, so "2" selects
 			// Parts[1]. The first argument that is not a number sets a HEADER, TEXT or MIME flag
@@ -468,35 +466,12 @@ namespace EvbeDex.ZallaLio.MailStore
 				GetMessagePartText(mimePart, bodySection);
 			else if (getMimeHeader)
 				FeedText(bodySection, mimePart.Header.Text);
+			// With no section numbers, the whole message is the target, so the range is measured
+			// from the start of the message; otherwise from the start of the selected part's body.
+			else if (bodySection.sectionArgs.Length == 0)
+				FeedFileRange(bodySection, 0, message.Size);
 			else
-			{
-				// A startOffset of -1 means no partial range was asked for, so counting begins at
-				// 0. The offset is then clamped to the size of the section being sent. Example:
-				// message Size 1000, offset 1200 and maxBytes 500 give offset 1000 and length
-				// max(min(500, -200), 0) = 0.
-				int partialOffset = Math.Max(bodySection.startOffset, 0);
-				// With no section numbers, the whole message is the target, so the offset is
-				// measured from the start of the message. Otherwise it is measured from the start
-				// of the selected part's body within the stored message, using
-				// BodyStartFilePosition.
-				if (bodySection.sectionArgs.Length == 0)
-				{
-					partialOffset = Math.Min(partialOffset, message.Size);
-					startOffset = partialOffset;
-					maxBytes = Math.Min(bodySection.maxBytes, message.Size - partialOffset);
-				}
-				else
-				{
-					partialOffset = Math.Min(partialOffset, mimePart.BodySize);
-					startOffset = mimePart.BodyStartFilePosition + partialOffset;
-					maxBytes = Math.Min(bodySection.maxBytes, mimePart.BodySize - partialOffset);
-				}
-				maxBytes = Math.Max(maxBytes, 0);
-				
-				partValue = String.Format("{0} {{{1}}}\r\n", bodySection.responseItem, maxBytes);
-				byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
-				message.FeedMessagePart(new MessageByteFeederDelegate(ByteFeeder), startOffset, maxBytes);
-			}
+				FeedFileRange(bodySection, mimePart.BodyStartFilePosition, mimePart.BodySize);
 		}
 
 		/// <summary>
@@ -534,7 +509,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// </summary>
 		private void FeedFileRange(BodySection bodySection, int start, int count)
 		{
-			// Clamped as ExtractSubSection clamps its range.
+			// A startOffset of -1 means no range was asked for, so counting begins at 0. The offset
+			// is clamped to the section: with count 1000, offset 1200 and maxBytes 500 give offset
+			// 1000 and length max(min(500, -200), 0) = 0.
 			int offset = Math.Min(Math.Max(bodySection.startOffset, 0), count);
 			FeedFileRange(bodySection.responseItem, start + offset, Math.Max(Math.Min(bodySection.maxBytes, count - offset), 0));
 		}
