@@ -326,9 +326,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			return totalStats;
 		}
 
-		private int GetFilePosition(int day, int hour, StatisticDataType statData)
+		private int GetFilePosition(int day, int hour, StatisticDataType statType)
 		{
-			int baseOffset = header.GetBlockStart(statData);
+			int baseOffset = header.GetBlockStart(statType);
 			if (baseOffset == -1)
 				return -1;
 
@@ -561,11 +561,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			string filePath = GetFilePath(testDate);
 			StatHeader testHeader = new StatHeader();
-			StatData testData;
 			int position;
-			int testPosition = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.BytesReceived);
-			int testPosition2 = GetFilePosition(testDate.Day, testDate.Hour, StatisticDataType.MessagesReceived);
-
 
 			FileStream statFile = null;
 			BinaryWriter binWriter = null;
@@ -829,9 +825,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			return string.Format("{0}{1}.stat", directory, date.ToString("yyyyMM"));
 		}
 
-		private int GetFilePosition(int day, int hour, StatisticDataType statData)
+		private int GetFilePosition(int day, int hour, StatisticDataType statType)
 		{
-			int baseOffset = currentHeader.GetBlockStart(statData);
+			int baseOffset = currentHeader.GetBlockStart(statType);
 			if (baseOffset == -1)
 				return -1;
 
