@@ -115,7 +115,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 
 				//flush right away to ensure error messages are written
 				//also if flusheveryline is true
-				if(flushEveryLine || (int)importance >= 1000)
+				if(flushEveryLine || importance >= LogLevels.Exception)
 					Flush();
 			}
 			catch(Exception ex)
