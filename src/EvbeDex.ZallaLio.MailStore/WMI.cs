@@ -20,21 +20,21 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				ObjectQuery query = new ObjectQuery("select dnsserversearchorder from win32_networkadapterconfiguration where ipenabled = 'true'");
 				// Queries the local machine by name.
-				ManagementScope scope1 = new ManagementScope(@"\\" + System.Environment.MachineName + @"\root\cimv2");
-				ManagementObjectSearcher searcher =  new ManagementObjectSearcher(scope1, query);
-				foreach (ManagementObject oManagementObj in searcher.Get())
+				ManagementScope scope = new ManagementScope(@"\\" + System.Environment.MachineName + @"\root\cimv2");
+				ManagementObjectSearcher searcher =  new ManagementObjectSearcher(scope, query);
+				foreach (ManagementObject adapter in searcher.Get())
 				{
 					// Adapters with no DNS servers configured return null here, so they are
 					// skipped.
-					string[] s = (string[]) oManagementObj["dnsserversearchorder"];
-					if (s != null)
+					string[] dnsServers = (string[]) adapter["dnsserversearchorder"];
+					if (dnsServers != null)
 					{
-						foreach (string t in s)
+						foreach (string dnsServer in dnsServers)
 						{
 							// Servers listed on several adapters are kept once, in first-seen
 							// order.
-							if (!arrReturn.Contains(t))
-								arrReturn.Add(t);
+							if (!arrReturn.Contains(dnsServer))
+								arrReturn.Add(dnsServer);
 						}
 					}
 				}
