@@ -49,9 +49,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public bool HasValidReverseDns()
 		{
-			string testIp = this.sendersIp;
 			// Addresses that are not dotted four-part are not tested and pass.
-			if (testIp.Split('.').Length != 4)
+			if (this.sendersIp.Split('.').Length != 4)
 				return true;
 
 			System.Net.IPHostEntry dnsEntry;
@@ -71,8 +70,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		#region PRIVATE METHODS
 		private string SwapIP(string ip)
 		{
-			string strIp =  ip;
-			string[] parts = strIp.Split('.');
+			string[] parts = ip.Split('.');
 			if (parts.Length != 4)
 				throw new Exception("Bad ip");
 			return String.Format("{0}.{1}.{2}.{3}", parts[3], parts[2], parts[1], parts[0]);
