@@ -182,16 +182,16 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public void CleanTemporaryHash()
         {
-            ArrayList removableIPArr = new ArrayList();
+            ArrayList expiredBlocks = new ArrayList();
             lock(temporaryBlockedIPHash.SyncRoot)
             {
                 foreach(TemporaryBlock block in temporaryBlockedIPHash.Values)
                 {
                     if(block.timeOut < DateTime.Now)
-                        removableIPArr.Add(block);
+                        expiredBlocks.Add(block);
                 }
 
-                foreach(TemporaryBlock block in removableIPArr)
+                foreach(TemporaryBlock block in expiredBlocks)
                     temporaryBlockedIPHash.Remove(block.GetHashKey());
             }
         }
@@ -436,14 +436,14 @@ namespace EvbeDex.ZallaLio.MailStore
         }
         public void CleanWatchHash()
         {
-            ArrayList removableIPArr = new ArrayList();
+            ArrayList expiredWatches = new ArrayList();
             foreach(ConnectionWatch conn in ipConnectionWatchHash.Values)
             {
                 if(conn.timeOut < DateTime.Now)
-                    removableIPArr.Add(conn);
+                    expiredWatches.Add(conn);
             }
 
-            foreach(ConnectionWatch conn in removableIPArr)
+            foreach(ConnectionWatch conn in expiredWatches)
                 ipConnectionWatchHash.Remove(conn.GetHashKey());
         }
 
