@@ -135,9 +135,9 @@ namespace EvbeDex.ZallaLio.MailStore
         // Static Functions
         public static ContentFilterAction GetContentFilterAction(MimeReader message, ContentFilter[] filters, int spamWeight)
         {
-            String eval = "";
+            String fieldText = "";
             String search;
-            bool retVal = false;
+            bool matched = false;
 
             foreach (ContentFilter filter in filters)
             {
@@ -166,31 +166,31 @@ namespace EvbeDex.ZallaLio.MailStore
                     // Other fields are compared upper-cased so the match ignores case. This relies
                     // on GetFilterText also returning upper-cased text.
                     search = filter.searchString.ToUpper();
-                    eval = GetFilterText(filter.field, message);
+                    fieldText = GetFilterText(filter.field, message);
                 
                     switch (filter.type)
                     {
                         case ContentFilterType.BeginsWith :
-                            retVal = eval.StartsWith(search);
+                            matched = fieldText.StartsWith(search);
                             break;
                         case ContentFilterType.Contains :
-                            retVal = eval.IndexOf(search) != -1;
+                            matched = fieldText.IndexOf(search) != -1;
                             break;
                         case ContentFilterType.DoesntEqual :
-                            retVal = (eval != search);
+                            matched = (fieldText != search);
                             break;
                         case ContentFilterType.DoesntContain :
-                            retVal = (eval.IndexOf(search) == -1);
+                            matched = (fieldText.IndexOf(search) == -1);
                             break;
                         case ContentFilterType.EndsWith :
-                            retVal = eval.EndsWith(search);
+                            matched = fieldText.EndsWith(search);
                             break;
                         case ContentFilterType.Equals :
-                            retVal = (eval == search);
+                            matched = (fieldText == search);
                             break;
                     }
 
-                    if(retVal)
+                    if(matched)
                         return filter.action;
                 }
             }
