@@ -33,7 +33,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>true if in list, false otherwise</returns>
 		public bool IsInList(string address)
 		{
-			string tmpAddress	= address.Trim().ToUpper();
+			string upperAddress	= address.Trim().ToUpper();
 			
 			foreach(KillListItem item in killList)
 			{
@@ -41,15 +41,15 @@ namespace EvbeDex.ZallaLio.MailStore
 				{
 					case KillListComparisonType.BeginsWith:
 						// An empty CompareStr matches every address under BeginsWith and EndsWith.
-						if(tmpAddress.StartsWith(item.CompareStr.ToUpper()))
+						if(upperAddress.StartsWith(item.CompareStr.ToUpper()))
 							return true;
 						break;
 					case KillListComparisonType.EndsWith:
-						if(tmpAddress.EndsWith(item.CompareStr.ToUpper()))
+						if(upperAddress.EndsWith(item.CompareStr.ToUpper()))
 							return true;
 						break;
 					case KillListComparisonType.Equals:
-						if(tmpAddress == item.CompareStr.ToUpper())
+						if(upperAddress == item.CompareStr.ToUpper())
 							return true;
 						break;
 				}
