@@ -107,7 +107,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			// Messages are written in the order they were added.
 			MimeReader[] messages = (MimeReader[])messageList.ToArray(typeof(MimeReader));
-			string str;
+			string line;
 			StreamReader sr = null;
 			StreamWriter sw = null;
 			int lineCount = 0;
@@ -168,15 +168,15 @@ namespace EvbeDex.ZallaLio.MailStore
 								using (sr = new StreamReader(messages[i].FilePath, Encoding.Default))
 								{
 									sr.BaseStream.Seek(parts[x].BodyStartFilePosition, SeekOrigin.Begin);
-									str = sr.ReadLine();
+									line = sr.ReadLine();
 									lineCount = 0;
 									// Copies at most LineCount lines of the part body and stops
 									// early at end of file; the post-increment checks the count
 									// before it is raised.
-									while (str != null && lineCount++ < parts[x].LineCount)
+									while (line != null && lineCount++ < parts[x].LineCount)
 									{
-										sw.WriteLine(str);
-										str = sr.ReadLine();
+										sw.WriteLine(line);
+										line = sr.ReadLine();
 									}
 								}
 							}
