@@ -51,23 +51,23 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// </summary>
 		public bool CheckIP(String ip)
 		{
-			String[]    strArr = ip.Split('.');
-			int[]   intArr = new int[4];
+			String[]    octetTexts = ip.Split('.');
+			int[]   octets = new int[4];
             
-			if(strArr.Length != 4)
+			if(octetTexts.Length != 4)
 				return false;
 
 			try
 			{
 				for (int i = 0; i < 4; i++)
-					intArr[i] = Convert.ToInt32(strArr[i]);
+					octets[i] = Convert.ToInt32(octetTexts[i]);
 			}
 			catch
 			{
 				return false;
 			}
 
-			return CheckIP(intArr);
+			return CheckIP(octets);
 		}
 		public bool CheckIP(int[] ipCheckArr)
 		{
