@@ -11,7 +11,7 @@ using EvbeDex.ZallaLio.Mime;
 namespace EvbeDex.ZallaLio.Tests
 {
 	/// <summary>
-	/// Issue 3: the MailStore jobs through the running program's Mailman and settings. Each test uses
+	/// The MailStore jobs through the running program's Mailman and settings. Each test uses
 	/// its own domain; global settings changed here are put back.
 	/// </summary>
 	[Collection("program")]
