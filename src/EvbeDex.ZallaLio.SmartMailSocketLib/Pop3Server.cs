@@ -40,7 +40,7 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		private int count = 0;
 		private ArrayList deleted = new ArrayList();
 		private bool quit = false;
-		// State of SendMessage's byte feeder.
+		// State of Retr's byte feeder.
 		private MemoryStream output;
 		private bool lineStart, inBody;
 		private int lineLength, bodyLinesLeft;
