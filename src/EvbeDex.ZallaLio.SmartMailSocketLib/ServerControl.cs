@@ -120,9 +120,8 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		public static ServerStatInfoGroup GetStats()
 		{
 			ServerStatInfoGroup stats = new ServerStatInfoGroup();
-			int[] current = Current();
 			stats.LastServiceStart = startTime;
-			stats.CurrentStats = ToStatInfo(current, 1);
+			stats.CurrentStats = ToStatInfo(Current(), 1);
 			lock (samples.SyncRoot)
 			{
 				if (sinceStartCount == 0)
