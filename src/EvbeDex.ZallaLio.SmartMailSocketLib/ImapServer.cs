@@ -156,28 +156,28 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 				Bad(tag, command + " not valid in this state");
 				return;
 			}
-			string[] a = command == "FETCH" || command == "STORE" || command == "COPY" ? args.Split(new char[] { ' ' }, command == "STORE" ? 3 : 2) : ImapParser.ParseArgumentLine(args);
+			string[] arguments = command == "FETCH" || command == "STORE" || command == "COPY" ? args.Split(new char[] { ' ' }, command == "STORE" ? 3 : 2) : ImapParser.ParseArgumentLine(args);
 			switch (command)
 			{
 				case "CAPABILITY": WriteLine("* CAPABILITY IMAP4rev1"); Ok(tag, command); break;
 				case "NOOP": Ok(tag, command); break;
 				case "LOGOUT": WriteLine("* BYE " + settings.hostName + " logging out"); Ok(tag, command); quit = true; break;
-				case "LOGIN": Login(tag, a); break;
-				case "SELECT": Select(tag, a, false); break;
-				case "EXAMINE": Select(tag, a, true); break;
+				case "LOGIN": Login(tag, arguments); break;
+				case "SELECT": Select(tag, arguments, false); break;
+				case "EXAMINE": Select(tag, arguments, true); break;
 				case "CREATE":
-					if (a.Length != 1) Bad(tag, "Syntax: CREATE mailbox");
-					else if (mailboxManager.CreateMailbox(Name(a[0]).TrimEnd('/'))) Ok(tag, command);
+					if (arguments.Length != 1) Bad(tag, "Syntax: CREATE mailbox");
+					else if (mailboxManager.CreateMailbox(Name(arguments[0]).TrimEnd('/'))) Ok(tag, command);
 					else No(tag, "CREATE failed");
 					break;
-				case "DELETE": Change(tag, a, 1, command); break;
-				case "RENAME": Change(tag, a, 2, command); break;
-				case "SUBSCRIBE": Change(tag, a, 1, command); break;
-				case "UNSUBSCRIBE": Change(tag, a, 1, command); break;
-				case "LIST": List(tag, a, false); break;
-				case "LSUB": List(tag, a, true); break;
-				case "STATUS": Status(tag, a); break;
-				case "APPEND": Append(tag, a); break;
+				case "DELETE": Change(tag, arguments, 1, command); break;
+				case "RENAME": Change(tag, arguments, 2, command); break;
+				case "SUBSCRIBE": Change(tag, arguments, 1, command); break;
+				case "UNSUBSCRIBE": Change(tag, arguments, 1, command); break;
+				case "LIST": List(tag, arguments, false); break;
+				case "LSUB": List(tag, arguments, true); break;
+				case "STATUS": Status(tag, arguments); break;
+				case "APPEND": Append(tag, arguments); break;
 				case "CHECK": selected.SaveState(); Ok(tag, command); break;
 				case "CLOSE":
 					if (!readOnly)
@@ -186,10 +186,10 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 					Ok(tag, command);
 					break;
 				case "EXPUNGE": Expunge(tag); break;
-				case "SEARCH": Search(tag, a, byUid); break;
-				case "FETCH": Fetch(tag, a, byUid); break;
-				case "STORE": Store(tag, a, byUid); break;
-				case "COPY": Copy(tag, a, byUid); break;
+				case "SEARCH": Search(tag, arguments, byUid); break;
+				case "FETCH": Fetch(tag, arguments, byUid); break;
+				case "STORE": Store(tag, arguments, byUid); break;
+				case "COPY": Copy(tag, arguments, byUid); break;
 				default: Bad(tag, "Command unrecognized"); break;
 			}
 		}
@@ -256,16 +256,16 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			return RFC2822Helper.EnQuote(name.ToUpper() == "INBOX" ? "INBOX" : name.Replace("\\", "/"));
 		}
 
-		private void Login(string tag, string[] a)
+		private void Login(string tag, string[] arguments)
 		{
 			MailboxManager mm;
-			if (a.Length != 2)
+			if (arguments.Length != 2)
 			{
 				Bad(tag, "Syntax: LOGIN user password");
 				return;
 			}
-			string address = Name(a[0]);
-			if (!mailman.Login(address, Name(a[1])))
+			string address = Name(arguments[0]);
+			if (!mailman.Login(address, Name(arguments[1])))
 			{
 				server.Log.Add(string.Format("Login of {0} from {1} failed", address, ClientIP), LogLevels.Normal);
 				Fail(tag + " NO LOGIN failed");
@@ -289,10 +289,10 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			selected = null;
 		}
 
-		private void Select(string tag, string[] a, bool examine)
+		private void Select(string tag, string[] arguments, bool examine)
 		{
 			Unselect();
-			Mailbox mailbox = a.Length == 1 ? mailboxManager.GetMailbox(Name(a[0])) : null;
+			Mailbox mailbox = arguments.Length == 1 ? mailboxManager.GetMailbox(Name(arguments[0])) : null;
 			if (mailbox == null || mailbox.NoSelect)
 			{
 				No(tag, "Mailbox does not exist");
@@ -321,23 +321,23 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		/// <summary>
 		/// DELETE, RENAME, SUBSCRIBE and UNSUBSCRIBE: the store's method of the same name.
 		/// </summary>
-		private void Change(string tag, string[] a, int argCount, string command)
+		private void Change(string tag, string[] arguments, int argCount, string command)
 		{
 			string reason;
 			bool done;
-			if (a.Length != argCount)
+			if (arguments.Length != argCount)
 			{
 				Bad(tag, "Invalid arguments");
 				return;
 			}
 			if (command == "DELETE")
-				done = mailboxManager.DeleteMailbox(Name(a[0]), out reason);
+				done = mailboxManager.DeleteMailbox(Name(arguments[0]), out reason);
 			else if (command == "RENAME")
-				done = mailboxManager.RenameMailbox(Name(a[0]), Name(a[1]), out reason);
+				done = mailboxManager.RenameMailbox(Name(arguments[0]), Name(arguments[1]), out reason);
 			else if (command == "SUBSCRIBE")
-				done = mailboxManager.Subscribe(Name(a[0]), out reason);
+				done = mailboxManager.Subscribe(Name(arguments[0]), out reason);
 			else
-				done = mailboxManager.Unsubscribe(Name(a[0]), out reason);
+				done = mailboxManager.Unsubscribe(Name(arguments[0]), out reason);
 			if (done)
 				Ok(tag, command);
 			else
@@ -347,15 +347,15 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		/// <summary>
 		/// LIST or LSUB reference pattern: "*" matches anything, "%" anything but "/".
 		/// </summary>
-		private void List(string tag, string[] a, bool subscribed)
+		private void List(string tag, string[] arguments, bool subscribed)
 		{
 			string command = subscribed ? "LSUB" : "LIST";
-			if (a.Length != 2)
+			if (arguments.Length != 2)
 			{
 				Bad(tag, "Syntax: " + command + " reference mailbox");
 				return;
 			}
-			string pattern = Name(a[0]) + Name(a[1]);
+			string pattern = Name(arguments[0]) + Name(arguments[1]);
 			if (pattern.Length == 0 && !subscribed)
 				WriteLine("* LIST (\\Noselect) \"/\" \"\"");
 			Regex regex = new Regex("^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace("%", "[^/]*") + "$", RegexOptions.IgnoreCase);
@@ -376,16 +376,16 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			Ok(tag, command);
 		}
 
-		private void Status(string tag, string[] a)
+		private void Status(string tag, string[] arguments)
 		{
-			Mailbox mailbox = a.Length == 2 ? mailboxManager.GetMailbox(Name(a[0])) : null;
+			Mailbox mailbox = arguments.Length == 2 ? mailboxManager.GetMailbox(Name(arguments[0])) : null;
 			if (mailbox == null || mailbox.NoSelect)
 			{
 				No(tag, "Mailbox does not exist");
 				return;
 			}
 			StringBuilder items = new StringBuilder();
-			foreach (string item in ImapParser.StripParenthesis(a[1]).ToUpper().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach (string item in ImapParser.StripParenthesis(arguments[1]).ToUpper().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				switch (item)
 				{
@@ -397,36 +397,36 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 					default: Bad(tag, "Unknown status item " + item); return;
 				}
 			}
-			WriteLine(string.Format("* STATUS {0} ({1})", Quote(Name(a[0])), items.ToString().Trim()));
+			WriteLine(string.Format("* STATUS {0} ({1})", Quote(Name(arguments[0])), items.ToString().Trim()));
 			Ok(tag, "STATUS");
 		}
 
 		/// <summary>
 		/// APPEND mailbox [(flags)] ["date-time"] literal.
 		/// </summary>
-		private void Append(string tag, string[] a)
+		private void Append(string tag, string[] arguments)
 		{
 			string flags = "";
 			DateTime date = DateTime.Now;
-			if (literal == null || a.Length < 1 || a.Length > 3)
+			if (literal == null || arguments.Length < 1 || arguments.Length > 3)
 			{
 				Bad(tag, "Syntax: APPEND mailbox [(flags)] [date-time] literal");
 				return;
 			}
-			Mailbox mailbox = mailboxManager.GetMailbox(Name(a[0]));
+			Mailbox mailbox = mailboxManager.GetMailbox(Name(arguments[0]));
 			if (mailbox == null || mailbox.NoSelect)
 			{
 				No(tag, "[TRYCREATE] Mailbox does not exist");
 				return;
 			}
-			for (int i = 1; i < a.Length; i++)
+			for (int i = 1; i < arguments.Length; i++)
 			{
-				if (a[i].StartsWith("("))
-					flags = ImapParser.StripParenthesis(a[i]);
+				if (arguments[i].StartsWith("("))
+					flags = ImapParser.StripParenthesis(arguments[i]);
 				else
 				{
 					// "dd-MMM-yyyy HH:mm:ss +hhmm"; the offset gets a colon for DateTimeOffset.
-					string text = Name(a[i]).Trim();
+					string text = Name(arguments[i]).Trim();
 					date = DateTimeOffset.ParseExact(text.Insert(text.Length - 2, ":"), "d-MMM-yyyy HH:mm:ss zzz", CultureInfo.InvariantCulture).LocalDateTime;
 				}
 			}
@@ -449,11 +449,11 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			Ok(tag, "EXPUNGE");
 		}
 
-		private void Search(string tag, string[] a, bool byUid)
+		private void Search(string tag, string[] arguments, bool byUid)
 		{
 			ArrayList matches;
 			string reason;
-			if (!new MailboxAnalyzer().DoSearch(selected, a, out matches, out reason))
+			if (!new MailboxAnalyzer().DoSearch(selected, arguments, out matches, out reason))
 			{
 				No(tag, "SEARCH failed: " + reason);
 				return;
@@ -465,9 +465,9 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			Ok(tag, "SEARCH");
 		}
 
-		private void Fetch(string tag, string[] a, bool byUid)
+		private void Fetch(string tag, string[] arguments, bool byUid)
 		{
-			string[] items = a.Length == 2 ? ImapParser.ParseFetchItems(a[1]) : null;
+			string[] items = arguments.Length == 2 ? ImapParser.ParseFetchItems(arguments[1]) : null;
 			if (items == null)
 			{
 				Bad(tag, "Syntax: FETCH set items");
@@ -479,7 +479,7 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 				withUid.Insert(0, ImapKeywords.UID);
 				items = (string[])withUid.ToArray(typeof(string));
 			}
-			foreach (MessageID id in selected.GetMessageSet(a[0], byUid))
+			foreach (MessageID id in selected.GetMessageSet(arguments[0], byUid))
 				FetchMessage(id, items);
 			// GetPart changes \Seen and \Recent in memory only.
 			if (!readOnly)
@@ -523,9 +523,9 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 		/// <summary>
 		/// STORE set FLAGS|+FLAGS|-FLAGS[.SILENT] (flags); keywords and \Recent are ignored.
 		/// </summary>
-		private void Store(string tag, string[] a, bool byUid)
+		private void Store(string tag, string[] arguments, bool byUid)
 		{
-			string mode = a.Length == 3 ? a[1].ToUpper() : "";
+			string mode = arguments.Length == 3 ? arguments[1].ToUpper() : "";
 			bool silent = mode.EndsWith(".SILENT");
 			if (silent)
 				mode = mode.Substring(0, mode.Length - 7);
@@ -539,9 +539,9 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 				No(tag, "Mailbox is read-only");
 				return;
 			}
-			string[] flags = ImapParser.StripParenthesis(a[2]).ToUpper().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] flags = ImapParser.StripParenthesis(arguments[2]).ToUpper().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			bool value = mode != "-FLAGS";
-			foreach (MessageID id in selected.GetMessageSet(a[0], byUid))
+			foreach (MessageID id in selected.GetMessageSet(arguments[0], byUid))
 			{
 				MailMessage message = selected.GetMessage(id.Position);
 				if (message == null)
@@ -567,10 +567,10 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 			Ok(tag, "STORE");
 		}
 
-		private void Copy(string tag, string[] a, bool byUid)
+		private void Copy(string tag, string[] arguments, bool byUid)
 		{
-			Mailbox target = a.Length == 2 ? mailboxManager.GetMailbox(Name(a[1])) : null;
-			if (a.Length != 2)
+			Mailbox target = arguments.Length == 2 ? mailboxManager.GetMailbox(Name(arguments[1])) : null;
+			if (arguments.Length != 2)
 			{
 				Bad(tag, "Syntax: COPY set mailbox");
 				return;
@@ -580,7 +580,7 @@ namespace EvbeDex.ZallaLio.SmartMailSocketLib
 				No(tag, "[TRYCREATE] Mailbox does not exist");
 				return;
 			}
-			foreach (MessageID id in selected.GetMessageSet(a[0], byUid))
+			foreach (MessageID id in selected.GetMessageSet(arguments[0], byUid))
 			{
 				MailMessage message = selected.GetMessage(id.Position);
 				if (message != null)
