@@ -8,7 +8,7 @@ using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.SmtpClient;
 
 /********************************
- * Filename: SpamCheck.cs
+ * Filename: SpamCheckSessionAndMonitor.cs
  * Custom spam checker that runs in a single thread for a single message,
  *  running through the anti-spam checks for the message,
  *  and returning the results back to the main thread.
