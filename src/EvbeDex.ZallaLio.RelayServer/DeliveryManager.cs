@@ -283,7 +283,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             LoadNewSpoolMessages();
                             DeliverPriorityMessages();
                             DeliverRegularMessages();
-                            if ((long)Environment.TickCount > this.nextListDigestProcessTime)
+                            if (Environment.TickCount > this.nextListDigestProcessTime)
                             {
                                 if (!listDigestProcessor.IsRunning) listDigestProcessor.Run();
                                 nextListDigestProcessTime = Environment.TickCount + 600000;
@@ -374,7 +374,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 sm = (SpoolMessage)deliveryClone[i];
                 try
                 {
-                    ProcessMessage((SpoolMessage)deliveryClone[i]);
+                    ProcessMessage(sm);
                 }
                 catch (Exception ex)
                 {
@@ -572,10 +572,10 @@ namespace EvbeDex.ZallaLio.RelayServer
             {
                 if (spoolMessage.IsSmallMessage && !smallMessageThreadPool.IsFull)
                 {
-                    SpamCheckSession sa = new SpamCheckSession(spoolMessage);
-                    sa.resultsEvent += new SpamCheckResultsDelegate(SpamCheckCompleted);
+                    SpamCheckSession spamCheckSession = new SpamCheckSession(spoolMessage);
+                    spamCheckSession.resultsEvent += new SpamCheckResultsDelegate(SpamCheckCompleted);
                     spoolMessage.ReportThread = false;
-                    spoolMessage.ProcessingThread = smallMessageThreadPool.Add(new ThreadStart(sa.Check));
+                    spoolMessage.ProcessingThread = smallMessageThreadPool.Add(new ThreadStart(spamCheckSession.Check));
                 }
             }
         }
@@ -669,7 +669,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         /// </summary>
         private void DoLocalDelivery(SpoolMessage spoolMessage, int recursionDepth)
         {
-            ArrayList deleteArray = new ArrayList();
+            ArrayList bounceRecipients = new ArrayList();
             LocalRecipient localRecipient;
             ContentFilterAction cfa;
             List mailingList = null;
@@ -740,8 +740,8 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 }
                                 else
                                 {
-                                    ListProcessor mailingList2 = new ListProcessor(spoolMessage.Message, spoolMessage.HeaderFile.ReturnPath, localRecipient.RecipientAddress);
-                                    mailingList2.Process();
+                                    ListProcessor listProcessor = new ListProcessor(spoolMessage.Message, spoolMessage.HeaderFile.ReturnPath, localRecipient.RecipientAddress);
+                                    listProcessor.Process();
                                 }
                             }
                             finally
@@ -759,7 +759,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         case ContentFilterActionType.BounceMessageToSender:
                             // Bounced recipients are collected and bounced together after the
                             // loop, so one bounce message covers them all.
-                            deleteArray.Add(localRecipient);
+                            bounceRecipients.Add(localRecipient);
                             break;
                         case ContentFilterActionType.DeleteMessage:
                             RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Deleted);
@@ -784,7 +784,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             if (DeliverLocalMessage(localRecipient.RecipientAddress, spoolMessage.Message, cfa.target))
                                 RecipientCompleted(spoolMessage, localRecipient, CompletionResult.Delivered);
                             else
-                                deleteArray.Add(localRecipient);
+                                bounceRecipients.Add(localRecipient);
                             break;
                     }
 
@@ -805,7 +805,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     if (this.log != null) this.log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
                 }
             }
-            if (deleteArray.Count > 0) Bounce(spoolMessage, deleteArray, BounceReason.RejectedByRecipient);
+            if (bounceRecipients.Count > 0) Bounce(spoolMessage, bounceRecipients, BounceReason.RejectedByRecipient);
             if (spoolMessage.LocalRecipients.Count > 0) DoLocalDelivery(spoolMessage, ++recursionDepth);
             spoolMessage.ReportDeliveries();
         }
@@ -1238,7 +1238,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // The TickCount-based ID repeats after the counter wraps, and every alert
                 // overwrites the same file name.
                 string messageID = string.Format("<{0}@{1}>", Environment.TickCount, mailman.settings.hostName);
-                string notifiyAddress = mailman.settings.autoSpamNotificationAddress;
+                string notifyAddress = mailman.settings.autoSpamNotificationAddress;
                 filePath = Path.Combine(spoolPath, "autoSpamNotification.eml");
                 using (StreamWriter sw = new StreamWriter(filePath, false, Encoding.Default))
                 {
@@ -1258,11 +1258,11 @@ namespace EvbeDex.ZallaLio.RelayServer
                 MimeReader mr = new MimeReader(filePath);
                 // The alert is built as a file and sent directly, bypassing the spool, so it is
                 // not run through the spam monitor again.
-                if (mailman.IsLocalAddress(notifiyAddress))
-                    DeliverLocalMessage(notifiyAddress, mr, "Inbox");
+                if (mailman.IsLocalAddress(notifyAddress))
+                    DeliverLocalMessage(notifyAddress, mr, "Inbox");
                 else
                 {
-                    NotificationRemoteDeliverySession deliverySession = new NotificationRemoteDeliverySession(mr, notifiyAddress, mailman.settings.ResolvedDns1, mailman.settings.ResolvedDns2, mailman.settings.hostName, 60000);
+                    NotificationRemoteDeliverySession deliverySession = new NotificationRemoteDeliverySession(mr, notifyAddress, mailman.settings.ResolvedDns1, mailman.settings.ResolvedDns2, mailman.settings.hostName, 60000);
                     deliverySession.Log = this.log;
                     Thread deliverySendThread = new Thread(new ThreadStart(deliverySession.Send));
                     deliverySendThread.Name = "notificationSend_" + deliverySendThread.Name;
