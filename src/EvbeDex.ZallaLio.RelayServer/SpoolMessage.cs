@@ -327,7 +327,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 		public void ReportDeliveries()
 		{
-			Domain remoteDomain = null;
+			Domain domain = null;
 			lock(namesList.SyncRoot)
 			{
 				foreach(MessageTrackItem trackItem in namesList)
@@ -341,12 +341,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 						if(!trackItem.endPoint.IsIntraDomainTraffic)
 						{
 							//log traffic for the sending user
-							if(mailman.GetDomain(this.StripDomain(trackItem.endPoint.from), out remoteDomain))
-								remoteDomain.LogMessageTraffic(trackItem.endPoint.from, (int)this.Size, false, 1);
+							if(mailman.GetDomain(this.StripDomain(trackItem.endPoint.from), out domain))
+								domain.LogMessageTraffic(trackItem.endPoint.from, (int)this.Size, false, 1);
 
 							//log traffic for the recipient
-							if(mailman.GetDomain(this.StripDomain(trackItem.endPoint.to), out remoteDomain))
-								remoteDomain.LogMessageTraffic(trackItem.endPoint.to, (int)this.Size, true, 1);
+							if(mailman.GetDomain(this.StripDomain(trackItem.endPoint.to), out domain))
+								domain.LogMessageTraffic(trackItem.endPoint.to, (int)this.Size, true, 1);
 						}
 						trackItem.writtenToStats = true;
 					}
