@@ -84,11 +84,11 @@ namespace EvbeDex.ZallaLio.RelayServer
 			// A header file that does not exist yet, or has no recipients line, starts an empty list.
 			if(recipients == null) recipients = new ArrayList();
 			// Duplicates are detected case-insensitively; the first spelling added is kept.
-			string	recLow	= recipient.ToUpper();
+			string	recipientUpper	= recipient.ToUpper();
 			lock(recipients.SyncRoot)
 			{
 				foreach(string rec in recipients)
-					if(recLow == rec.ToUpper())
+					if(recipientUpper == rec.ToUpper())
 						return;
 				recipients.Add(recipient);
 			}
@@ -103,12 +103,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public void RemoveRecipient(string recipient, bool write)
 		{
 			if(recipients == null) Load();
-			string	recLow	= recipient.ToUpper();
+			string	recipientUpper	= recipient.ToUpper();
 			lock(recipients.SyncRoot)
 			{
 				for(int loop=0; loop<recipients.Count; loop++)
 				{
-					if(recLow == ((string)recipients[loop]).ToUpper())
+					if(recipientUpper == ((string)recipients[loop]).ToUpper())
 					{
 						recipients.RemoveAt(loop);
 						break;
@@ -159,27 +159,27 @@ namespace EvbeDex.ZallaLio.RelayServer
 		/// </summary>
 		private void Load()
 		{
-			System.IO.Stream sr = null;
-			StreamReader sr2 = null;
+			System.IO.Stream stream = null;
+			StreamReader reader = null;
 			try
 			{
-				sr = new BufferedStream(System.IO.File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-				sr2 = new StreamReader(sr);
+				stream = new BufferedStream(System.IO.File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+				reader = new StreamReader(stream);
 
 				// Loading stops early on a short file; a missing recipients line leaves recipients
 				// null, so the next access loads again.
-				if(sr2.Peek() != -1)
-					UpdateStatus(sr2.ReadLine());
+				if(reader.Peek() != -1)
+					UpdateStatus(reader.ReadLine());
 
-				if(sr2.Peek() == -1)
+				if(reader.Peek() == -1)
 					return;
 
-				returnPath = sr2.ReadLine();
+				returnPath = reader.ReadLine();
 
-				if(sr2.Peek() == -1)
+				if(reader.Peek() == -1)
 					return;
 
-				ParseRecipientsLine(sr2.ReadLine());
+				ParseRecipientsLine(reader.ReadLine());
 			}
 			catch
 			{
@@ -193,10 +193,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				// Closing the reader also closes the buffered stream beneath it, so only one is
 				// closed.
-				if(sr2 != null)
-					sr2.Close();
-				else if(sr != null)
-					sr.Close();
+				if(reader != null)
+					reader.Close();
+				else if(stream != null)
+					stream.Close();
 			}
 		}
 
