@@ -112,10 +112,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 				{
 					// Recipient addresses are copied into a plain array in the spool order for
 					// SendFromFile.
-					string[] tempArr = new string[spoolMessage.RemoteRecipients.Count];
+					string[] recipientAddresses = new string[spoolMessage.RemoteRecipients.Count];
 					for(int loop=0; loop<spoolMessage.RemoteRecipients.Count; loop++)
-						tempArr[loop] = (string)spoolMessage.RemoteRecipients[loop].RecipientAddress;
-					smtpSend.SendFromFile(spoolMessage.HeaderFile.ReturnPath, tempArr, spoolMessage.MessageFilePath);
+						recipientAddresses[loop] = spoolMessage.RemoteRecipients[loop].RecipientAddress;
+					smtpSend.SendFromFile(spoolMessage.HeaderFile.ReturnPath, recipientAddresses, spoolMessage.MessageFilePath);
 				}
 				catch(Exception senderEx)
 				{
