@@ -13,7 +13,7 @@ using EvbeDex.ZallaLio.Mime;
 namespace EvbeDex.ZallaLio.RelayServer {
 	public class Bouncer {
 		static string bounceHdr = "Written\r\n\r\n{0}\r\n";
-		static string bouceMessage = "Message-ID: {0}\r\nFrom: \"System Administrator\"\r\nTo: {1}\r\n"+
+		static string bounceMessage = "Message-ID: {0}\r\nFrom: \"System Administrator\"\r\nTo: {1}\r\n"+
 			"Date: {2}\r\nSubject: Delivery Failure\r\n\r\n\r\n"+
 			"Could not deliver message to the following recipient(s):\r\n\r\n{3}\r\n"+
 			"   -- The header and top 20 lines of the message follows --\r\n\r\n{4}\r\n";
@@ -61,22 +61,22 @@ namespace EvbeDex.ZallaLio.RelayServer {
 
 				GetHeaderAndLines(spoolMessage, out inputText);
 
-				foreach (RemoteDeliveryRecipientResult rts in resultList) {
+				foreach (RemoteDeliveryRecipientResult recipientResult in resultList) {
 					errorReason = "";
 					// Codes of 400 and above carry the remote host's status with its text; below
 					// that only non-empty text is reported, otherwise just the address is listed.
-					if (rts.result.errorCode >= 400)
-						errorReason = string.Format("Remote host said: {0} {1}", rts.result.errorCode.ToString(), rts.result.errorText);
-					else if (rts.result.errorText.Trim().Length > 0)
-						errorReason = rts.result.errorText;
+					if (recipientResult.result.errorCode >= 400)
+						errorReason = string.Format("Remote host said: {0} {1}", recipientResult.result.errorCode.ToString(), recipientResult.result.errorText);
+					else if (recipientResult.result.errorText.Trim().Length > 0)
+						errorReason = recipientResult.result.errorText;
 
-					sbrecips.AppendFormat("Failed Recipient: {0}\r\n", rts.recipient.RecipientAddress);
+					sbrecips.AppendFormat("Failed Recipient: {0}\r\n", recipientResult.recipient.RecipientAddress);
 					if (errorReason.Length > 0)
 						sbrecips.AppendFormat("Reason: {0}\r\n", errorReason);
 				}
 			
 				sb = new StringBuilder();
-				sb.AppendFormat(bouceMessage, msgId, from, date, sbrecips.ToString(), inputText);
+				sb.AppendFormat(bounceMessage, msgId, from, date, sbrecips.ToString(), inputText);
 				message = sb.ToString();
 
 				// The message body is written before its .hdr file, which holds the return path as
@@ -120,7 +120,7 @@ namespace EvbeDex.ZallaLio.RelayServer {
 		}
 
 		private static void GetHeaderAndLines(string emailFilePath, out string text) {
-			bool isSkippingHeader = false;
+			bool isCopying = false;
 			bool pastEoh = false;
 			int lineCount =0;
 			StringBuilder sb = new StringBuilder();
@@ -133,11 +133,11 @@ namespace EvbeDex.ZallaLio.RelayServer {
 				while (line != null) {
 					// Leading Return-Path lines and their tab- or space-indented continuation
 					// lines are dropped; copying starts at the first other unfolded line.
-					if (!isSkippingHeader && line.ToLower().IndexOf("return-path") == -1)
+					if (!isCopying && line.ToLower().IndexOf("return-path") == -1)
 						if (!line.StartsWith("\t") && !line.StartsWith(" "))
-							isSkippingHeader = true;
+							isCopying = true;
 
-					if (isSkippingHeader) {
+					if (isCopying) {
 						if (!pastEoh) {
 							sb.AppendFormat("{0}\r\n", line);
 							// The first blank line after copying begins ends the header; it is
