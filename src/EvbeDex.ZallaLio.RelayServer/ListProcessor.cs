@@ -199,13 +199,13 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public static void ProcessCommand(MimeReader message, string commandAddress)
 		{
 			string mailDomain = Parser.StripDomain(commandAddress);
-			Domain d = null;
-			List l = null;
+			Domain domain = null;
+			List mailingList = null;
 			string fromAddress = "";
 			string mailListName = "";
 			string commandLine = "";
 
-			if (!mailman.GetDomain(mailDomain, out d))
+			if (!mailman.GetDomain(mailDomain, out domain))
 				return;
 
 			RFC2822AddressLine line = new RFC2822AddressLine(message.Header["from"]);
@@ -227,13 +227,13 @@ namespace EvbeDex.ZallaLio.RelayServer
 				{
 					case "subscribe":
 						mailListName = (cmdArray.Length > 1) ? Parser.StripUserName(cmdArray[1]) : "";
-						if (cmdArray.Length > 1 && d.GetList(mailListName, out l))
+						if (cmdArray.Length > 1 && domain.GetList(mailListName, out mailingList))
 						{
-							mailListName = System.String.Format("{0}@{1}", l.name, d.name);
-							if (!l.settings.disableSubscriptions)
+							mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
+							if (!mailingList.settings.disableSubscriptions)
 							{
-								l.AddSubscribers(new string[] { fromAddress });
-								SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("You have subscribed to {0}", mailListName), new string[0], l.GetFileText(ListFileType.SubscribeResponse));
+								mailingList.AddSubscribers(new string[] { fromAddress });
+								SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("You have subscribed to {0}", mailListName), new string[0], mailingList.GetFileText(ListFileType.SubscribeResponse));
 							}
 							else
 							{
@@ -247,19 +247,19 @@ namespace EvbeDex.ZallaLio.RelayServer
 						break;
 					case "unsubscribe":
 						mailListName = (cmdArray.Length > 1) ? Parser.StripUserName(cmdArray[1]) : "";
-						if (cmdArray.Length > 1 && d.GetList(mailListName, out l))
+						if (cmdArray.Length > 1 && domain.GetList(mailListName, out mailingList))
 						{
-							mailListName = System.String.Format("{0}@{1}", l.name, d.name);
-							if (l.moderator == fromAddress.Trim().ToLower()
+							mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
+							if (mailingList.moderator == fromAddress.Trim().ToLower()
 								&& cmdArray.Length > 2)
 							{				//--Allow moderators to remove subscribers
-								l.RemoveSubscribers(new string[] { cmdArray[2] });
-								l.RemoveDigestSubscribers(new string[] { cmdArray[2] });
+								mailingList.RemoveSubscribers(new string[] { cmdArray[2] });
+								mailingList.RemoveDigestSubscribers(new string[] { cmdArray[2] });
 							}
 							else
 							{
-								l.RemoveSubscribers(new string[] { fromAddress });
-								l.RemoveDigestSubscribers(new string[] { fromAddress });
+								mailingList.RemoveSubscribers(new string[] { fromAddress });
+								mailingList.RemoveDigestSubscribers(new string[] { fromAddress });
 
 								SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("You have unsubscribed from {0}", mailListName), new string[0], System.String.Format("You have unsubscribed from {0}\r\n", mailListName));
 							}
@@ -271,14 +271,14 @@ namespace EvbeDex.ZallaLio.RelayServer
 						break;
 					case "list":
 						mailListName = (cmdArray.Length > 1) ? Parser.StripUserName(cmdArray[1]) : "";
-						if (cmdArray.Length > 1 && d.GetList(mailListName, out l))
+						if (cmdArray.Length > 1 && domain.GetList(mailListName, out mailingList))
 						{
-							mailListName = System.String.Format("{0}@{1}", l.name, d.name);
+							mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
 							System.Text.StringBuilder response = new System.Text.StringBuilder();
 
-							if (!l.settings.disableListCommand)
+							if (!mailingList.settings.disableListCommand)
 							{
-								string[] subscriberList = l.GetSubscribers();
+								string[] subscriberList = mailingList.GetSubscribers();
 
 								response.AppendFormat("The following email addresses are subscribed to {0}:\r\n\r\n", mailListName);
 								foreach (string s in subscriberList)
@@ -295,19 +295,19 @@ namespace EvbeDex.ZallaLio.RelayServer
 						{
 							System.Text.StringBuilder response = new System.Text.StringBuilder();
 
-							response.AppendFormat("The following lists are available for {0}:\r\n\r\n", d.name);
-							foreach (List le in d.MailingListArr)
-								response.AppendFormat("{0}\r\n", le.name);
+							response.AppendFormat("The following lists are available for {0}:\r\n\r\n", domain.name);
+							foreach (List domainList in domain.MailingListArr)
+								response.AppendFormat("{0}\r\n", domainList.name);
 
-							SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, "", commandAddress, new string[] { fromAddress }, System.String.Format("Mailing lists for {0}", d.name), new string[0], response.ToString());
+							SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, "", commandAddress, new string[] { fromAddress }, System.String.Format("Mailing lists for {0}", domain.name), new string[0], response.ToString());
 						}
 						break;
 					case "help":
 						mailListName = (cmdArray.Length > 1) ? Parser.StripUserName(cmdArray[1]) : "";
-						if (cmdArray.Length > 1 && d.GetList(mailListName, out l))
+						if (cmdArray.Length > 1 && domain.GetList(mailListName, out mailingList))
 						{
-							mailListName = System.String.Format("{0}@{1}", l.name, d.name);
-							SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("Help response for {0}", mailListName), new string[0], l.GetFileText(ListFileType.HelpResponse));
+							mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
+							SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("Help response for {0}", mailListName), new string[0], mailingList.GetFileText(ListFileType.HelpResponse));
 						}
 						else
 						{
@@ -321,20 +321,20 @@ namespace EvbeDex.ZallaLio.RelayServer
 							if (cmdArray[2] == "digest")
 							{
 								mailListName = Parser.StripUserName(cmdArray[3]);
-								if (d.GetList(mailListName, out l))
+								if (domain.GetList(mailListName, out mailingList))
 								{
-									mailListName = System.String.Format("{0}@{1}", l.name, d.name);
-									if (!l.settings.enableDigest)
+									mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
+									if (!mailingList.settings.enableDigest)
 									{
 										SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, "", commandAddress, new string[] { fromAddress }, System.String.Format("Failed to set digest mode for {0}", mailListName), new string[0], System.String.Format("Digest mode is not enabled for {0}\r\n", mailListName));
 									}
-									else if (!l.IsSubscriber(fromAddress))
+									else if (!mailingList.IsSubscriber(fromAddress))
 									{
 										SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, "", commandAddress, new string[] { fromAddress }, System.String.Format("Failed to set digest mode for {0}", mailListName), new string[0], "You must first subscribe to the list before you can change your mode\r\n");
 									}
 									else
 									{
-										l.AddDigestSubscribers(new string[] { fromAddress });
+										mailingList.AddDigestSubscribers(new string[] { fromAddress });
 										SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("Digest mode has been set for {0}", mailListName), new string[0], System.String.Format("Digest mode has been set for {0}", mailListName));
 									}
 								}
@@ -342,16 +342,16 @@ namespace EvbeDex.ZallaLio.RelayServer
 							else if (cmdArray[2] == "standard")
 							{
 								mailListName = Parser.StripUserName(cmdArray[3]);
-								if (d.GetList(mailListName, out l))
+								if (domain.GetList(mailListName, out mailingList))
 								{
-									mailListName = System.String.Format("{0}@{1}", l.name, d.name);
-									if (!l.IsSubscriber(fromAddress))
+									mailListName = System.String.Format("{0}@{1}", mailingList.name, domain.name);
+									if (!mailingList.IsSubscriber(fromAddress))
 									{
 										SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, "", commandAddress, new string[] { fromAddress }, System.String.Format("Failed to set standard mode for {0}", mailListName), new string[0], "You must first subscribe to the list before you can change your mode\r\n");
 									}
 									else
 									{
-										l.AddSubscribers(new string[] { fromAddress });
+										mailingList.AddSubscribers(new string[] { fromAddress });
 										SpoolMessage.AddMessageToSpool(mailman.settings.spoolPath, mailListName, new string[] { fromAddress }, System.String.Format("Standard mode has been set for {0}", mailListName), new string[0], System.String.Format("Standard mode has been set for {0}", mailListName));
 									}
 								}
@@ -375,32 +375,32 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 		private static string ExtractCommandLine(MimeReader message)
 		{
-			string cl = "";
+			string commandLine = "";
 			System.IO.StreamReader sr = null;
 			try
 			{
 
 				sr = new System.IO.StreamReader(message.FilePath, System.Text.Encoding.Default);
 
-				string s = sr.ReadLine();
-				while (s != "" && s != null)
+				string line = sr.ReadLine();
+				while (line != "" && line != null)
 				{
-					s = sr.ReadLine();
-					if (s != null)
-						s = s.Trim();
+					line = sr.ReadLine();
+					if (line != null)
+						line = line.Trim();
 				}
 
-				s = sr.ReadLine();
+				line = sr.ReadLine();
 
-				while (s != null)
+				while (line != null)
 				{
-					s = s.Trim().ToLower();
-					if (s.StartsWith("subscribe") || s.StartsWith("unsubscribe") || s.StartsWith("set ") || s.StartsWith("help") || s.StartsWith("list"))
+					line = line.Trim().ToLower();
+					if (line.StartsWith("subscribe") || line.StartsWith("unsubscribe") || line.StartsWith("set ") || line.StartsWith("help") || line.StartsWith("list"))
 					{
-						cl = s;
+						commandLine = line;
 						break;
 					}
-					s = sr.ReadLine();
+					line = sr.ReadLine();
 				}
 			}
 			finally
@@ -409,7 +409,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					sr.Dispose();
 			}
 
-			return cl;
+			return commandLine;
 		}
 
 		private static string commandHelpText = @"Commands:
