@@ -34,11 +34,11 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 			System.Collections.ArrayList doms = mailman.DomainsArr;
 
-			foreach (Domain d in doms)
+			foreach (Domain domain in doms)
 			{
 				try
 				{
-					ProcessDomain(d);
+					ProcessDomain(domain);
 				}
 				catch (System.Exception ex)
 				{
@@ -55,12 +55,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 			System.Collections.ArrayList mLists = domain.MailingListArr;
 			string listName = "";
 
-			foreach (List l in mLists)
+			foreach (List list in mLists)
 			{
 				try
 				{
-					listName = System.String.Format("{0}@{1}", l.name, domain.name);
-					ProcessListItem(listName, l);
+					listName = System.String.Format("{0}@{1}", list.name, domain.name);
+					ProcessListItem(listName, list);
 				}
 				catch (System.Exception ex)
 				{
@@ -74,21 +74,21 @@ namespace EvbeDex.ZallaLio.RelayServer
 		{
 			long digestSize = GetDigestSize(listAddress);
 			MailboxManager mm = null;
-			string accessObj = "automatic list digest processing";
+			string accessId = "automatic list digest processing";
 
 
 			try
 			{
 				if (list.CheckDigestTrigger(digestSize))
 				{
-					if (mailman.RequestMailbox(listAddress, accessObj, false, out mm) == MailboxAccessReplyType.OK)
+					if (mailman.RequestMailbox(listAddress, accessId, false, out mm) == MailboxAccessReplyType.OK)
 						ProcessDigest(listAddress, list, mm);
 				}
 			}
 			finally
 			{
 				if (mm != null)
-					mm.ReleaseAccess(accessObj);
+					mm.ReleaseAccess(accessId);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			MailMessage mimeMessage = null;
 			string filename = mailman.GetUniqueSpoolFileName();
 			string msgPath = System.IO.Path.Combine(mailman.settings.spoolPath, filename + ".eml");
-			DigestBuilder combinor = null;
+			DigestBuilder digestBuilder = null;
 			Mime.RFC2822Header hdr = null;
 			System.Collections.ArrayList msgList = null;
 
@@ -117,10 +117,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 				try
 				{
-					combinor = new DigestBuilder(list.digestSettings.stripNonTextAttachments);
-					combinor.HeaderText = list.GetFileText(ListFileType.DigestHeader);
-					combinor.FooterText = list.GetFileText(ListFileType.DigestFooter);
-					combinor.Separator = list.GetFileText(ListFileType.DigestSeparator);
+					digestBuilder = new DigestBuilder(list.digestSettings.stripNonTextAttachments);
+					digestBuilder.HeaderText = list.GetFileText(ListFileType.DigestHeader);
+					digestBuilder.FooterText = list.GetFileText(ListFileType.DigestFooter);
+					digestBuilder.Separator = list.GetFileText(ListFileType.DigestSeparator);
 
 					//--The Inbox message list will get modified, creates a deadlock, so lets work with a copy
 					msgList = (System.Collections.ArrayList)mb.MessageArr.Clone();
@@ -128,12 +128,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 					for (int i = 0; i < msgList.Count; i++)
 					{
 						mimeMessage = (MailMessage)msgList[i];
-						combinor.AddMessage(mimeMessage);
+						digestBuilder.AddMessage(mimeMessage);
 						mimeMessage.Flags.isDeleted = true;
 					}
 
 					hdr = new Mime.RFC2822Header(System.String.Format("From: <{0}>\r\nTo: <{0}>\r\nSubject: {1}\r\n\r\n", listAddress, System.String.Format("digest for {0}", listAddress)));
-					combinor.Write(msgPath, hdr);
+					digestBuilder.Write(msgPath, hdr);
 				}
 				catch (System.Exception ex)
 				{
@@ -157,8 +157,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 				{
 					try
 					{
-						MessageCopier mc = new MessageCopier(new Mime.MimeReader(msgPath), listAddress);
-						list.FeedDigestSubscribers(new ListSubcriberFeederDelegate(mc.AddCopyToSpool), list.settings.recipientsPerMessage);
+						MessageCopier messageCopier = new MessageCopier(new Mime.MimeReader(msgPath), listAddress);
+						list.FeedDigestSubscribers(new ListSubcriberFeederDelegate(messageCopier.AddCopyToSpool), list.settings.recipientsPerMessage);
 						//--Remove all messages from the digest mailbox since we've queued the digest for the list members.
 						mb.Expunge();
 						list.UpdateNextSendDate();
