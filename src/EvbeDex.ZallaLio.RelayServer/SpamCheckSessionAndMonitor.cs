@@ -135,10 +135,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 					}
 				}
 			}
-			catch(Exception detaEx)
+			catch(Exception ex)
 			{
 				if(m_log != null)
-					m_log.Add(string.Format("{0}\r\n{1}", detaEx.Message, detaEx.StackTrace), LogLevels.Exception);
+					m_log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 			}
 			finally
 			{
