@@ -8,7 +8,7 @@ using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.SmtpClient;
 
 /********************************
- * Filename: SpamCheck.cs
+ * Filename: SpamCheckSessionAndMonitor.cs
  * Custom spam checker that runs in a single thread for a single message,
  *  running through the anti-spam checks for the message,
  *  and returning the results back to the main thread.
@@ -135,10 +135,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 					}
 				}
 			}
-			catch(Exception detaEx)
+			catch(Exception ex)
 			{
 				if(m_log != null)
-					m_log.Add(string.Format("{0}\r\n{1}", detaEx.Message, detaEx.StackTrace), LogLevels.Exception);
+					m_log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Exception);
 			}
 			finally
 			{
