@@ -30,7 +30,7 @@ namespace EvbeDex.ZallaLio.Remoting
 				// "Connected" here means only that a proxy has been created. It says nothing about
 				// whether the server answers, so a call can still fail with a remoting or socket
 				// exception after this returns true.
-				if(mail != null || mail != null)
+				if(mail != null)
 					return true;
 				else
 					return false;
@@ -784,16 +784,11 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <returns></returns>
 		static public AliasData GetAlias(string sessionStr, string domainName, string forwardName)
 		{
-			// The Empty value is never returned. The method either throws before the remote call
-			// or overwrites this with the server's result.
-			AliasData alias = AliasData.Empty;
-
 			if(!IsConnected)
 				throw new Exception("Not connected to remote server.");
 
 			// The server's result, including null, is returned unchanged.
-			alias = mail.GetAlias(sessionStr, domainName, forwardName);
-			return alias;
+			return mail.GetAlias(sessionStr, domainName, forwardName);
 		}
 
 		/// <summary>
@@ -862,15 +857,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <returns></returns>
 		static public UserMailSettingsData GetUsersMailSettings(string sessionStr, string email)
 		{
-			// As with GetAlias, the Empty value is always replaced or the method throws, so
-			// callers see only the server's result.
-			UserMailSettingsData settings = UserMailSettingsData.Empty;
-
 			if(!IsConnected)
 				throw new Exception("Not connected to remote server.");
 
-			settings = mail.GetUsersMailSettings(sessionStr, email);
-			return settings;
+			return mail.GetUsersMailSettings(sessionStr, email);
 		}
 
 		/// <summary>
