@@ -85,7 +85,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// If parameter is null return false.
 			Folder	fObj = obj as Folder;
 
-			if ((Folder)fObj == (Folder)null)	return false;
+			if (fObj == null)	return false;
 
 			if( fObj.IsMarked == isMarked && fObj.IsSubscribed == isSubscribed &&
 				fObj.Name == name && fObj.NoSelect == noSelect &&

@@ -123,7 +123,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// An object of another type becomes null and so is not equal.
 			MessageInfo mObj = obj as MessageInfo;
 
-			if(mObj == (MessageInfo)null) return false;
+			if(mObj == null) return false;
 
 			if(	mObj.uid == uid && mObj.uidValidityValue == uidValidityValue &&
 				mObj.subject == subject && mObj.from == from &&

@@ -47,7 +47,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 			// This == call goes through the overloaded operator, which handles a null right side
 			// without recursion.
-			if(sfObj == (SecurityFlagsData)null) return false;
+			if(sfObj == null) return false;
 
 			if (	sfObj.isDomainAdmin == isDomainAdmin &&
 					sfObj.isSystemAdmin == isSystemAdmin)

@@ -117,7 +117,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 			UserData mObj = (UserData)obj;
 
-			if(mObj == (UserData)null) return false;
+			if(mObj == null) return false;
 
 			if( mObj.userName == userName && mObj.domain == domain && mObj.password == password)
 				return true;
@@ -169,7 +169,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 			AliasData mObj = (AliasData)obj;
 
-			if(mObj == (AliasData)null) return false;
+			if(mObj == null) return false;
 
 			// Identity is the name alone; the alias list is not compared.
 			if(	mObj.name == name)
@@ -244,7 +244,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 			DomainData mObj = (DomainData)obj;
 
-			if(mObj == (DomainData)null) return false;
+			if(mObj == null) return false;
 
 			if(mObj.name == name) return true;
 
