@@ -250,10 +250,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			string cTo		= Parser.GetFriendlyEmail(((MessageInfo)obj).From);
+			string cFrom	= Parser.GetFriendlyEmail(((MessageInfo)obj).From);
 			string from		= Parser.GetFriendlyEmail(From);
 
-			return from.CompareTo(cTo);
+			return from.CompareTo(cFrom);
 		}
 	}
 

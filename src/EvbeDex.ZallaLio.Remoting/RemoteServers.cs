@@ -31,10 +31,10 @@ namespace EvbeDex.ZallaLio.Remoting
 			{
 				string ipAddress = "203.0.113.10";
 				string hostName = Dns.GetHostName();
-				IPHostEntry ih = Dns.GetHostByName( hostName );
-				IPAddress[] addrList = ih.AddressList;
+				IPHostEntry host = Dns.GetHostByName( hostName );
+				IPAddress[] addrList = host.AddressList;
 				if ( addrList.Length > 0 )
-					ipAddress = addrList[0].ToString();; 
+					ipAddress = addrList[0].ToString(); 
 				// GetObject only builds a proxy, so an unreachable server surfaces on the first
 				// call, not here.
 				servers = (IServers) Activator.GetObject(typeof(IServers), "tcp://" + ipAddress + ":17001/Servers");

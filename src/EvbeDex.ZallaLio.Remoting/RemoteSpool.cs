@@ -17,8 +17,8 @@ namespace EvbeDex.ZallaLio.Remoting
 			try
 			{
 				string hostName = Dns.GetHostName();
-				IPHostEntry ih = Dns.GetHostByName( hostName );
-				IPAddress[] addrList = ih.AddressList;
+				IPHostEntry host = Dns.GetHostByName( hostName );
+				IPAddress[] addrList = host.AddressList;
 				if ( addrList.Length > 0 )
 					localIP = addrList[0].ToString(); 
 			}

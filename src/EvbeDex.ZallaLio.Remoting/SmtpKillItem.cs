@@ -34,12 +34,12 @@ namespace EvbeDex.ZallaLio.Remoting
 		public static SmtpKillItem FromHash(string hash)
 		{
 			String[]		hashSplit	=	hash.Split(new char[] { '|' }, 2);
-			SmtpKillItem	newSpamData	=	new SmtpKillItem();
+			SmtpKillItem	newItem		=	new SmtpKillItem();
 
-			newSpamData.CompareType	= (KillListCompareType)int.Parse(hashSplit[0]);
-			newSpamData._SearchString = hashSplit[1];
+			newItem.CompareType	= (KillListCompareType)int.Parse(hashSplit[0]);
+			newItem._SearchString = hashSplit[1];
 
-			return newSpamData;
+			return newItem;
 		}
 
 		/// <summary>
