@@ -28,8 +28,8 @@ namespace EvbeDex.ZallaLio.Remoting {
 			_Body = body;
 		}
 		
-		public UserAutoResponseData(bool enabled, string subject, string body, AutoResponseRestrictionType restriciton){
-			_Restriction = restriciton;
+		public UserAutoResponseData(bool enabled, string subject, string body, AutoResponseRestrictionType restriction){
+			_Restriction = restriction;
 			_Enabled = enabled;
 			_Subject = subject;
 			_Body = body;
@@ -371,8 +371,7 @@ namespace EvbeDex.ZallaLio.Remoting {
 					// the single byte 0x41.
 					for (int i = 0; i < 4; i++) {
 						try {
-							byte[] abytData = Convert.FromBase64String(strPadBase64);
-							return abytData;
+							return Convert.FromBase64String(strPadBase64);
 						} catch (FormatException) {
 							strPadBase64 += "=";
 						}
