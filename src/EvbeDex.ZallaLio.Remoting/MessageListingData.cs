@@ -123,7 +123,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// An object of another type becomes null and so is not equal.
 			MessageInfo mObj = obj as MessageInfo;
 
-			if(mObj == (MessageInfo)null) return false;
+			if(mObj == null) return false;
 
 			if(	mObj.uid == uid && mObj.uidValidityValue == uidValidityValue &&
 				mObj.subject == subject && mObj.from == from &&
@@ -250,10 +250,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			string cTo		= Parser.GetFriendlyEmail(((MessageInfo)obj).From);
+			string cFrom	= Parser.GetFriendlyEmail(((MessageInfo)obj).From);
 			string from		= Parser.GetFriendlyEmail(From);
 
-			return from.CompareTo(cTo);
+			return from.CompareTo(cFrom);
 		}
 	}
 
