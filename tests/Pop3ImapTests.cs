@@ -193,7 +193,7 @@ namespace EvbeDex.ZallaLio.Tests
 		private static Client PopLogin(string password)
 		{
 			Mailbox inbox = PopImapSetup.Inbox(PopImapSetup.Pop);
-			for (int wait = 0; wait < 50 && !inbox.IsAccessed; wait++)
+			for (int wait = 0; wait < 50 && !inbox.IsFree; wait++)
 				Thread.Sleep(100);
 			Client client = new Client(PopImapSetup.PopPort);
 			Assert.StartsWith("+OK ", client.ReadLine());

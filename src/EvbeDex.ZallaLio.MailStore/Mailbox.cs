@@ -90,12 +90,10 @@ namespace EvbeDex.ZallaLio.MailStore
 			this.Deserialize();
 		}
 
-		public bool IsAccessed
+		public bool IsFree
 		{
 			get
 			{
-				// Returns true when nobody holds access, despite the property name; callers rely
-				// on it as written.
 				if (accessState == MailboxAccessType.None)
 					return true;
 				else
@@ -253,7 +251,6 @@ namespace EvbeDex.ZallaLio.MailStore
 			string filename = Path.Combine(path, "mailbox.cfg");
 			Stream stream = null;
 			BinaryWriter writer = null;
-			DateTime ts1 = DateTime.Now;
 			// Sorted before writing so the index is in order when it is loaded back into
 			// messageArr.
 			Array.Sort(folderInfo.messages);
@@ -300,7 +297,6 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			Stream stream = null;
 			BinaryWriter writer = null;
-			DateTime ts1 = DateTime.Now;
 			try
 			{
 				lock(serialLockObj)
@@ -406,7 +402,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		private void Deserialize()
 		{
-			DateTime ts = DateTime.Now;
 			long fileId = 1144920696791929707L;
 			long readId = 0;
 			Stream stream = null;
