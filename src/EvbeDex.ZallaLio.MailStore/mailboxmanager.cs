@@ -161,7 +161,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             get
             {
                 ConnectedSession cs;
-                bool allReplied = false;
+                bool anyPinged = false;
                 int connectedSessionCount = 0;
                 lock (connectedSessionList.SyncRoot)
                 {
@@ -172,20 +172,20 @@ namespace EvbeDex.ZallaLio.MailStore {
                     }
                     connectedSessionCount = connectedSessionList.Count;
 
-                    foreach (ConnectedSession ses in connectedSessionList)
+                    foreach (ConnectedSession session in connectedSessionList)
                     {
-                        if (DateTime.Now > ses.LastCheckIn + new TimeSpan(0, 10, 0))
+                        if (DateTime.Now > session.LastCheckIn + new TimeSpan(0, 10, 0))
                         {
-                            ses.Pinged();
-                            // Despite its name, this flag is true when at least one session needed
-                            // a ping, and it triggers the event below.
-                            allReplied = true;
+                            session.Pinged();
+                            // True when at least one session needed a ping; it triggers the event
+                            // below.
+                            anyPinged = true;
                         }
                     }
                 }
                 // Raised outside the lock so handlers that call SessionCheckIn or RequestAccess do
                 // not run while the session list is held.
-                if (allReplied && sessionPingDelegate != null) sessionPingDelegate(this, new SessionPingEventArgs());
+                if (anyPinged && sessionPingDelegate != null) sessionPingDelegate(this, new SessionPingEventArgs());
                 return (connectedSessionCount > 0);
             }
         }
@@ -207,12 +207,12 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// </summary>
         private void UpdateSize()
         {
-			long siz = 0;
+			long total = 0;
 			lock (subMailboxPaths.SyncRoot)
 			{
-				foreach (MailboxInfo minf in subMailboxPaths) siz += minf.size;
+				foreach (MailboxInfo info in subMailboxPaths) total += info.size;
 			}
-			this.size = siz;
+			this.size = total;
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// </summary>
         public static void Serialize(string path, MailboxInfo[] subMailboxPaths, string[] subscribedList)
         {
-            string ConfigFilePath = System.IO.Path.Combine(path, "root.cfg");
+            string configFilePath = System.IO.Path.Combine(path, "root.cfg");
             Stream writer = null;
             BinaryWriter binWriter = null;
             try
@@ -372,14 +372,14 @@ namespace EvbeDex.ZallaLio.MailStore {
                 {
                     // Delete is wrapped separately so a missing file does not stop the write.
                     // FileMode.Create below would truncate anyway.
-                    System.IO.File.Delete(ConfigFilePath);
+                    System.IO.File.Delete(configFilePath);
                 }
                 catch { }
-                writer = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Create, FileAccess.Write, FileShare.None));
+                writer = new BufferedStream(new FileStream(configFilePath, FileMode.Create, FileAccess.Write, FileShare.None));
                 binWriter = new BinaryWriter(writer, System.Text.Encoding.Default);
                 // Format token that Deserialize compares against to tell this layout from the
                 // legacy BinaryFormatter one.
-                binWriter.Write((long)1144920696791929707);
+                binWriter.Write(1144920696791929707);
                 binWriter.Write(subMailboxPaths.Length);
                 for (int i = 0; i < subMailboxPaths.Length; i++)
                 {
@@ -413,7 +413,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 {
                     writer = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Create, FileAccess.Write, FileShare.None));
                     binWriter = new BinaryWriter(writer, System.Text.Encoding.Default);
-                    binWriter.Write((long)1144920696791929707);
+                    binWriter.Write(1144920696791929707);
                     lock (subMailboxPaths.SyncRoot)
                     {
                         // The count and entries are written under the list lock so the count
@@ -445,8 +445,8 @@ namespace EvbeDex.ZallaLio.MailStore {
         private void Deserialize()
         {
 
-            System.Int64 _currentFormatToken = (long)1144920696791929707;
-            Int64 _formatToken = 0;
+            long currentFormatToken = 1144920696791929707;
+            long formatToken = 0;
             System.IO.Stream reader = null;
             int count = 0;
             BinaryReader binReader = null;
@@ -461,9 +461,9 @@ namespace EvbeDex.ZallaLio.MailStore {
                 {
                     reader = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read));
                     binReader = new BinaryReader(reader, System.Text.Encoding.Default);
-                    _formatToken = binReader.ReadInt64();
+                    formatToken = binReader.ReadInt64();
 
-                    if (_formatToken != _currentFormatToken)// NOT Version 2+
+                    if (formatToken != currentFormatToken)// NOT Version 2+
                     {
                         Deserialize_old();
                         return;
@@ -614,7 +614,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             {
                 foreach (ConnectedSession session in connectedSessionList)
                 {
-                    if (session.SessionID == sessionID) { addNew = false; ; break; }
+                    if (session.SessionID == sessionID) { addNew = false; break; }
                 }
                 if (addNew) connectedSessionList.Add(new ConnectedSession(sessionID));
             }
@@ -726,16 +726,16 @@ namespace EvbeDex.ZallaLio.MailStore {
         public Mailbox GetMailbox(string subFolderName)
         {
             bool containedFolder = false;
-            Mailbox m = null;
+            Mailbox mailbox = null;
             // Names are compared upper-cased with '/' turned into '\\'. A name must already be in
             // the folder list; this never creates a folder.
             subFolderName = subFolderName.ToUpper().Replace("/", "\\");
-            foreach (MailboxInfo a in subMailboxPaths)
+            foreach (MailboxInfo info in subMailboxPaths)
             {
-                if (subFolderName == a.name.ToUpper())
+                if (subFolderName == info.name.ToUpper())
                 {
                     containedFolder = true;
-                    subFolderName = a.name;
+                    subFolderName = info.name;
                     break;
                 }
             }
@@ -744,28 +744,28 @@ namespace EvbeDex.ZallaLio.MailStore {
                 // The cache key uses the upper-cased name. The Mailbox and its directory use the
                 // name as listed, as CreateMailbox built them, so any case asked for finds them.
                 string key = GetMailboxHashKey(subFolderName);
-                if (mailboxHash.Contains(key)) m = (Mailbox)mailboxHash[key];
+                if (mailboxHash.Contains(key)) mailbox = (Mailbox)mailboxHash[key];
                 else
                 {
-                    m = new Mailbox(System.IO.Path.Combine(path, subFolderName), subFolderName);
-                    m.sizeUpdateEvent += UpdateMailboxSize;
+                    mailbox = new Mailbox(System.IO.Path.Combine(path, subFolderName), subFolderName);
+                    mailbox.sizeUpdateEvent += UpdateMailboxSize;
                     // Refreshes the stored size from the folder, which also saves the config on
                     // every first load of a folder.
-                    UpdateMailboxSize(subFolderName, m.Size);
+                    UpdateMailboxSize(subFolderName, mailbox.Size);
                     lock (mailboxArr.SyncRoot)
                     {
                         // Another session may have loaded the folder meanwhile; its Mailbox is
                         // the one kept and returned.
-                        if (mailboxHash.Contains(key)) m = (Mailbox)mailboxHash[key];
+                        if (mailboxHash.Contains(key)) mailbox = (Mailbox)mailboxHash[key];
                         else
                         {
-                            mailboxArr.Add(m);
-                            mailboxHash.Add(key, m);
+                            mailboxArr.Add(mailbox);
+                            mailboxHash.Add(key, mailbox);
                         }
                     }
                 }
             }
-            return m;
+            return mailbox;
         }
 
         /// <summary>
@@ -818,7 +818,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             subFolderName = subFolderName.Replace("/", "\\");
             if (!IsWithinMailboxRoot(subFolderName)) return;
             // Duplicate names, ignoring case, are skipped silently.
-            foreach (MailboxInfo a in subMailboxPaths) if (subFolderName.ToUpper() == a.name.ToUpper()) return;
+            foreach (MailboxInfo info in subMailboxPaths) if (subFolderName.ToUpper() == info.name.ToUpper()) return;
             mailbox = new Mailbox(System.IO.Path.Combine(path, subFolderName), subFolderName);
             mailbox.sizeUpdateEvent += UpdateMailboxSize;
             subMailboxPaths.Add(new MailboxInfo(subFolderName, mailbox.Size));
@@ -842,7 +842,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             Mailbox mailbox = null;
             mailboxName = mailboxName.Replace("/", "\\");
             if (!IsWithinMailboxRoot(mailboxName)) return false;
-            foreach (MailboxInfo a in subMailboxPaths) if (mailboxName.ToUpper() == a.name.ToUpper()) return false;
+            foreach (MailboxInfo info in subMailboxPaths) if (mailboxName.ToUpper() == info.name.ToUpper()) return false;
             // The folder is registered only after Mailbox.Create succeeds, so a failure leaves the
             // list unchanged.
             if (!Mailbox.Create(System.IO.Path.Combine(path, mailboxName), mailboxName, out mailbox)) return false;
@@ -1011,7 +1011,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 // A rename that changes only the case updates the stored names in place, with no
                 // directory move. Only entries that match the old name exactly, case included, are
                 // changed.
-                foreach (MailboxInfo path in subMailboxPaths) if (path.name == existingMailboxName) path.name = newMailboxName;
+                foreach (MailboxInfo info in subMailboxPaths) if (info.name == existingMailboxName) info.name = newMailboxName;
                 Save();
                 return true;
             }
@@ -1124,9 +1124,9 @@ namespace EvbeDex.ZallaLio.MailStore {
             string compareString = mailboxName.ToUpper();
             Mailbox mailbox = null;
             rejectionInfo = "";
-            foreach (string unsubscribedMailbox in subscribedList)
+            foreach (string subscribedMailbox in subscribedList)
             {
-                if (unsubscribedMailbox.ToUpper() == compareString)
+                if (subscribedMailbox.ToUpper() == compareString)
                 {
                     rejectionInfo = "mailbox is already subscribed to";
                     return false;
