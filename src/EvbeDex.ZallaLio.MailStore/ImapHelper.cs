@@ -8,7 +8,7 @@ namespace EvbeDex.ZallaLio.MailStore
 {
 	public class ImapHelper
 	{
-		public static int GetQuotedStringEndIndex(string text, int startIndex)
+		public static int GetParenthesizedListEndIndex(string text, int startIndex)
 		{
 			// The check for the opening paren comes first. The returned index is the paren that
 			// brings the depth back to zero, so nested lists are skipped over. Returns -1 if the
@@ -313,7 +313,6 @@ namespace EvbeDex.ZallaLio.MailStore
 					byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
 					break;
 				case ImapKeywords.INTERNALDATE:
-					TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
 					partValue = String.Format("INTERNALDATE \"{0}\"", this.InternalDateStr);
 					byteFeeder.Invoke(Encoding.Default.GetBytes(partValue));
 					break;
@@ -422,8 +421,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		private void ExtractSubSection(string partItem, BodySection bodySection)
 		{
 			MimePart mimePart = message.MainPart;
-			string tempString;
-			int num;
+			string sectionArg;
+			int partNumber;
 			bool getHeader = false;
 			bool getText = false;
 			bool getMimeHeader = false;
@@ -433,18 +432,18 @@ namespace EvbeDex.ZallaLio.MailStore
 			// and stops the walk. Any argument after it is ignored.
 			foreach (string arg in bodySection.sectionArgs)
 			{
-				tempString = arg.Trim().ToUpper();
+				sectionArg = arg.Trim().ToUpper();
 				try
 				{
 					// A failed conversion or an index out of range both land in the catch. So a
 					// part number that does not exist is treated like a keyword: it matches no
 					// case and ends the walk at the current part.
-					num = Convert.ToInt32(tempString);
-					mimePart = mimePart.Parts[num - 1];
+					partNumber = Convert.ToInt32(sectionArg);
+					mimePart = mimePart.Parts[partNumber - 1];
 				}
 				catch
 				{
-					switch (tempString)
+					switch (sectionArg)
 					{
 						case ImapKeywords.HEADER:
 							getHeader = true;

@@ -126,7 +126,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			// Escaped backslashes and quotes are masked with two-character placeholders of equal
 			// length, so positions still match argumentLine while quoted-string ends are searched
 			// in this copy.
-			string subjectLine		= argumentLine.Replace("\\\\", "**").Replace("\\\"", "**");
+			string maskedLine		= argumentLine.Replace("\\\\", "**").Replace("\\\"", "**");
 			ArrayList argumentList	= new ArrayList();
 			
 			int startPos		= 0;
@@ -153,7 +153,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						else
 						{
 							// actual arg
-							while(++endPos < argumentLine.Length && subjectLine[endPos] != '\"'){}
+							while(++endPos < argumentLine.Length && maskedLine[endPos] != '\"'){}
 							if(endPos >= argumentLine.Length)
 								throw new Exception("Malformed Imap argument line");
 							// A closing quote or ')' must be followed by a space or the end of the
@@ -322,18 +322,18 @@ namespace EvbeDex.ZallaLio.MailStore
 			string	fetchItem	= "";
 			// Each length is the exact size of the matched keyword; 6 is bare RFC822, 11 covers
 			// the .PEEK, .SIZE and .TEXT forms, 13 is .HEADER.
-			int param		= 6;
+			int itemLength	= 6;
 			if(fetchItemArg.StartsWith("RFC822.PEEK"))
-				param	= 11;
+				itemLength	= 11;
 			else if(fetchItemArg.StartsWith("RFC822.HEADER"))
-				param	= 13;
+				itemLength	= 13;
 			else if(fetchItemArg.StartsWith("RFC822.SIZE"))
-				param	= 11;
+				itemLength	= 11;
 			else if(fetchItemArg.StartsWith("RFC822.TEXT"))
-				param	= 11;
+				itemLength	= 11;
 
-			fetchItem		= fetchItemArg.Substring(0, param);
-			fetchItemArg	= fetchItemArg.Substring(param).Trim();
+			fetchItem		= fetchItemArg.Substring(0, itemLength);
+			fetchItemArg	= fetchItemArg.Substring(itemLength).Trim();
 			return fetchItem;
 		}
 		
