@@ -89,8 +89,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
-								searchKeys.Add(new InternalDateKey(test, true, false, false));
+								DateTime date = DateTime.Parse(commonArguement);
+								searchKeys.Add(new InternalDateKey(date, true, false, false));
 							}
 							catch
 							{
@@ -202,8 +202,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							{
 								// Convert.ToInt32 throws on non-numeric or out-of-range text,
 								// which is reported as invalid arguments.
-								int tempnum = Convert.ToInt32(commonArguement);
-								searchKeys.Add(new SizeKey(tempnum, false));
+								int size = Convert.ToInt32(commonArguement);
+								searchKeys.Add(new SizeKey(size, false));
 							}
 							catch
 							{
@@ -235,8 +235,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
-								searchKeys.Add(new InternalDateKey(test, false, true, false));
+								DateTime date = DateTime.Parse(commonArguement);
+								searchKeys.Add(new InternalDateKey(date, false, true, false));
 							}
 							catch
 							{
@@ -266,8 +266,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
-								searchKeys.Add(new RFC822DateKey(test, true, false, false));
+								DateTime date = DateTime.Parse(commonArguement);
+								searchKeys.Add(new RFC822DateKey(date, true, false, false));
 							}
 							catch
 							{
@@ -289,8 +289,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
-								searchKeys.Add(new RFC822DateKey(test, false, true, false));
+								DateTime date = DateTime.Parse(commonArguement);
+								searchKeys.Add(new RFC822DateKey(date, false, true, false));
 							}
 							catch
 							{
@@ -312,10 +312,10 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
+								DateTime date = DateTime.Parse(commonArguement);
 								// Built with on and after, so sent-since includes the given day
 								// itself.
-								searchKeys.Add(new RFC822DateKey(test, false, true, true));
+								searchKeys.Add(new RFC822DateKey(date, false, true, true));
 							}
 							catch
 							{
@@ -337,10 +337,10 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = CleanQuotedString(searchArguments[searchKeyID]);
 							try
 							{
-								DateTime test = DateTime.Parse(commonArguement);
+								DateTime date = DateTime.Parse(commonArguement);
 								// Like SENTSINCE, but uses the internal date: on or after the
 								// given day.
-								searchKeys.Add(new InternalDateKey(test, false, true, true));
+								searchKeys.Add(new InternalDateKey(date, false, true, true));
 							}
 							catch
 							{
@@ -362,8 +362,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							commonArguement = searchArguments[searchKeyID];
 							try
 							{
-								int tempnum = Convert.ToInt32(commonArguement);
-								searchKeys.Add(new SizeKey(tempnum, true));
+								int size = Convert.ToInt32(commonArguement);
+								searchKeys.Add(new SizeKey(size, true));
 							}
 							catch
 							{
