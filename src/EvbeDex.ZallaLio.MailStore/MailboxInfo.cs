@@ -11,15 +11,15 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string name = "";
 		public long size = 0;
 
-		/// <summary>
-		/// ToString returns the name so a mailbox shows by name in lists and text output.
-		/// </summary>
 		public MailboxInfo(string name, long size)
 		{
 			this.name = name;
 			this.size = size;
 		}
 
+		/// <summary>
+		/// ToString returns the name so a mailbox shows by name in lists and text output.
+		/// </summary>
 		public override string ToString()
 		{
 			return name;
