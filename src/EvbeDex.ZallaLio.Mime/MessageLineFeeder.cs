@@ -111,7 +111,6 @@ namespace EvbeDex.ZallaLio.Mime
 				// read next chunk
 				bytesRead = br.Read ( buffer, 0, BUFFERSIZE );
 
-				// faster than setting it to 0
 				bufferIndex = 0;                
 			}
 			// try to get the next part of the line
@@ -159,7 +158,7 @@ namespace EvbeDex.ZallaLio.Mime
 		private StringBuilder sb = new StringBuilder ();     
 
 		// data chunk        
-		private byte [] buffer = new byte [ 500 ];   
+		private byte [] buffer = new byte [ BUFFERSIZE ];   
 
 		// decodes the chunks as one text, and room for the characters of one chunk
 		private Decoder decoder = Encoding.Default.GetDecoder ();
