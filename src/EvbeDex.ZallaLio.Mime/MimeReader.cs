@@ -31,9 +31,6 @@ namespace EvbeDex.ZallaLio.Mime
             header = null;
             mainPart = null;
             
-			FileInfo fi;
-			try { fi = new FileInfo ( filePath ); }
-			catch { size = -1; return; }
 			size = -1;
 		}
 
