@@ -40,7 +40,7 @@ namespace EvbeDex.ZallaLio.Mime
 		private void LoadHeader ()
 		{
 			PerfCounterHelper.IncrementCounter ( "HDR reads / sec" );
-			string val;			
+			string line;			
 			StringBuilder headerText = new StringBuilder ();
 			Stream fs = null;
 			StreamReader sr = null;
@@ -49,13 +49,13 @@ namespace EvbeDex.ZallaLio.Mime
 				fs = new BufferedStream ( new FileStream ( filePath, FileMode.Open, FileAccess.Read, FileShare.Read ) );
 				sr = new StreamReader ( fs, Encoding.Default );
 
-				val = sr.ReadLine ();
+				line = sr.ReadLine ();
 				// reading stops at the first empty line or end of file; each line gets CRLF
 				// whatever its original ending, and the final CRLF stands for the blank separator
-				while ( val != "" && val != null )
+				while ( line != "" && line != null )
 				{
-					headerText.AppendFormat ( "{0}\r\n", val );
-					val = sr.ReadLine ();
+					headerText.AppendFormat ( "{0}\r\n", line );
+					line = sr.ReadLine ();
 				}
 				headerText.Append ( "\r\n" );
 			}
@@ -117,9 +117,9 @@ namespace EvbeDex.ZallaLio.Mime
 					// the seek happens before the first read, so the reader's buffer starts at the
 					// body's byte offset; at most BodyLineCount lines are read
 					sr.BaseStream.Seek ( mimePart.BodyStartFilePosition, SeekOrigin.Begin );
-					int num = 0;
+					int linesRead = 0;
 					string line = sr.ReadLine ();
-					while ( line != null && num++ < mimePart.BodyLineCount )
+					while ( line != null && linesRead++ < mimePart.BodyLineCount )
 					{
 						if ( line.ToLower ().IndexOf ( matchStr ) != -1 ) return ( true );
 						line = sr.ReadLine ();

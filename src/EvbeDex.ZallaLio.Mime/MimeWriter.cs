@@ -18,7 +18,7 @@ namespace EvbeDex.ZallaLio.Mime
 			try
 			{
 				//no deep header parsing is necessary if we don't have to deliver it
-				string val;
+				string line;
 
 				fs = new BufferedStream ( new FileStream ( filePath, FileMode.Open, FileAccess.Read, FileShare.Read ) );
 				sr = new StreamReader ( fs, Encoding.Default );
@@ -26,11 +26,11 @@ namespace EvbeDex.ZallaLio.Mime
 				// the header ends at the first empty line, which is consumed; the body is the rest
 				// of the file, decoded with Encoding.Default as MimeReader reads messages and Write
 				// writes them
-				val = sr.ReadLine ();
-				while ( val != "" && val != null )
+				line = sr.ReadLine ();
+				while ( line != "" && line != null )
 				{
-					sb.AppendFormat ( "{0}\r\n", val );
-					val = sr.ReadLine ();
+					sb.AppendFormat ( "{0}\r\n", line );
+					line = sr.ReadLine ();
 				}               
 				header = new RFC2822Header ( sb.ToString () );
 				body = sr.ReadToEnd ();
@@ -53,13 +53,13 @@ namespace EvbeDex.ZallaLio.Mime
 			StreamWriter sw = null;
 			try
 			{
-				string toStreamVal;
+				string text;
 				// FileMode.Create truncates an existing file; closing the writer flushes it and
 				// closes the stream under it
 				Stream fs = new BufferedStream ( new FileStream ( filePath, FileMode.Create, FileAccess.Write, FileShare.Read ) );
 				sw = new StreamWriter ( fs, Encoding.Default );
-				GetText ( out toStreamVal );
-				sw.Write ( toStreamVal );
+				GetText ( out text );
+				sw.Write ( text );
 			}
 			finally
 			{
