@@ -199,7 +199,7 @@ namespace EvbeDex.ZallaLio.Mime
 			int begIndex = 0;
 			int equalIndex = 0;
 			string attribute = "";
-			string parameter = "";          
+			string paramValue = "";          
 			string paramStr = "";
 			bool primValParsed = false;
 
@@ -248,8 +248,8 @@ namespace EvbeDex.ZallaLio.Mime
 							if ( equalIndex != -1)
 							{
 								attribute	= paramStr.Substring ( 0, equalIndex ).Trim(); 
-								parameter	= paramStr.Substring ( equalIndex + 1 ).Trim();
-								parameters.Add ( new MimeHeaderFieldParameter ( attribute, parameter ) );
+								paramValue	= paramStr.Substring ( equalIndex + 1 ).Trim();
+								parameters.Add ( new MimeHeaderFieldParameter ( attribute, paramValue ) );
 							}
 							break;
 					}                             

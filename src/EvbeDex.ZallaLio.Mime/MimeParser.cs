@@ -271,7 +271,7 @@ namespace EvbeDex.ZallaLio.Mime
 		// current line as text
 		private string currentLine = "";    
         
-		// linked list of boundary strings starting at the first boundary
+		// list of boundary strings starting at the first boundary
 		private ArrayList boundaryList = new ArrayList ();
      
 		// whether the current boundary is a closing boundary
