@@ -111,7 +111,7 @@ namespace EvbeDex.ZallaLio.Mime
 			return ( string.Format ( "{0}. {1}/{2}{11}\r\n{3} bytes starting at byte {4}\r\nBody is {5} bytes starting at byte {6}\r\n{7} lines starting at line {8}\r\nBody is {9} lines starting at line {10}", partID, Header.ContentType, Header.ContentSubtype, size, headerStartFilePosition, BodySize, bodyStartFilePosition, lineCount, lineStart, bodyLineCount, bodyLineStart, partsOutput ));
 		}
 
-	public string ToString ( string indent )
+		public string ToString ( string indent )
 		{
 			StringBuilder sb = new StringBuilder ();
 			// the end index is BodyLineStart + BodyLineCount, counted in lines from the start of
