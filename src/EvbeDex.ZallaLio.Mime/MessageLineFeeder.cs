@@ -22,7 +22,7 @@ namespace EvbeDex.ZallaLio.Mime
 			// counts only bytes handed out in lines, not bytes pulled from the reader
 			this.filePath = filePath;     
 
-			// create a buffered binary reader
+			// keep the reader the chunks are read from
 			this.br = br;                    
 
 			// read the first chunk of the message
