@@ -22,7 +22,7 @@ namespace EvbeDex.ZallaLio.Mime
 			// counts only bytes handed out in lines, not bytes pulled from the reader
 			this.filePath = filePath;     
 
-			// create a buffered binary reader
+			// keep the reader the chunks are read from
 			this.br = br;                    
 
 			// read the first chunk of the message
@@ -111,7 +111,6 @@ namespace EvbeDex.ZallaLio.Mime
 				// read next chunk
 				bytesRead = br.Read ( buffer, 0, BUFFERSIZE );
 
-				// faster than setting it to 0
 				bufferIndex = 0;                
 			}
 			// try to get the next part of the line
@@ -159,7 +158,7 @@ namespace EvbeDex.ZallaLio.Mime
 		private StringBuilder sb = new StringBuilder ();     
 
 		// data chunk        
-		private byte [] buffer = new byte [ 500 ];   
+		private byte [] buffer = new byte [ BUFFERSIZE ];   
 
 		// decodes the chunks as one text, and room for the characters of one chunk
 		private Decoder decoder = Encoding.Default.GetDecoder ();
