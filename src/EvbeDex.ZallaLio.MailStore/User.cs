@@ -13,7 +13,7 @@ namespace EvbeDex.ZallaLio.MailStore
     public class User
     {
         /// <summary>
-        /// The key 004's ZallaLioXmlWriter encodes passwords with; converted users only log in if
+        /// The key the converter's ZallaLioXmlWriter encodes passwords with; converted users only log in if
         /// the same key decodes them here.
         /// </summary>
         private const string passwordKey = "YOUR_PASSWORD_KEY";

@@ -4,7 +4,7 @@ namespace EvbeDex.ZallaLio.MailStore.DataSets {
     
     
     /// <summary>
-    /// userConfig.xml in a user directory: the tables 004's ZallaLioXmlWriter writes, plus the
+    /// userConfig.xml in a user directory: the tables the converter's ZallaLioXmlWriter writes, plus the
     /// user's content filters.
     /// </summary>
     [System.ComponentModel.DesignerCategoryAttribute("code")]
