@@ -67,7 +67,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 if (!allUsersLoaded)
                     LoadAllUsers();
                 lock (usersArr.SyncRoot)
-                    return (ArrayList)((ArrayList)usersArr).Clone();
+                    return (ArrayList)usersArr.Clone();
             }
         }
 
@@ -85,7 +85,7 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 if (!allAliasesLoaded)
                     LoadAllAliases();
-                return (ArrayList)((ArrayList)aliasArr).Clone();
+                return (ArrayList)aliasArr.Clone();
             }
         }
 
@@ -96,7 +96,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public ArrayList MailingListArr
         {
-            get { return (ArrayList)((ArrayList)listArr).Clone(); }
+            get { return (ArrayList)listArr.Clone(); }
         }
 
         public int MailingListCount
@@ -579,8 +579,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         private string StripUserName(string emailAddress)
         {
-            string emailAddr = emailAddress;
-            string[] addrParts = emailAddr.Split(new char[] { '@' });
+            string[] addrParts = emailAddress.Split(new char[] { '@' });
 
             if (addrParts.Length != 2)
                 return emailAddress.Trim();
@@ -867,7 +866,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         private void LoadIpAccess(DomainConfigDataSet domainConfigDS)
         {
-            string ipAddr;
+            string typeUpper;
             lock (domainSettingsLockObj)
             {
                 foreach (DomainConfigDataSet.IPAccessListRow ipAccessRow in domainConfigDS.IPAccessList.Rows)
@@ -875,15 +874,15 @@ namespace EvbeDex.ZallaLio.MailStore
                     // The type is compared in upper case. Rows that are neither WHITELIST nor
                     // BLACKLIST are skipped, and a row whose address fails to load is skipped
                     // without stopping the rest.
-                    ipAddr = ipAccessRow.type.ToUpper();
+                    typeUpper = ipAccessRow.type.ToUpper();
                     try
                     {
-                        if (ipAddr == "WHITELIST")
+                        if (typeUpper == "WHITELIST")
                         {
                             settings.accessManager.AddToWhiteList(ipAccessRow.address);
                             settings.ipAccessList.Add(new IPAccess(ipAccessRow.address, IPAccessType.WhiteList));
                         }
-                        else if (ipAddr == "BLACKLIST")
+                        else if (typeUpper == "BLACKLIST")
                         {
                             settings.accessManager.AddToBlackList(ipAccessRow.address);
                             settings.ipAccessList.Add(new IPAccess(ipAccessRow.address, IPAccessType.BlackList));
@@ -915,21 +914,19 @@ namespace EvbeDex.ZallaLio.MailStore
 
         private void LoadSpamChecks(DomainConfigDataSet domainConfigDS)
         {
-            // This local variable hides the settings field, which is why the result is assigned
-            // through this.settings.
-            ArrayList settings = new ArrayList();
+            ArrayList spamFilters = new ArrayList();
             lock (domainSettingsLockObj)
             {
                 foreach (DomainConfigDataSet.SpamChecksRow filterRow in domainConfigDS.SpamChecks.Rows)
                 {
                     try
                     {
-                        settings.Add(new SpamFilter(new SpamCheck(filterRow.name, ""), filterRow.weight));
+                        spamFilters.Add(new SpamFilter(new SpamCheck(filterRow.name, ""), filterRow.weight));
                     }
                     catch { }
                 }
             }
-            this.settings.spamFilters = (SpamFilter[])(settings.ToArray(typeof(SpamFilter)));
+            settings.spamFilters = (SpamFilter[])spamFilters.ToArray(typeof(SpamFilter));
         }
 
         public bool AddAlias(string name, ArrayList aliasList)
@@ -1083,7 +1080,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 foreach (DataRow row in aliases)
                 {
                     string tempName = ((AddressesDataSet.AddressRow)row).name;
-                    string hashKey = User.GetHashKey(tempName);
+                    string hashKey = Alias.GetHashKey(tempName);
 
                     if (aliasHash.Contains(hashKey))
                         returnList.Add(aliasHash[hashKey]);
