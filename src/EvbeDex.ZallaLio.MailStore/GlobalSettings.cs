@@ -867,14 +867,14 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 			catch{}
 			DataSets.MailConfigDataSet.KillListRow killListRow = null;
-			DataSets.MailConfigDataSet.IPAccessListRow accessList = null;
+			DataSets.MailConfigDataSet.IPAccessListRow ipAccessRow = null;
 			DataSets.MailConfigDataSet.SmtpIPAccessListRow smtpIPAccessRow = null;
 			DataSets.MailConfigDataSet.ImapIPAccessListRow imapIPAccessRow = null;
 			DataSets.MailConfigDataSet.PopIPAccessListRow popIPAccessRow = null;
-			DataSets.MailConfigDataSet.SmtpAuthBypassListRow authBypassList = null;
-			DataSets.MailConfigDataSet.SpamIp4rLookupsRow spamIp4rLookupsList = null;
+			DataSets.MailConfigDataSet.SmtpAuthBypassListRow authBypassRow = null;
+			DataSets.MailConfigDataSet.SpamIp4rLookupsRow spamIp4rLookupRow = null;
 			DataSets.MailConfigDataSet.MailConfigRow mailConfigRow = mailConfigDS.MailConfig.NewMailConfigRow();
-			DataSets.MailConfigDataSet.DomainDefaultsRow domainDataSet = mailConfigDS.DomainDefaults.NewDomainDefaultsRow();
+			DataSets.MailConfigDataSet.DomainDefaultsRow domainDefaultsRow = mailConfigDS.DomainDefaults.NewDomainDefaultsRow();
 			DataSets.MailConfigDataSet.SpamChecksRow spamChecksRow = mailConfigDS.SpamChecks.NewSpamChecksRow();
 			mailConfigRow.runSmtp = runSmtp;
 			mailConfigRow.runImap = runImap;
@@ -956,25 +956,25 @@ namespace EvbeDex.ZallaLio.MailStore
 			mailConfigRow.messageCacheTimeout = this.messageCacheTimeout;
 			mailConfigRow.defaultSkin = this.defaultSkin;
 			mailConfigRow.allowSkinSettingForDomains = this.allowSkinSettingForDomains;
-			// Domain Data Set
-			domainDataSet.defaultSmtpAuthenticationRequired = this.defaultSmtpAuthenticationRequired;
-			domainDataSet.defaultImapPort = this.defaultImapPort;
-			domainDataSet.defaultSmtpPort = this.defaultSmtpPort;
-			domainDataSet.defaultAltSmtpPort = this.defaultAltSmtpPort;
-			domainDataSet.defaultPopPort = this.defaultPopPort;
-			domainDataSet.defaultMaxRecipients = this.defaultMaxRecipients;
-			domainDataSet.defaultMaxMessageSize = this.defaultMaxMessageSize;
-			domainDataSet.defaultMaxMailboxSize = this.defaultMaxMailboxSize;
-			domainDataSet.defaultMaxDomainUsers = this.defaultMaxUsers;
-			domainDataSet.defaultMaxDomainSize = this.defaultMaxDomainSize;
-			domainDataSet.defaultMaxDomainAliases = this.defaultMaxDomainAliases;
-			domainDataSet.defaultMaxLists = this.defaultMaxLists;
-			domainDataSet.defaultMaxAliases = this.defaultMaxAliases;
-			domainDataSet.defaultShowSpamMenu = this.defaultShowSpamMenu;
-			domainDataSet.defaultShowContentFilteringMenu = this.defaultShowContentFilteringMenu;
-			domainDataSet.defaultShowStatMenu = this.defaultShowStatsMenu;
-			domainDataSet.defaultShowDomainAliasMenu = this.defaultShowDomainAliasMenu;
-			domainDataSet.defaultShowListMenu = this.defaultShowListMenu;
+			// Domain defaults
+			domainDefaultsRow.defaultSmtpAuthenticationRequired = this.defaultSmtpAuthenticationRequired;
+			domainDefaultsRow.defaultImapPort = this.defaultImapPort;
+			domainDefaultsRow.defaultSmtpPort = this.defaultSmtpPort;
+			domainDefaultsRow.defaultAltSmtpPort = this.defaultAltSmtpPort;
+			domainDefaultsRow.defaultPopPort = this.defaultPopPort;
+			domainDefaultsRow.defaultMaxRecipients = this.defaultMaxRecipients;
+			domainDefaultsRow.defaultMaxMessageSize = this.defaultMaxMessageSize;
+			domainDefaultsRow.defaultMaxMailboxSize = this.defaultMaxMailboxSize;
+			domainDefaultsRow.defaultMaxDomainUsers = this.defaultMaxUsers;
+			domainDefaultsRow.defaultMaxDomainSize = this.defaultMaxDomainSize;
+			domainDefaultsRow.defaultMaxDomainAliases = this.defaultMaxDomainAliases;
+			domainDefaultsRow.defaultMaxLists = this.defaultMaxLists;
+			domainDefaultsRow.defaultMaxAliases = this.defaultMaxAliases;
+			domainDefaultsRow.defaultShowSpamMenu = this.defaultShowSpamMenu;
+			domainDefaultsRow.defaultShowContentFilteringMenu = this.defaultShowContentFilteringMenu;
+			domainDefaultsRow.defaultShowStatMenu = this.defaultShowStatsMenu;
+			domainDefaultsRow.defaultShowDomainAliasMenu = this.defaultShowDomainAliasMenu;
+			domainDefaultsRow.defaultShowListMenu = this.defaultShowListMenu;
 			spamChecksRow.verifySender = this.spamCheckVerifySenderEnabled;
 			spamChecksRow.reverseDns = this.spamCheckReverseDnsEnabled;
 			// The cached SpamChecks array is dropped here so that changed reverse DNS, verify
@@ -987,14 +987,14 @@ namespace EvbeDex.ZallaLio.MailStore
 				mailConfigDS.MailConfig.Rows.Clear();
 				mailConfigDS.MailConfig.AddMailConfigRow(mailConfigRow);
 				mailConfigDS.DomainDefaults.Rows.Clear();
-				mailConfigDS.DomainDefaults.AddDomainDefaultsRow(domainDataSet);
+				mailConfigDS.DomainDefaults.AddDomainDefaultsRow(domainDefaultsRow);
 				mailConfigDS.IPAccessList.Clear();
 				foreach(IPAccess acc in ipAccessList)
 				{
-					accessList = mailConfigDS.IPAccessList.NewIPAccessListRow();
-					accessList.address = acc.ip;
-					accessList.type = acc.type.ToString();
-					mailConfigDS.IPAccessList.AddIPAccessListRow(accessList);
+					ipAccessRow = mailConfigDS.IPAccessList.NewIPAccessListRow();
+					ipAccessRow.address = acc.ip;
+					ipAccessRow.type = acc.type.ToString();
+					mailConfigDS.IPAccessList.AddIPAccessListRow(ipAccessRow);
 				}
 				mailConfigDS.SmtpIPAccessList.Clear();
 				foreach (IPAccess acc in smtpIPAccessList)
@@ -1023,9 +1023,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				mailConfigDS.SmtpAuthBypassList.Clear();
 				foreach(string bypass in smtpAuthBypassList)
 				{
-					authBypassList = mailConfigDS.SmtpAuthBypassList.NewSmtpAuthBypassListRow();
-					authBypassList.address = bypass;
-					mailConfigDS.SmtpAuthBypassList.AddSmtpAuthBypassListRow(authBypassList);
+					authBypassRow = mailConfigDS.SmtpAuthBypassList.NewSmtpAuthBypassListRow();
+					authBypassRow.address = bypass;
+					mailConfigDS.SmtpAuthBypassList.AddSmtpAuthBypassListRow(authBypassRow);
 				}
 				mailConfigDS.KillList.Clear();
 				foreach(KillListItem kill in killList)
@@ -1040,11 +1040,11 @@ namespace EvbeDex.ZallaLio.MailStore
 				mailConfigDS.SpamIp4rLookups.Clear();
 				foreach (Ip4rLookup spamIp4rLookup in spamIp4rLookups)
 				{
-					spamIp4rLookupsList = mailConfigDS.SpamIp4rLookups.NewSpamIp4rLookupsRow();
-					spamIp4rLookupsList.name = spamIp4rLookup.name;
-					spamIp4rLookupsList.description = spamIp4rLookup.description;
-					spamIp4rLookupsList.domainLookup = spamIp4rLookup.lookupDomain;
-					mailConfigDS.SpamIp4rLookups.AddSpamIp4rLookupsRow(spamIp4rLookupsList);
+					spamIp4rLookupRow = mailConfigDS.SpamIp4rLookups.NewSpamIp4rLookupsRow();
+					spamIp4rLookupRow.name = spamIp4rLookup.name;
+					spamIp4rLookupRow.description = spamIp4rLookup.description;
+					spamIp4rLookupRow.domainLookup = spamIp4rLookup.lookupDomain;
+					mailConfigDS.SpamIp4rLookups.AddSpamIp4rLookupsRow(spamIp4rLookupRow);
 				}
 				// Persisting happens while still holding the lock, so no loader can read the data
 				// set between the rewrite and the save.
