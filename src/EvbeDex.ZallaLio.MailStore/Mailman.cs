@@ -150,7 +150,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			settings = new GlobalSettings();
 			// The shared default domain settings are filled from the global settings before any
 			// domain is loaded, so every domain starts from these defaults.
-			CopyDomainDefaults(ref DomainSettings.defaultSettings);
+			CopyDomainDefaults(DomainSettings.defaultSettings);
 			loadLog = new Log(Path.Combine(settings.logPath, "load.log"), -1000);
 			Mailbox.MessageCacheTimeout = settings.messageCacheTimeout;
 
@@ -752,14 +752,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns></returns>
 		public bool Login(string logicalAddress, string password)
 		{
-			User temp = null;
+			User user = null;
 			string[] emailParts = logicalAddress.Split('@');
 			if (emailParts.Length != 2)
 				return false;
 
 			// The extra format check duplicates the one in the three-argument overload, which
 			// returns the user on success.
-			if (!Login(logicalAddress, password, out temp))
+			if (!Login(logicalAddress, password, out user))
 				return false;
 			return true;
 		}
@@ -799,16 +799,16 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			DomainAlias domainAlias = new DomainAlias(name, domainName);
 			Domain d = null;
-			Domain oldDomain = null;
-			string alias = DomainAlias.GetHashKey(name);
+			Domain existingDomain = null;
+			string aliasKey = DomainAlias.GetHashKey(name);
 
 			// An alias is rejected when the name is already an alias, when the target domain is
 			// unknown, or when the name already resolves to a domain.
-			if (domainAliasHash.Contains(alias))
+			if (domainAliasHash.Contains(aliasKey))
 				return false;
 			if (!GetDomain(domainName, out d))
 				return false;
-			if (GetDomain(name, out oldDomain))
+			if (GetDomain(name, out existingDomain))
 				return false;
 
 			try
@@ -859,9 +859,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				throw new Exception(string.Format("The domain {0} already exists.", name));
 
 			// "Default" or a blank path places the domain under Domains\<name>\ in the root mail
-			// path; the first format argument is not used in the pattern.
+			// path.
 			if (rootPath == "Default" || rootPath.Trim().Length == 0)
-				rootPath = Path.Combine(settings.rootMailPath, string.Format(@"Domains\{1}\", settings.rootMailPath, name));
+				rootPath = Path.Combine(settings.rootMailPath, string.Format(@"Domains\{0}\", name));
 
 			try
 			{
@@ -961,7 +961,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			userCount -= oldDomain.UserCount;
 
 			// ** Load the new domain
-			CopyDomainDefaults(ref DomainSettings.defaultSettings);
+			CopyDomainDefaults(DomainSettings.defaultSettings);
 			// The domain is loaded from the new row before the row is added to the dataset; a load
 			// failure is only logged.
 			LoadDomain(newDomainRow);
@@ -1025,7 +1025,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// Copies defaults from the global settings to the domain settings
 		/// </summary>
 		/// <param name="domainSettings"></param>
-		private void CopyDomainDefaults(ref DomainSettings domainSettings)
+		private void CopyDomainDefaults(DomainSettings domainSettings)
 		{
 			domainSettings.imapPort = settings.defaultImapPort;
 			domainSettings.maxAliases = settings.defaultMaxAliases;
@@ -1227,12 +1227,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <param name="name"></param>
 		public void DeleteDomainAlias(string name)
 		{
-			string alias = DomainAlias.GetHashKey(name);
+			string aliasKey = DomainAlias.GetHashKey(name);
 			DomainAlias domainAlias = null;
 
 			// ** Look up the alias
 			lock (domainAliasHash.SyncRoot)
-				domainAlias = (DomainAlias)domainAliasHash[alias];
+				domainAlias = (DomainAlias)domainAliasHash[aliasKey];
 
 			if (domainAlias == null)
 				return;
@@ -1254,7 +1254,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			// ** Delete from the alias hash
 			lock (domainAliasHash.SyncRoot)
-				domainAliasHash.Remove(alias);
+				domainAliasHash.Remove(aliasKey);
 
 			// ** Delete from the alias list
 			lock (domainAliasList.SyncRoot)
@@ -1587,15 +1587,15 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool Login(string userName, string password, out User user)
 		{
 			string[] emailParts = userName.Split('@');
-			Domain aDomain = null;
+			Domain domain = null;
 			user = null;
 			if (emailParts.Length != 2)
 				return false;
 
-			if (!GetDomain(emailParts[1], out aDomain))
+			if (!GetDomain(emailParts[1], out domain))
 				return false;
 
-			if (!aDomain.GetUser(emailParts[0], out user))
+			if (!domain.GetUser(emailParts[0], out user))
 				return false;
 
 			// The password is compared exactly, so case matters; on a mismatch the user out value
