@@ -82,7 +82,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 case DigestSendTriggerType.UserDefined:
                     // For UserDefined, sendTriggerSize is read as a number of days. For
                     // SizeExceeds the same field means kilobytes.
-                    digestSettings.nextSendDate = DateTime.Now.AddDays((double)digestSettings.sendTriggerSize);
+                    digestSettings.nextSendDate = DateTime.Now.AddDays(digestSettings.sendTriggerSize);
                     break;
                 case DigestSendTriggerType.Weekly:
                     digestSettings.nextSendDate = DateTime.Now.AddDays(7);
@@ -119,13 +119,13 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             // Both sides are trimmed and lower-cased, so stored kill-list entries need not be
             // normalised.
-            string address2 = address.Trim().ToLower();
+            string lowerAddress = address.Trim().ToLower();
 
             lock (this.killList.SyncRoot)
             {
                 for (int i = 0; i < this.killList.Length; i++)
                 {
-                    if (address2 == killList[i].Trim().ToLower())
+                    if (lowerAddress == killList[i].Trim().ToLower())
                         return true;
                 }
             }
@@ -137,13 +137,13 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             // Both sides are trimmed and lower-cased, so stored poster entries need not be
             // normalised.
-            string address2 = address.Trim().ToLower();
+            string lowerAddress = address.Trim().ToLower();
 
             lock (this.posterList.SyncRoot)
             {
                 for (int i = 0; i < this.posterList.Length; i++)
                 {
-                    if (address2 == this.posterList[i].Trim().ToLower())
+                    if (lowerAddress == this.posterList[i].Trim().ToLower())
                         return true;
                 }
             }
@@ -154,7 +154,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public bool IsRegularSubscriber(string address)
         {
             bool ret = false;
-            string temp;
+            string line;
             address = address.Trim().ToLower();
 
             // Any failure, including a missing file, counts as not subscribed.
@@ -164,19 +164,19 @@ namespace EvbeDex.ZallaLio.MailStore
                 {
                     using (StreamReader sr = new StreamReader(subscribedFilePath, System.Text.Encoding.Default))
                     {
-                        temp = sr.ReadLine();
+                        line = sr.ReadLine();
 
-                        while (temp != null)
+                        while (line != null)
                         {
                             // Lines are compared exactly, which relies on every writer storing
                             // trimmed lower-case addresses.
-                            if (temp == address)
+                            if (line == address)
                             {
                                 ret = true;
                                 break;
                             }
 
-                            temp = sr.ReadLine();
+                            line = sr.ReadLine();
                         }
                     }
                 }
@@ -189,7 +189,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public bool IsDigestSubscriber(string address)
         {
             bool ret = false;
-            string temp;
+            string line;
             address = address.Trim().ToLower();
 
             try
@@ -198,17 +198,17 @@ namespace EvbeDex.ZallaLio.MailStore
                 {
                     using (StreamReader sr = new StreamReader(digestSubscribedFilePath, System.Text.Encoding.Default))
                     {
-                        temp = sr.ReadLine();
+                        line = sr.ReadLine();
 
-                        while (temp != null)
+                        while (line != null)
                         {
-                            if (temp == address)
+                            if (line == address)
                             {
                                 ret = true;
                                 break;
                             }
 
-                            temp = sr.ReadLine();
+                            line = sr.ReadLine();
                         }
                     }
                 }
@@ -278,7 +278,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public void FeedSubscribers(ListSubcriberFeederDelegate feedFunction, int countPerFeed)
         {
             int count = 0;
-            string temp = "";
+            string line = "";
             // Batches hold at least 10 addresses, so a countPerFeed of 4 still gives batches of
             // 10.
             string[] addresses = new string[((countPerFeed < 10) ? 10 : countPerFeed)];
@@ -295,8 +295,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 using (StreamReader sr = new StreamReader(subscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
-                    while (temp != null)
+                    line = sr.ReadLine();
+                    while (line != null)
                     {
                         if (count >= addresses.Length)
                         {
@@ -307,8 +307,8 @@ namespace EvbeDex.ZallaLio.MailStore
                             count = 0;
                         }
 
-                        addresses[count++] = temp;
-                        temp = sr.ReadLine();
+                        addresses[count++] = line;
+                        line = sr.ReadLine();
                     }
 
                     //process any records that haven't been sent
@@ -326,7 +326,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public string[] GetSubscribers()
         {
-            string temp;
+            string line;
             ArrayList ret = new ArrayList();
 
             if (!File.Exists(this.subscribedFilePath))
@@ -336,11 +336,11 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 using (StreamReader sr = new StreamReader(subscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
-                    while (temp != null)
+                    line = sr.ReadLine();
+                    while (line != null)
                     {
-                        ret.Add(temp);
-                        temp = sr.ReadLine();
+                        ret.Add(line);
+                        line = sr.ReadLine();
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public void AddSubscribers(string[] newSubscribers)
         {
-            string temp = "";
+            string line = "";
 
             // With no file yet, SetSubscribers creates it and also clears these addresses from the
             // digest file.
@@ -390,15 +390,15 @@ namespace EvbeDex.ZallaLio.MailStore
 
                 using (StreamReader sr = new StreamReader(subscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
-                    while (temp != null)
+                    line = sr.ReadLine();
+                    while (line != null)
                     {
                         for (int i = 0; i < newSubscribers.Length; i++)
                         {
-                            if (temp == newSubscribers[i])
+                            if (line == newSubscribers[i])
                                 newSubscribers[i] = "";
                         }
-                        temp = sr.ReadLine();
+                        line = sr.ReadLine();
                     }
                 }
 
@@ -420,7 +420,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public void RemoveSubscribers(string[] subscribers)
         {
-            ArrayList temp = new ArrayList();
+            ArrayList keptLines = new ArrayList();
             ArrayList origAdresses = new ArrayList();
             string[] origAdressStrArr;
             string line = "";
@@ -479,7 +479,7 @@ namespace EvbeDex.ZallaLio.MailStore
                             }
                         }
                         if (keep)
-                            temp.Add(line);
+                            keptLines.Add(line);
 
                         line = sr.ReadLine();
                     }
@@ -488,9 +488,9 @@ namespace EvbeDex.ZallaLio.MailStore
                 //write the file out
                 using (StreamWriter sw = new StreamWriter(subscribedFilePath, false, System.Text.Encoding.Default))
                 {
-                    for (int i = 0; i < temp.Count; i++)
+                    for (int i = 0; i < keptLines.Count; i++)
                     {
-                        line = (string)temp[i];
+                        line = (string)keptLines[i];
                         // Empty lines are dropped when the file is rewritten.
                         if (line.Length != 0)
                             sw.WriteLine(line);
@@ -506,7 +506,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public void FeedDigestSubscribers(ListSubcriberFeederDelegate feedFunction, int countPerFeed)
         {
             int count = 0;
-            string temp = "";
+            string line = "";
             string[] addresses = new string[countPerFeed < 10 ? 10 : countPerFeed];
 
             if (!File.Exists(digestSubscribedFilePath))
@@ -519,8 +519,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 using (StreamReader sr = new StreamReader(digestSubscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
-                    while (temp != null)
+                    line = sr.ReadLine();
+                    while (line != null)
                     {
                         if (count >= addresses.Length)
                         {
@@ -528,8 +528,8 @@ namespace EvbeDex.ZallaLio.MailStore
                             count = 0;
                         }
 
-                        addresses[count++] = temp;
-                        temp = sr.ReadLine();
+                        addresses[count++] = line;
+                        line = sr.ReadLine();
                     }
 
                     //process any records that haven't been sent
@@ -543,7 +543,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public string[] GetDigestSubscribers()
         {
-            string temp;
+            string line;
             ArrayList ret = new ArrayList();
 
             if (!File.Exists(digestSubscribedFilePath))
@@ -553,11 +553,11 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 using (StreamReader sr = new StreamReader(digestSubscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
-                    while (temp != null)
+                    line = sr.ReadLine();
+                    while (line != null)
                     {
-                        ret.Add(temp);
-                        temp = sr.ReadLine();
+                        ret.Add(line);
+                        line = sr.ReadLine();
                     }
                 }
             }
@@ -585,7 +585,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public void AddDigestSubscribers(string[] newDigestSubscribers)
         {
-            string temp = "";
+            string line = "";
 
             if (!File.Exists(digestSubscribedFilePath))
             {
@@ -600,16 +600,16 @@ namespace EvbeDex.ZallaLio.MailStore
 
                 using (StreamReader sr = new StreamReader(digestSubscribedFilePath, System.Text.Encoding.Default))
                 {
-                    temp = sr.ReadLine();
+                    line = sr.ReadLine();
 
-                    while (temp != null)
+                    while (line != null)
                     {
                         for (int i = 0; i < newDigestSubscribers.Length; i++)
                         {
-                            if (temp == newDigestSubscribers[i])
+                            if (line == newDigestSubscribers[i])
                                 newDigestSubscribers[i] = "";
                         }
-                        temp = sr.ReadLine();
+                        line = sr.ReadLine();
                     }
                 }
 
@@ -630,7 +630,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public void RemoveDigestSubscribers(string[] subscribers)
         {
-            ArrayList temp = new ArrayList();
+            ArrayList keptLines = new ArrayList();
             ArrayList origAdresses = new ArrayList();
             string[] origAdressStrArr;
             string line = "";
@@ -686,7 +686,7 @@ namespace EvbeDex.ZallaLio.MailStore
                             }
                         }
                         if (keep)
-                            temp.Add(line);
+                            keptLines.Add(line);
 
                         line = sr.ReadLine();
                     }
@@ -695,9 +695,9 @@ namespace EvbeDex.ZallaLio.MailStore
                 //write the file out
                 using (StreamWriter sw = new StreamWriter(digestSubscribedFilePath, false, System.Text.Encoding.Default))
                 {
-                    for (int i = 0; i < temp.Count; i++)
+                    for (int i = 0; i < keptLines.Count; i++)
                     {
-                        line = (string)temp[i];
+                        line = (string)keptLines[i];
                         if (line.Length != 0)
                             sw.WriteLine(line);
                     }
