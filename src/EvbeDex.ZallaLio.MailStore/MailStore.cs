@@ -152,7 +152,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <returns>domain dataset that represents the domain configurations</returns>
         public static DataSets.DomainConfigDataSet GetDomainConfigDataSet(string directory)
         {
-            DataSets.DomainConfigDataSet domainsDS = new DataSets.DomainConfigDataSet();
+            DataSets.DomainConfigDataSet domainConfigDS = new DataSets.DomainConfigDataSet();
 
             string filePath = System.IO.Path.Combine(directory, "domainConfig.xml");
             Stream inputStream = null;
@@ -163,7 +163,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 inputStream = new BufferedStream(new FileStream(filePath, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read));
                 // If the XML fails partway through, any rows read before the error stay in the
                 // data set. The caller cannot tell an empty file from a damaged one.
-                domainsDS.ReadXml(inputStream);
+                domainConfigDS.ReadXml(inputStream);
             }
             catch
             {
@@ -173,7 +173,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 if (inputStream != null)
                     inputStream.Close();
             }
-            return domainsDS;
+            return domainConfigDS;
         }
 
         /// <summary>

@@ -93,11 +93,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// </summary>
 		public int CompareTo(Object obj)
 		{
-			int val = ((Contact)obj).favoriteRating;
+			int otherRating = ((Contact)obj).favoriteRating;
 
-			if (favoriteRating == val)
+			if (favoriteRating == otherRating)
 				return 0;
-			else if (favoriteRating < val)
+			else if (favoriteRating < otherRating)
 				return -1;
 			else
 				return 1;
