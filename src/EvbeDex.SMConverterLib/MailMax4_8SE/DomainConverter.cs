@@ -41,7 +41,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 					// Users\<name>\ and Alias\<name>\ as Domain.GetUserDirectory and GetAliasDirectory
 					// build them, so the server finds them on every platform.
 					userConverter = new UserConverter(user, Path.Combine(domainDestPath, String.Format("Users\\{0}\\", user.userName)), domain.directory);
-					userConverter.errorEvent += new ErrorDelegate(mailboxConverter_errorEvent);
+					userConverter.errorEvent += new ErrorDelegate(userConverter_errorEvent);
 					userConverter.Convert();
 					userListWriter.AddUser(user.userName);
 					foreach (string userAlias in user.Aliases)
@@ -89,7 +89,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 			ZallaLioXmlWriter.WriteDomainConfigXml(domainDestPath, domain.ip, postmasterName, domain.sizeLimit);
 		}
 
-		private void mailboxConverter_errorEvent(string name, string errorMessage, string errorDetails)
+		private void userConverter_errorEvent(string name, string errorMessage, string errorDetails)
 		{
 			if (errorEvent != null)
 			{
