@@ -184,18 +184,18 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 		/// </summary>
 		private DateTime GetInboxMessageInternalDate(string messagePath)
 		{
-			DateTime message_internalDate = DateTime.MinValue;
+			DateTime internalDate = DateTime.MinValue;
 			try
 			{
 				string fileName = Path.GetFileNameWithoutExtension(messagePath);
 
 				if (fileName.Length == 9)
 				{
-					string uidStr = String.Format("{0}.lnk", fileName.Substring(2));
-					string uidlPath = Path.Combine(srcDir, uidStr);
-					if (File.Exists(uidlPath))
+					string linkFileName = String.Format("{0}.lnk", fileName.Substring(2));
+					string linkPath = Path.Combine(srcDir, linkFileName);
+					if (File.Exists(linkPath))
 					{
-						using (StreamReader r = new StreamReader(uidlPath))
+						using (StreamReader r = new StreamReader(linkPath))
 						{
 							string destMessage = String.Format("{0}.msg", r.ReadLine());
 							// Pads the name with leading zeros to 13 characters, e.g. "42.msg"
@@ -208,7 +208,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 							if (File.Exists(srcMessage))
 							{
 								FileInfo info = new FileInfo(srcMessage);
-								message_internalDate = info.CreationTime;
+								internalDate = info.CreationTime;
 							}
 						}
 					}
@@ -218,12 +218,12 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 			{
 			}
 			// When no linked copy is found, the message's own creation time is used.
-			if (message_internalDate == DateTime.MinValue)
+			if (internalDate == DateTime.MinValue)
 			{
 				FileInfo info = new FileInfo(messagePath);
-				message_internalDate = info.CreationTime;
+				internalDate = info.CreationTime;
 			}
-			return message_internalDate;
+			return internalDate;
 		}
 	}
 }
