@@ -12,7 +12,7 @@ namespace EvbeDex.SMConverterLib
 			ArrayList domains = new ArrayList();
 			try
 			{
-				EvbeDex.ZallaLio.MailStore.DataSets.DomainsDataSet ds = new EvbeDex.ZallaLio.MailStore.DataSets.DomainsDataSet();
+				DomainsDataSet ds = new DomainsDataSet();
 
 				// read the domainList.xml file and get the list of domains
 				if ( File.Exists(domainListXmlPath) )
