@@ -32,17 +32,17 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			this.ipAddress = IPAddress.Parse(ipStr);
 			this.port = port;
 			tcpClient = new TcpClient();
-			bytes = new byte[(int)tcpClient.ReceiveBufferSize];
+			bytes = new byte[tcpClient.ReceiveBufferSize];
 		}
 
 		public void Connect()
 		{
 			try
 			{
-				tcpClient.Connect(ipAddress, (int)port);
+				tcpClient.Connect(ipAddress, port);
 				isConnected = true;
 				networkStream = tcpClient.GetStream();
-				networkStream.BeginRead(bytes, 0, ((int)tcpClient.ReceiveBufferSize), new AsyncCallback(TcpDataReceive), (object)tcpClient);
+				networkStream.BeginRead(bytes, 0, tcpClient.ReceiveBufferSize, new AsyncCallback(TcpDataReceive), tcpClient);
 			}
 			catch(Exception exc)
 			{
@@ -58,7 +58,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 		{
 			if(isConnected == false)
 				throw new Exception("TCP client not connected to a server.");
-			networkStream.Write(Encoding.Default.GetBytes(command), 0, ((int)command.Length));
+			networkStream.Write(Encoding.Default.GetBytes(command), 0, command.Length);
 			if(clientCommandEvent != null)
 			{
 				clientCommandEvent(command);
@@ -127,7 +127,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 				}
 				// The next read is started only after this one is fully handled, so callbacks
 				// never overlap.
-				networkStream.BeginRead(bytes, 0, ((int)tcpClient.ReceiveBufferSize), new AsyncCallback(TcpDataReceive), ar.AsyncState);
+				networkStream.BeginRead(bytes, 0, tcpClient.ReceiveBufferSize, new AsyncCallback(TcpDataReceive), ar.AsyncState);
 			}
 			catch
 			{
