@@ -106,7 +106,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			{
 				wrapperArray = dnsWrapper.LookupMX(domainName);
 				foreach(DnsApiWrapper.DNS_WRAPPER wrapper in wrapperArray)
-					if(wrapper.dnsType == 15)
+					if(wrapper.dnsType == DnsApiWrapper.DNSTypes.DNS_TYPE_MX)
 					{
 						data = (DnsApiWrapper.DNS_MX_DATA)wrapper.dnsData;
 						mxrecord = new MXRecord(data.pNameExchange,data.wPreference);
