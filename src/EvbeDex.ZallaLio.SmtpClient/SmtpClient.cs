@@ -130,7 +130,6 @@ namespace EvbeDex.ZallaLio.SmtpClient
 				octets = ip.Split('.');
 				if(octets.Length >= 4)
 				{
-					mxr = new MXRecord();
 					mxRecords = new MXRecord[1];
 					mxr = new MXRecord();
 					mxr.IP = ip;
@@ -374,14 +373,14 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			return true;
 		}
 
-		private string ResolveDns(string dns)
+		private string ResolveDns(string hostName)
 		{
-			if(dns.Length == 0)
+			if(hostName.Length == 0)
 				return "";
 
 			try
 			{
-				System.Net.IPHostEntry h = System.Net.Dns.Resolve(dns);
+				System.Net.IPHostEntry h = System.Net.Dns.Resolve(hostName);
 				if(h.AddressList.Length > 0)
 					return h.AddressList[0].ToString();
 			}
