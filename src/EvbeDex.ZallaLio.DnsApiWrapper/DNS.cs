@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 	public class DNS
 	{
 		[DllImport("dnsapi.dll", EntryPoint="DnsQuery_A")]
-		private static extern UInt32 DnsQuery( [MarshalAs(UnmanagedType.LPStr)] string lpstrName, [MarshalAs(UnmanagedType.U2)] UInt16 wType, [MarshalAs(UnmanagedType.U4)] UInt32 fOptions, [MarshalAs(UnmanagedType.U4)] UInt32 t1, ref IntPtr prr, [MarshalAs(UnmanagedType.U4)] UInt32 t3);
+		private static extern UInt32 DnsQuery( [MarshalAs(UnmanagedType.LPStr)] string lpstrName, [MarshalAs(UnmanagedType.U2)] UInt16 wType, [MarshalAs(UnmanagedType.U4)] UInt32 fOptions, [MarshalAs(UnmanagedType.U4)] UInt32 pExtra, ref IntPtr ppQueryResults, [MarshalAs(UnmanagedType.U4)] UInt32 pReserved);
 		[DllImport("dnsapi.dll")]
 		private static extern void DnsRecordListFree(IntPtr pRecordList, int FreeType);
 
@@ -30,17 +30,17 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 			return Lookup(ref strDomain,(UInt16)DnsType.A,(UInt32)QueryMethod.TREAT_AS_FQDN);
 		}
 
-		public ArrayList	Lookup( string strDomain, UInt16 dnstype,UInt32 querytype)
+		public ArrayList	Lookup( string strDomain, UInt16 dnstype,UInt32 queryOptions)
 		{
-			return Lookup(ref strDomain, dnstype,querytype);
+			return Lookup(ref strDomain, dnstype,queryOptions);
 		}
 
-		private ArrayList	Lookup( ref string strDomain, UInt16 dnstype, UInt32 querytype)
+		private ArrayList	Lookup( ref string strDomain, UInt16 dnstype, UInt32 queryOptions)
 		{
 			DNS_RECORD	dnsRecord;
 			DNS_WRAPPER dnsWRecord;
 			IntPtr		queryResult = IntPtr.Zero;
-			UInt32		options = 0;
+			UInt32		extra = 0;
 			object		Data = new object();
 			ArrayList	WrapArr = new ArrayList();
 
@@ -48,7 +48,7 @@ namespace EvbeDex.ZallaLio.DnsApiWrapper
 			{
 				// A return of zero means success; queryResult then holds the address of the first
 				// record in an unmanaged linked list, freed once it has been copied.
-				if( DnsQuery(strDomain,dnstype,querytype,options,ref queryResult,0) == (UInt32)0) 
+				if( DnsQuery(strDomain,dnstype,queryOptions,extra,ref queryResult,0) == 0) 
 				{
 					IntPtr p = queryResult;
 					// Walks the list by pNext until it reaches a null pointer.
