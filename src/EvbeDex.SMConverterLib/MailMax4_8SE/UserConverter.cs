@@ -238,7 +238,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 
 			// Collects the ids of .lnk files. A .msg file whose id has a matching .lnk is not
 			// copied. File names that are not numeric are ignored.
-			Hashtable hash = new Hashtable();
+			Hashtable linkedUids = new Hashtable();
 			string[] files = Directory.GetFiles(srcPath, "*.lnk");
 			string name, destFilePath;
 			uint uid;
@@ -248,8 +248,8 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 				{
 					name = Path.GetFileNameWithoutExtension(file);
 					uid = System.Convert.ToUInt32(name);
-					if ( !hash.Contains(uid) )
-						hash.Add(uid, uid);
+					if ( !linkedUids.Contains(uid) )
+						linkedUids.Add(uid, uid);
 				}
 				catch
 				{
@@ -277,7 +277,7 @@ namespace EvbeDex.SMConverterLib.MailMax4_8SE
 					{
 						name = Path.GetFileNameWithoutExtension(file);
 						uid = System.Convert.ToUInt32(name);
-						if ( !hash.Contains(uid) )
+						if ( !linkedUids.Contains(uid) )
 						{
 							uid = newUid++;
 							// The destination file name combines the inbox uidValidityValue and
