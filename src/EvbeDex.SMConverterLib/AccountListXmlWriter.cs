@@ -69,10 +69,10 @@ namespace EvbeDex.SMConverterLib
 		/// <summary>
 		/// Adds a list account to the file.
 		/// </summary>
-		/// <param name="userName">The list account to add.</param>
-		public void AddList(string userName)
+		/// <param name="listName">The list account to add.</param>
+		public void AddList(string listName)
 		{
-			AddAddress(userName, "list");
+			AddAddress(listName, "list");
 		}
 
 		/// <summary>
