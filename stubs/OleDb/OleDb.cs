@@ -1,5 +1,5 @@
 // Stand-in for System.Data.OleDb and the Jet provider (Mono does not implement OleDb, Linux has no
-// Jet): the members 004's MailMaxDBAccess calls. The SQL goes unchanged to SQLite (Mono.Data.Sqlite)
+// Jet): the members that MailMaxDBAccess calls. The SQL goes unchanged to SQLite (Mono.Data.Sqlite)
 // on the file named by the connection string's Data Source, so a MailMax database is a SQLite file
 // with the tables and columns the queries read.
 using System.Data.Common;
