@@ -107,6 +107,8 @@ namespace EvbeDex.ZallaLio.Tests
 		{
 			const string name = "storetest.local";
 			Domain domain = NewDomain(name);
+			// The new domain's list command address is taken at once, before any reload.
+			Assert.True(mailman.ValidateRecipient(domain.settings.listCommandAddress + "@" + name, false));
 			User user;
 			Assert.True(mailman.AddUser(name, "bob", "Se-cret1", "Bob", "Builder", SecurityFlags.BasicDomainAdmin, true));
 			Assert.True(mailman.GetUser(name, "bob", out user));

@@ -890,6 +890,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					domainsArr.Add(d);
 					domainsHash.Add(d.GetHashKey(), d);
 				}
+				UpdateListCommandAddressHash(d.name, d.settings.listCommandAddress, "");
 			}
 			catch (Exception ex)
 			{
